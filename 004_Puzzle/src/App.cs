@@ -1,0 +1,6 @@
+using System.Windows;
+
+namespace Puzzle {
+    public partial class App : Application {
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Xml.Linq;
+
+namespace Puzzle
+{
+	/// <summary>
+	/// One target outline slot from a block element. Its attributes follow the same defaults and
+	/// parsing rules as TangramModel.
+	/// </summary>
+	public class TargetModel
+	{
+        private double m_X;
+        public double X { get { return m_X; } }
+
+        private double m_Y;
+        public double Y { get { return m_Y; } }
+
+        private double m_Angle;
+        public double Angle { get { return m_Angle; } }
+
+        private TangramType m_TangramType;
+        public TangramType TangramType { get { return m_TangramType; } }
+
+        private bool m_Filled;
+        public bool Filled { get { return m_Filled; } set { m_Filled = value; } }
+        
+		public TargetModel (XElement root)
+		{
+            m_X = 0;
+            m_Y = 0;
+            m_Angle = 0;
+            m_TangramType = TangramType.LargeTriangle;
+            m_Filled = false;
+
+            XAttribute a = root.Attribute("X");
+            if (a != null)
+            {
+                m_X = double.Parse(a.Value);
+            }
+            a = root.Attribute("Y");
+            if (a != null)
+            {
+                m_Y = double.Parse(a.Value);
+            }
+            a = root.Attribute("Angle");
+            if (a != null)
+            {
+                m_Angle = double.Parse(a.Value);
+            }
+            a = root.Attribute("Type");
+            if (a != null)
+            {
+                // The integer is cast to TangramType unchecked.
+                m_TangramType = (TangramType)int.Parse(a.Value);
+            }
+            a = root.Attribute("Filled");
+            if (a != null)
+            {
+                // Only 1 marks the target filled; any other integer leaves it empty.
+                m_Filled = int.Parse(a.Value) == 1;
+            }
+		}
+	}
+}

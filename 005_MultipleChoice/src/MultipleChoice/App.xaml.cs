@@ -1,0 +1,6 @@
+using System.Windows;
+
+namespace MultipleChoice {
+    public partial class App : Application {
+    }
+}

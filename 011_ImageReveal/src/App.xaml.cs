@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ImageReveal
+{
+    public partial class App : Application
+    {
+    }
+}

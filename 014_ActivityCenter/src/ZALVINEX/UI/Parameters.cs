@@ -1,0 +1,7 @@
+namespace ActivityCenter.ZALVINEX.UI
+{
+    class Parameters
+    {
+        public Parameters() {}
+    }
+}
