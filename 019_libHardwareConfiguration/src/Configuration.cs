@@ -40,7 +40,7 @@ namespace libHardwareConfiguration
                 else if (m_Value == YES)
                     return m_Name;
                 else
-                    return m_Name + "\\" + m_Value; 
+                    return m_Name + System.IO.Path.DirectorySeparatorChar + m_Value; 
             }
         }
 
@@ -120,7 +120,7 @@ namespace libHardwareConfiguration
                 {
                     //Have to loop through all of the configuration files to see which one applies
                     //because we are searching for a substring in the WMI model
-                    List<String> configFiles = new List<String>(Directory.GetFiles(m_path + @"Configs\" + COMPUTER_PATH + @"\", "*.xml"));
+                    List<String> configFiles = new List<String>(Directory.GetFiles(Path.Combine(m_path, CONFIGS_PATH, COMPUTER_PATH), "*.xml"));
 
                     foreach (String config in configFiles)
                     {
@@ -213,7 +213,7 @@ namespace libHardwareConfiguration
 
                         // Any load failure yields null, the same result as an item that is
                         // switched off.
-                        return XDocument.Load(m_path + "Configs\\" + path + CONFIG_EXTENSION);
+                        return XDocument.Load(Path.Combine(m_path, CONFIGS_PATH, path + CONFIG_EXTENSION));
                     }
                     catch (Exception e) { return null; }
                 }
@@ -235,14 +235,13 @@ namespace libHardwareConfiguration
             {
                 if (item.Name.ToUpper() == name.ToUpper())
                 {
-                    List<String> files = new List<String>(Directory.GetFiles(m_path + @"Configs\" + item.Name + @"\", "*.xml"));
+                    List<String> files = new List<String>(Directory.GetFiles(Path.Combine(m_path, CONFIGS_PATH, item.Name), "*.xml"));
                     
                     foreach (String value in item.Values)
                     {
                         try
                         {
-                            String path = m_path + @"Configs\" + item.Name;
-                            path += "\\" + value + CONFIG_EXTENSION;
+                            String path = Path.Combine(m_path, CONFIGS_PATH, item.Name, value + CONFIG_EXTENSION);
 
                             itemOptions.Add(new ConfigurationOption(value, XDocument.Load(path)));
                         }
@@ -265,7 +264,7 @@ namespace libHardwareConfiguration
                 {
                     // For "C:\app\Presets\Lab.xml", the first step gives "Lab.xml" and the second
                     // gives "Lab".
-                    int slashIndex = files[i].LastIndexOf(@"\");
+                    int slashIndex = files[i].LastIndexOf(Path.DirectorySeparatorChar);
                     if (slashIndex != -1)
                         files[i] = files[i].Substring(slashIndex + 1);
 
@@ -384,7 +383,7 @@ namespace libHardwareConfiguration
         {
             // Presets use the same format as saved models, so SaveModel output placed in the
             // Presets folder loads by its file name.
-            return LoadModel(m_path + PRESETS_PATH + "\\" + name + CONFIG_EXTENSION);
+            return LoadModel(Path.Combine(m_path, PRESETS_PATH, name + CONFIG_EXTENSION));
         }
 
         public static bool SaveRelativeModel(String path)
@@ -443,7 +442,7 @@ namespace libHardwareConfiguration
             DirectoryInfo dirInfo = new DirectoryInfo(Assembly.GetExecutingAssembly().Location);
             // Location is the path of the assembly file itself, so Parent is the folder holding
             // it; the trailing backslash lets callers append relative paths directly.
-            m_path = dirInfo.Parent.FullName + "\\";
+            m_path = dirInfo.Parent.FullName + Path.DirectorySeparatorChar;
 
             try
             {
@@ -453,7 +452,7 @@ namespace libHardwareConfiguration
                 {
                     // For "C:\app\Configs\Display.xml", from points just past the last backslash
                     // and to points at the last dot, giving "Display".
-                    int from = file.LastIndexOf("\\") + 1;
+                    int from = file.LastIndexOf(Path.DirectorySeparatorChar) + 1;
                     int to = file.LastIndexOf(".");
                     String fileNoExt = file.Substring(from, to - from);
                     m_Items.Add(new ConfigurationItem(fileNoExt));
@@ -465,11 +464,11 @@ namespace libHardwareConfiguration
                 {
                     List<String> configFiles = new List<String>(Directory.GetFiles(configDir, "*.xml"));
 
-                    String name = configDir.Substring(configDir.LastIndexOf("\\") + 1);
+                    String name = configDir.Substring(configDir.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 
                     for (int i = 0; i < configFiles.Count; i++)
                     {
-                        int from = configFiles[i].LastIndexOf("\\") + 1;
+                        int from = configFiles[i].LastIndexOf(Path.DirectorySeparatorChar) + 1;
                         int to = configFiles[i].LastIndexOf(".");
                         configFiles[i] = configFiles[i].Substring(from, to - from);
                     }
