@@ -3,7 +3,6 @@ using System.Windows;
 using mivaVel.Input;
 using System.Windows.Interactivity;
 using System.Windows.Media.Media3D;
-using mivaVel.Output;
 using System.Linq;
 using System.Windows.Controls;
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Interactivity;
 using mivaVel.Input;
 using System.Windows.Media.Media3D;
-using mivaVel.Output;
 using System.Linq;
 
 namespace mivaVel

@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using mivaVel.Controls;
 using mivaVel.Table.Utilities;
 using mivaVel.Table;
 using mivaVel.Resources;

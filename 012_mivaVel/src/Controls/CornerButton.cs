@@ -288,7 +288,7 @@ namespace mivaVel.Controls
                 CornerDockState state = CornerDockPanel.GetCornerDockState(this);
 
                 // we only care about touches while the control is animated at the corners
-                if (state == CornerDockState.Corners)
+                if (state == CornerDockState.CornerDockOpen)
                 {
                     // Counts down once per lift. With RequiredClicks at 1, the first lift
                     // completes.

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using mivaVel.Content;
 using System.Xml.Linq;
-using mivaVel.Interfaces;
 
 namespace mivaVel.Controls
 {

@@ -30,7 +30,7 @@ namespace mivaVel.Controls
                 // The mode is stored before the attach or detach, so the behaviour already has the
                 // new mode when it is attached.
                 m_AudioBehavior.AudioMode = value;
-                if (value == AudioMode.ReadOnly)
+                if (value == AudioMode.None)
                 {
                     Detach(m_AudioBehavior);
                 }

@@ -14,7 +14,6 @@ using mivaVel.Table;
 using System.Threading;
 using System.Diagnostics;
 
-using Debug = UtilitiesHelper.Debug;
 using System.Speech.Synthesis;
 using mivaVel.TextToSpeech;
 

@@ -139,7 +139,7 @@ namespace mivaVel.Extensions
         /// </summary>
         /// <param name="bmp">Content of the image that the brush will wrap.</param>
         /// <returns>Brush based on the specified image.</returns>
-        public static Brush BrushFromBitmap(byte[] bmp)
+        public static Brush BrushFromBitmap(this byte[] bmp)
         {
             BitmapImage bmpImage = new BitmapImage();
             bmpImage.SetSource(bmp);
@@ -155,7 +155,7 @@ namespace mivaVel.Extensions
         /// </summary>
         /// <param name="uri">URI of the image that the brush will wrap.</param>
         /// <returns>Brush based on the specified image.</returns>
-        public static Brush BrushFromBitmap(Uri uri)
+        public static Brush BrushFromBitmap(this Uri uri)
         {
             BitmapImage bmp = new BitmapImage(uri);
 
@@ -170,7 +170,7 @@ namespace mivaVel.Extensions
         /// </summary>
         /// <param name="bmpImage"></param>
         /// <returns>Brush based on the specified image.</returns>
-        public static Brush BrushFromBitmap(ImageSource bmpImage)
+        public static Brush BrushFromBitmap(this ImageSource bmpImage)
         {
             ImageBrush imageBrush = new ImageBrush();
             imageBrush.ImageSource = bmpImage;
@@ -275,7 +275,7 @@ namespace mivaVel.Extensions
             return outseq;
         }
 
-        public static Storyboard BuildFadeInStoryboard(double timeS, DependencyObject target, EventHandler completed)
+        public static Storyboard BuildFadeInStoryboard(this double timeS, DependencyObject target, EventHandler completed)
         {
             Storyboard storyboard = new Storyboard();
 
@@ -293,7 +293,7 @@ namespace mivaVel.Extensions
             return storyboard;
         }
 
-        public static Storyboard BuildFadeOutStoryboard(double timeS, DependencyObject target, EventHandler completed)
+        public static Storyboard BuildFadeOutStoryboard(this double timeS, DependencyObject target, EventHandler completed)
         {
             Storyboard storyboard = new Storyboard();
             DoubleAnimation fadeAnim = new DoubleAnimation();
@@ -308,7 +308,7 @@ namespace mivaVel.Extensions
             return storyboard;
         }
 
-        public static double Rad2Deg(double fAngleRadian)
+        public static double Rad2Deg(this double fAngleRadian)
         {
             return fAngleRadian * 180 / Math.PI;
         }

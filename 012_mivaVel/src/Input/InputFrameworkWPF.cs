@@ -4,11 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using mivaVel.Input.Multimouse;
 using mivaVel.Table;
-using MultiTouchAPI;
 using mivaVel.Input.DragAndDrop;
-using mivaVel.Log;
 using DragEventArgs = mivaVel.Input.DragAndDrop.DragEventArgs;
 
 namespace mivaVel.Input

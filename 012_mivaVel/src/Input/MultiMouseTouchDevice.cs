@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using mivaVel.Input.RawInput;
+using Mouse = mivaVel.Input.RawInput.Mouse;
 using System.Windows;
 using Extensions = mivaVel.Extensions.Extensions;
 using System.Windows.Media.Animation;
@@ -11,7 +12,6 @@ using System.Windows.Input;
 using Drawing = System.Drawing;
 using Forms = System.Windows.Forms;
 using System.IO;
-using mivaVel.Debugging;
 using mivaVel.Resources.Images;
 
 namespace mivaVel.Input
@@ -116,9 +116,9 @@ namespace mivaVel.Input
             RawMouseFlags flag = (RawMouseFlags)args.data.usFlags;
             // Absolute coordinates are normalised to 0..65535 across either the virtual desktop or
             // the primary screen, depending on VIRTUAL_DESKTOP.
-            if ((RawMouseFlags.MOVE_ABSOLUTE & flag) == RawMouseFlags.MOVE_ABSOLUTE)
+            if ((RawMouseFlags.MoveAbsolute & flag) == RawMouseFlags.MoveAbsolute)
             {
-                if ((RawMouseFlags.VIRTUAL_DESKTOP & flag) == RawMouseFlags.VIRTUAL_DESKTOP)
+                if ((RawMouseFlags.VirtualDesktop & flag) == RawMouseFlags.VirtualDesktop)
                 {
                     // The screen union is built on the first virtual-desktop event and then
                     // reused. A zero width marks it as not built yet. The rect starts at (0,0)
@@ -153,7 +153,7 @@ namespace mivaVel.Input
                                         (int)(m_dScreenHeight * args.Y / 65536.0));
                 }
             }
-            else if (flag == RawMouseFlags.MOVE_RELATIVE)
+            else if (flag == RawMouseFlags.MoveRelative)
             {
                 SaMouse.MoveBy(args.X, args.Y);
             }
@@ -269,7 +269,7 @@ namespace mivaVel.Input
             foreach (DeviceBaseInfo dbi in dbis)
             {
                 DeviceInfo di = dm.GetDeviceInfo(dbi);
-                if (!di.mouse.IsBraneTia && !di.mouse.IsSysMouse)
+                if (!di.mouse.IsSMARTBoard && !di.mouse.IsSysMouse)
                 {
                     Forms.Cursor mouseCur = null;
                     // Cursors are handed out in device order. From the eleventh mouse on, all

@@ -38,7 +38,7 @@ namespace mivaVel.Input
         /// <returns>true if the keyboard was launched or is disabled</returns>
         public bool LaunchProcess()
         {
-            if (Utilities.Registry.DisableOnScreenKeyboard == 1)
+            if (Registry.DisableOnScreenKeyboard == 1)
             {
                 return true;
             }
@@ -55,7 +55,7 @@ namespace mivaVel.Input
                     SelectClassic();
 
                     // First setup the path including the startup application    
-                    var kbPath = Utilities.Registry.SMARTDriversInstallFolder + @"OnScreenKeyboard.exe";
+                    var kbPath = Registry.SMARTDriversInstallFolder + @"OnScreenKeyboard.exe";
                 
                     // Create new process
                     m_keyboardAppProcess = new Process();
@@ -163,7 +163,7 @@ namespace mivaVel.Input
         public void Show()
         {            
             // The keyboard is disabled in the registry
-            if (Utilities.Registry.DisableOnScreenKeyboard == 1)
+            if (Registry.DisableOnScreenKeyboard == 1)
             {
                 return;
             }
@@ -258,7 +258,7 @@ namespace mivaVel.Input
         /// </summary>
         private void SelectClassic()
         {
-            Utilities.Registry.OnScreenKeyboardFlags = 1;
+            Registry.OnScreenKeyboardFlags = 1;
         }
 
         /// <summary>
@@ -351,7 +351,7 @@ namespace mivaVel.Input
         /// </summary>
         public void AutoSize()
         {
-            if (ScreenAspectRatios.Ratio_16_9 == Display.ScreenAspectRatio)
+            if (Display.AspectRatio.Widescreen == Display.ScreenAspectRatio)
             {
                 Size(KEYBOARD_230i_WIDTH, KEYBOARD_230i_HEIGHT);
             }

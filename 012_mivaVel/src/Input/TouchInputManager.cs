@@ -7,11 +7,7 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using System.Windows.Media.Effects;
-using mivaVel.Logging;
-using mivaVel.Graphics;
-using mivaVel.Input.TUIO;
 using mivaVel.Input.DragAndDrop;
-using mivaVel.Input.UnifiedDevice;
 
 namespace mivaVel.Input
 {

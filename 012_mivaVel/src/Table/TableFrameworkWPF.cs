@@ -51,10 +51,10 @@ namespace mivaVel.Table
                 {
                     switch (Display.ScreenAspectRatio)
                     {
-                        case Display.AspectRatio.Four_Three:
+                        case Display.AspectRatio.Standard:
                             tapRadius = DEFAULT_230_TAP_RADIUS;
                             break;
-                        case Display.AspectRatio.Sixteen_Nine:
+                        case Display.AspectRatio.Widescreen:
                         default:
                             tapRadius = DEFAULT_442_TAP_RADIUS;
                             break;

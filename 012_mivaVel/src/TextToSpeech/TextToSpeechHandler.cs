@@ -1,7 +1,6 @@
 using System;
 using System.Speech.Synthesis;
 using System.IO;
-using Utilities;
 using System.Speech;
 using mivaVel.Resources;
 using System.Collections.ObjectModel;

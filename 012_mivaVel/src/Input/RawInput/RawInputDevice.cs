@@ -14,12 +14,12 @@ namespace mivaVel.Input.RawInput
         /// <summary>
         /// Top level collection Usage page for the raw input device. 
         /// </summary>
-        public short usUsagePage;
+        public ushort usUsagePage;
 
         /// <summary>
         /// Top level collection Usage for the raw input device. 
         /// </summary>
-        public short usUsage;
+        public ushort usUsage;
 
         /// <summary>
         /// Flag specifying how to interpret the information provided by usUsagePage and usUsage. 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Debug = UtilitiesHelper.Debug;
 
 namespace mivaVel.Table.Utilities
 {

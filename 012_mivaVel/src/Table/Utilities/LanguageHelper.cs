@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Debug = UtilitiesHelper.Debug;
 
 namespace mivaVel.Table.Utilities
 {

@@ -38,6 +38,11 @@ namespace mivaVel.Table.Utilities
         public static string SMARTTableRegistryKey { get { return @"HKEY_LOCAL_MACHINE\Software\SMART Technologies\SMART Table"; } }
 
         /// <summary>
+        /// AltaRen registry key (install information, content folders, learners)
+        /// </summary>
+        public static string AltaRenRegistryKey { get { return @"HKEY_LOCAL_MACHINE\Software\SMART Technologies\AltaRen"; } }
+
+        /// <summary>
         /// SMART Notebook registry key for the language
         /// </summary>
         public static string SMARTNotebookLanguageKey { get { return @"HKEY_CURRENT_USER\Software\SMART Technologies\Language Setup\Notebook"; } }

@@ -140,7 +140,7 @@ namespace mivaVel.Table.Utilities
             get
             {
                 // Falls back to 1 when the value is absent, is not a DWORD, or lies outside 1..8.
-                object o = Microsoft.Win32.Registry.GetValue(mivaVel.Table.Registry.AltaRenRegistryKey, "Learners", null);
+                object o = Microsoft.Win32.Registry.GetValue(Registry.AltaRenRegistryKey, "Learners", null);
                 if (o != null && (o is int))
                 {
                     int i = (int)o;
@@ -164,7 +164,7 @@ namespace mivaVel.Table.Utilities
                 // stays within 1..8.
                 if (value >= NUM_LEARNERS_MIN && value <= NUM_LEARNERS_MAX)
                 {
-                    Microsoft.Win32.Registry.SetValue(mivaVel.Table.Registry.AltaRenRegistryKey, "Learners", value, RegistryValueKind.DWord);
+                    Microsoft.Win32.Registry.SetValue(Registry.AltaRenRegistryKey, "Learners", value, RegistryValueKind.DWord);
                     // Flushes the machine hive so the new count is written to disk right away
                     // rather than lazily.
                     Microsoft.Win32.Registry.LocalMachine.Flush();

@@ -2,16 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace TableOverlay
+namespace mivaVel.Controls
 {
-    public enum EdgeDock
-    {
-        LeftEdge,
-        BottomEdge,
-        RightEdge,
-        TopEdge
-    };
-
     /// <summary>
     /// Panel that places each child centred on one screen edge, rotated so its baseline runs along
     /// that edge and its top faces the middle of the screen.
@@ -31,6 +23,39 @@ namespace TableOverlay
         private static readonly DependencyProperty PanelSizeProperty =
            DependencyProperty.RegisterAttached("PanelSize",
            typeof(Size), typeof(EdgeDockPanel), new PropertyMetadata(new Size()));
+
+        /// <summary>
+        /// Private attached offset of one docked element, added to its place on the edge.
+        /// </summary>
+        private static readonly DependencyProperty EdgeDockTranslateOffsetProperty =
+           DependencyProperty.RegisterAttached("EdgeDockTranslateOffset",
+           typeof(Vector), typeof(EdgeDockPanel), new PropertyMetadata(new Vector()));
+
+        /// <summary>
+        /// Scale applied to every docked element of every panel, in screen axes (e.g. to recover
+        /// from a stretched display); taken up at the next arrange.
+        /// </summary>
+        private static double s_scaleX = 1.0;
+        private static double s_scaleY = 1.0;
+
+        public static void SetScaleTransform(double scaleX, double scaleY)
+        {
+            s_scaleX = scaleX;
+            s_scaleY = scaleY;
+        }
+
+        /// <summary>
+        /// Moves the element by (x, y) from its place on the edge; taken up at the next arrange.
+        /// </summary>
+        public static void SetEdgeDockTranslateOffset(UIElement element, double x, double y)
+        {
+            element.SetValue(EdgeDockTranslateOffsetProperty, new Vector(x, y));
+            UIElement panel = VisualTreeHelper.GetParent(element) as UIElement;
+            if (panel != null)
+            {
+                panel.InvalidateArrange();
+            }
+        }
 
         public static void SetEdgeDock(UIElement element, EdgeDock dock)
         {
@@ -84,9 +109,12 @@ namespace TableOverlay
                     break;
             }
 
-            element.RenderTransform = transform;
+            TransformGroup group = new TransformGroup();
+            group.Children.Add(transform);
+            group.Children.Add(new ScaleTransform(s_scaleX, s_scaleY, transform.CenterX, transform.CenterY));
+            element.RenderTransform = group;
 
-            Rect rect = new Rect(point, desiredSize);
+            Rect rect = new Rect(point + (Vector)element.GetValue(EdgeDockTranslateOffsetProperty), desiredSize);
 
             element.Arrange(rect);
         }
