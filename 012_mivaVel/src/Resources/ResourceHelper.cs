@@ -180,15 +180,15 @@ namespace mivaVel.Resources
     public static MediaElement GetRandomCompliment()
     {
       // Returns null until InitializeResources has filled the list, and also when no key holds
-      // "_ICompliment".
-      if (m_iComplimentKeys.Count <= 0)
+      // a compliment suffix.
+      if (m_allComplimentKeys.Count <= 0)
       {
         return null;
       }
 
-      // Only the "_ICompliment" list is sampled here; the English and combined lists are not read
-      // by this method.
-      string key = m_iComplimentKeys[TableManager.Random.Next(m_iComplimentKeys.Count)];
+      // Both kinds are sampled: "_Compliment" sounds get their caption below, "_ICompliment"
+      // sounds play without one.
+      string key = m_allComplimentKeys[TableManager.Random.Next(m_allComplimentKeys.Count)];
 
       MediaElement sound = new MediaElement();
       sound.SetManualPlayback(true);

@@ -25,6 +25,14 @@ namespace mivaVel.Table
 
         private bool m_bIsFullScreen;
 
+        private EventHandler m_fullScreenChanged;
+
+        public override event EventHandler FullScreenChanged
+        {
+            add { m_fullScreenChanged += value; }
+            remove { m_fullScreenChanged -= value; }
+        }
+
         /// <summary>
         /// This method returns the folder containing the content.
         /// </summary>
@@ -223,7 +231,12 @@ namespace mivaVel.Table
                         }
                     }
                 }
+                bool changed = m_bIsFullScreen != value;
                 m_bIsFullScreen = value;
+                if (changed && m_fullScreenChanged != null)
+                {
+                    m_fullScreenChanged(this, EventArgs.Empty);
+                }
             }
         }
 
