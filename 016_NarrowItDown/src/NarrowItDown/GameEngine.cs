@@ -14,8 +14,11 @@ using mivaVel.Table;
 using mivaVel.Table.Utilities;
 using mivaVel.Testing;
 using NarrowItDown.Controls;
-using NarrowItDown.Converters;
+using Converters;
 using NarrowItDown.Resources;
+using ImageLibrary = NarrowItDown.Resources.ImageLibrary;
+using SoundLibrary = NarrowItDown.Resources.SoundLibrary;
+using Spinner = NarrowItDown.Controls.Spinner;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -276,14 +279,14 @@ namespace NarrowItDown
                     EdgeDock dock = EdgeDockPanel.GetEdgeDock(panel);
                     switch (dock)
                     {
-                        case EdgeDock.Left:
+                        case EdgeDock.LeftEdge:
                             EdgeDockPanel.SetEdgeDockTranslateOffset(panel, -translateX, translateY);
                             break;
-                        case EdgeDock.Right:
+                        case EdgeDock.RightEdge:
                             EdgeDockPanel.SetEdgeDockTranslateOffset(panel, translateX, translateY);
                             break;
-                        case EdgeDock.Bottom:
-                        case EdgeDock.Top:
+                        case EdgeDock.BottomEdge:
+                        case EdgeDock.TopEdge:
                             break;
                     }
                 }
@@ -295,14 +298,14 @@ namespace NarrowItDown
                     EdgeDock dock = EdgeDockPanel.GetEdgeDock(panel);
                     switch (dock)
                     {
-                        case EdgeDock.Top:
+                        case EdgeDock.TopEdge:
                             EdgeDockPanel.SetEdgeDockTranslateOffset(panel, translateX, translateY);
                             break;
-                        case EdgeDock.Bottom:
+                        case EdgeDock.BottomEdge:
                             EdgeDockPanel.SetEdgeDockTranslateOffset(panel, translateX, -translateY);
                             break;
-                        case EdgeDock.Left:
-                        case EdgeDock.Right:
+                        case EdgeDock.LeftEdge:
+                        case EdgeDock.RightEdge:
                             break;
                     }
                 }
@@ -410,7 +413,7 @@ namespace NarrowItDown
                 {
                     mBoard.RemoveBankWords();
                     string instructionText = TableManager.GetLocalizedString("Secret Card - Play Again");
-                    TableManager.PlayInstruction(instructionText, AudioMode.Content, instructionText);
+                    TableManager.PlayInstruction(instructionText, AudioMode.Speak, instructionText);
                     GameLost();
                 }
                 else
@@ -435,7 +438,7 @@ namespace NarrowItDown
                     }
                     mBoard.RemoveBankWords();
                     string instructionText = TableManager.GetLocalizedString("Excellent Questions"); //"Excellent Questions";
-                    TableManager.PlayInstruction(instructionText, AudioMode.Both, String.Empty);
+                    TableManager.PlayInstruction(instructionText, AudioMode.Random, String.Empty);
                     GameWon();
                 }
                 else
@@ -729,6 +732,7 @@ namespace NarrowItDown
                 panel.Well.RemoveSecretCard();
             }
             mBoard.RemoveAllCards();
+            mBoard.RemoveBankWords();
             mBoard.HideSpinner();
             SelectActivity();
         }
@@ -821,13 +825,14 @@ namespace NarrowItDown
                     mShuffleCardsTimer.Interval = TimeSpan.FromSeconds(Params.sParams.CardReshuffleDelay);
                     TableManager.EnableAudio();
                     // The lambda captures this card. When the reshuffle delay ends, its ID becomes
-                    // the selected item, the remaining cards shuffle and the first asker is
-                    // prompted.
+                    // the selected item, the remaining cards shuffle, the activity's bank words
+                    // are tossed onto the board and the first asker is prompted.
                     mShuffleCardsTimer.Tick += (s, e) =>
                     {
                         mShuffleCardsTimer.Stop();
                         SelectedItem = card.ID;
                         mBoard.ShuffleCards();
+                        mBoard.CreateBankWords(BankWord);
                         SetNextAsker();
                         soundPlayer.Stop();
                         TableManager.PlayLocalizedAudio(soundPlayer, kAskAQuestionFilename);

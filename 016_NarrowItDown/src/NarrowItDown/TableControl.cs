@@ -259,7 +259,7 @@ namespace NarrowItDown
 
            mStackPanel[0] = new StackPanel();
            mStackPanel[0].Orientation = Orientation.Horizontal;
-           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.Top);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.TopEdge);
            mEdgePanel.Children.Add(mStackPanel[0]);
            mPanelWidth[0] = PlayerPanel.WidthType.Medium;
 
@@ -268,7 +268,7 @@ namespace NarrowItDown
 
            mStackPanel[2] = new StackPanel();
            mStackPanel[2].Orientation = Orientation.Horizontal;
-           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.Right);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.RightEdge);
            mEdgePanel.Children.Add(mStackPanel[2]);
            mPanelWidth[2] = PlayerPanel.WidthType.Narrow;
 
@@ -277,7 +277,7 @@ namespace NarrowItDown
 
            mStackPanel[4] = new StackPanel();
            mStackPanel[4].Orientation = Orientation.Horizontal;
-           EdgeDockPanel.SetEdgeDock(mStackPanel[4], EdgeDock.Bottom);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[4], EdgeDock.BottomEdge);
            mEdgePanel.Children.Add(mStackPanel[4]);
            mPanelWidth[4] = PlayerPanel.WidthType.Medium;
 
@@ -286,7 +286,7 @@ namespace NarrowItDown
 
            mStackPanel[6] = new StackPanel();
            mStackPanel[6].Orientation = Orientation.Horizontal;
-           EdgeDockPanel.SetEdgeDock(mStackPanel[6], EdgeDock.Left);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[6], EdgeDock.LeftEdge);
            mEdgePanel.Children.Add(mStackPanel[6]);
            mPanelWidth[6] = PlayerPanel.WidthType.Narrow;
 
@@ -308,7 +308,7 @@ namespace NarrowItDown
 
            mStackPanel[0] = new StackPanel();
            mStackPanel[0].Orientation = Orientation.Horizontal;
-           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.Top);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.TopEdge);
            mEdgePanel.Children.Add(mStackPanel[0]);
            mPanelWidth[0] = PlayerPanel.WidthType.Medium;
 
@@ -317,7 +317,7 @@ namespace NarrowItDown
 
            mStackPanel[2] = new StackPanel();
            mStackPanel[2].Orientation = Orientation.Horizontal;
-           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.Right);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.RightEdge);
            mEdgePanel.Children.Add(mStackPanel[2]);
            mPanelWidth[2] = PlayerPanel.WidthType.Narrow;
 
@@ -326,7 +326,7 @@ namespace NarrowItDown
 
            mStackPanel[4] = new StackPanel();
            mStackPanel[4].Orientation = Orientation.Horizontal;
-           EdgeDockPanel.SetEdgeDock(mStackPanel[4], EdgeDock.Bottom);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[4], EdgeDock.BottomEdge);
            mEdgePanel.Children.Add(mStackPanel[4]);
            mPanelWidth[4] = PlayerPanel.WidthType.Medium;
 
@@ -336,7 +336,7 @@ namespace NarrowItDown
            mStackPanel[6] = new StackPanel();
            // No orientation is set here because the left edge holds a single Full-width player,
            // unlike the paired edges.
-           EdgeDockPanel.SetEdgeDock(mStackPanel[6], EdgeDock.Left);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[6], EdgeDock.LeftEdge);
            mEdgePanel.Children.Add(mStackPanel[6]);
            mPanelWidth[6] = PlayerPanel.WidthType.Full;
 
@@ -355,7 +355,7 @@ namespace NarrowItDown
 
            mStackPanel[0] = new StackPanel();
            mStackPanel[0].Orientation = Orientation.Horizontal;
-           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.Top);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.TopEdge);
            mEdgePanel.Children.Add(mStackPanel[0]);
            mPanelWidth[0] = PlayerPanel.WidthType.Medium;
 
@@ -365,13 +365,13 @@ namespace NarrowItDown
            // In the 6-player layout the side edges hold one Full panel each, and only top and
            // bottom are paired.
            mStackPanel[2] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.Right);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.RightEdge);
            mEdgePanel.Children.Add(mStackPanel[2]);
            mPanelWidth[2] = PlayerPanel.WidthType.Full;
 
            mStackPanel[3] = new StackPanel();
            mStackPanel[3].Orientation = Orientation.Horizontal;
-           EdgeDockPanel.SetEdgeDock(mStackPanel[3], EdgeDock.Bottom);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[3], EdgeDock.BottomEdge);
            mEdgePanel.Children.Add(mStackPanel[3]);
            mPanelWidth[3] = PlayerPanel.WidthType.Medium;
 
@@ -379,7 +379,7 @@ namespace NarrowItDown
            mPanelWidth[4] = PlayerPanel.WidthType.MediumWithSpacer;
 
            mStackPanel[5] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[5], EdgeDock.Left);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[5], EdgeDock.LeftEdge);
            mEdgePanel.Children.Add(mStackPanel[5]);
            mPanelWidth[5] = PlayerPanel.WidthType.Full;
 
@@ -398,7 +398,7 @@ namespace NarrowItDown
 
            mStackPanel[0] = new StackPanel();
            mStackPanel[0].Orientation = Orientation.Horizontal;
-           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.Top);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.TopEdge);
            mEdgePanel.Children.Add(mStackPanel[0]);
            mPanelWidth[0] = PlayerPanel.WidthType.Medium;
 
@@ -406,17 +406,17 @@ namespace NarrowItDown
            mPanelWidth[1] = PlayerPanel.WidthType.MediumWithSpacer;
 
            mStackPanel[2] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.Right);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.RightEdge);
            mEdgePanel.Children.Add(mStackPanel[2]);
            mPanelWidth[2] = PlayerPanel.WidthType.Full;
 
            mStackPanel[3] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[3], EdgeDock.Bottom);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[3], EdgeDock.BottomEdge);
            mEdgePanel.Children.Add(mStackPanel[3]);
            mPanelWidth[3] = PlayerPanel.WidthType.Full;
 
            mStackPanel[4] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[4], EdgeDock.Left);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[4], EdgeDock.LeftEdge);
            mEdgePanel.Children.Add(mStackPanel[4]);
            mPanelWidth[4] = PlayerPanel.WidthType.Full;
 
@@ -433,22 +433,22 @@ namespace NarrowItDown
            mPanelWidth = new PlayerPanel.WidthType[4];
 
            mStackPanel[0] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.Top);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.TopEdge);
            mEdgePanel.Children.Add(mStackPanel[0]);
            mPanelWidth[0] = PlayerPanel.WidthType.Full;
 
            mStackPanel[1] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[1], EdgeDock.Right);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[1], EdgeDock.RightEdge);
            mEdgePanel.Children.Add(mStackPanel[1]);
            mPanelWidth[1] = PlayerPanel.WidthType.Full;
 
            mStackPanel[2] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.Bottom);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.BottomEdge);
            mEdgePanel.Children.Add(mStackPanel[2]);
            mPanelWidth[2] = PlayerPanel.WidthType.Full;
 
            mStackPanel[3] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[3], EdgeDock.Left);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[3], EdgeDock.LeftEdge);
            mEdgePanel.Children.Add(mStackPanel[3]);
            mPanelWidth[3] = PlayerPanel.WidthType.Full;
 
@@ -465,17 +465,17 @@ namespace NarrowItDown
            mPanelWidth = new PlayerPanel.WidthType[3];
 
            mStackPanel[0] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.Top);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.TopEdge);
            mEdgePanel.Children.Add(mStackPanel[0]);
            mPanelWidth[0] = PlayerPanel.WidthType.Full;
 
            mStackPanel[1] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[1], EdgeDock.Right);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[1], EdgeDock.RightEdge);
            mEdgePanel.Children.Add(mStackPanel[1]);
            mPanelWidth[1] = PlayerPanel.WidthType.Full;
 
            mStackPanel[2] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.Bottom);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[2], EdgeDock.BottomEdge);
            mEdgePanel.Children.Add(mStackPanel[2]);
            mPanelWidth[2] = PlayerPanel.WidthType.Full;
 
@@ -493,12 +493,12 @@ namespace NarrowItDown
            mPanelWidth = new PlayerPanel.WidthType[2];
 
            mStackPanel[0] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.Top);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[0], EdgeDock.TopEdge);
            mEdgePanel.Children.Add(mStackPanel[0]);
            mPanelWidth[0] = PlayerPanel.WidthType.Full;
 
            mStackPanel[1] = new StackPanel();
-           EdgeDockPanel.SetEdgeDock(mStackPanel[1], EdgeDock.Bottom);
+           EdgeDockPanel.SetEdgeDock(mStackPanel[1], EdgeDock.BottomEdge);
            mEdgePanel.Children.Add(mStackPanel[1]);
            mPanelWidth[1] = PlayerPanel.WidthType.Full;
 

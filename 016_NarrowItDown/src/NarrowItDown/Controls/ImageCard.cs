@@ -77,6 +77,66 @@ namespace NarrowItDown.Controls
 
         private bool mbGlowing;
 
+        /// <summary>
+        /// Builds a card of ImageCardSize: the shadow layers of ShadowRects (outer ones may reach
+        /// outside the card), a face of the fill brush and, on top, the image (with the label
+        /// twice when there is one) or, for a null image, the label alone. The card is placed at
+        /// (x, y) turned by angle.
+        /// </summary>
+        public ImageCard(ImageSource bitmap, string label, int id, double x, double y, double angle)
+        {
+            mID = id;
+            m_LabelText = label;
+
+            if (mGlowBrush == null)
+                mGlowBrush = new SolidColorBrush(Colors.Green);
+            mFillBrush = mWhiteBrush;
+
+            Width = Params.sParams.ImageCardSize;
+            Height = Params.sParams.ImageCardSize;
+
+            Grid grid = new Grid();
+            m_shadow = new Rectangle[Params.sParams.ImageCardShadowGradient];
+            for (int i = 0; i < m_shadow.Length; ++i)
+            {
+                Params.ShadowRect rect = Params.sParams.ShadowRects[i];
+                m_shadow[i] = new Rectangle();
+                m_shadow[i].Margin = new Thickness(rect.Thickness);
+                m_shadow[i].RadiusX = rect.Radius;
+                m_shadow[i].RadiusY = rect.Radius;
+                // Outer layers are faint and add up towards the card; the last layer is the card's
+                // own edge.
+                m_shadow[i].Opacity = (i == m_shadow.Length - 1) ? 1.0 : 1.0 / m_shadow.Length;
+                m_shadow[i].Fill = mBlackBrush;
+                grid.Children.Add(m_shadow[i]);
+            }
+            if (Params.sParams.UseInnerDropIndicator)
+                m_shadow[m_shadow.Length - 1].Fill = mWhiteBrush;
+
+            Params.ShadowRect inner = Params.sParams.ShadowRects[m_shadow.Length - 1];
+            Rectangle face = new Rectangle();
+            face.Fill = mFillBrush;
+            face.Margin = new Thickness(inner.Thickness + Params.sParams.ImageCardImageMargin / 2);
+            face.RadiusX = inner.Radius;
+            face.RadiusY = inner.Radius;
+            grid.Children.Add(face);
+
+            if (bitmap != null)
+                BuildImageCard(grid, bitmap, label);
+            else
+                BuildTextCard(grid, label);
+            this.Child = grid;
+
+            TranslateTransform.X = x;
+            TranslateTransform.Y = y;
+            RotateTransform.Angle = angle;
+
+            IsShadowExpandOnTouchEnabled = true;
+            TouchDown += ImageCard_TouchDown;
+            TouchUp += ImageCard_TouchUp;
+            RestPositionReached += ImageCard_RestPositionReached;
+        }
+
         private void BuildImageCard( Grid grid, ImageSource bitmap, String labelText ) {
             
 

@@ -174,8 +174,7 @@ namespace NarrowItDown.Controls
 			
             var LifeWonMilestone = new Milestone("Life-Won");
 
-            // This property name differs in case from "Life-Left" in LifeLost.
-            LifeWonMilestone.Attach(new MilestoneProperty("LIfe-Left", iStarsOn));
+            LifeWonMilestone.Attach(new MilestoneProperty("Life-Left", iStarsOn));
 
             TableManager.TestManager.ProcessMilestone(LifeWonMilestone);
         }

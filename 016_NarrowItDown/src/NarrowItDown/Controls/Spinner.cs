@@ -186,9 +186,7 @@ namespace NarrowItDown.Controls
 
             e.TouchContact.Capture(this);
             Point p = e.TouchContact.GetPosition(mCanvas);
-            // Width and Height are swapped relative to X and Y here; this matches only for a
-            // square control.
-            _fLastAngle = System.Math.Atan2(p.Y - Width/2, p.X - Height/2);
+            _fLastAngle = System.Math.Atan2(p.Y - Height/2, p.X - Width/2);
 
             // Angles are in radians here, but ContactMove feeds degrees into the same speedometer,
             // so the first change after touch-down spans both units.
@@ -213,7 +211,7 @@ namespace NarrowItDown.Controls
             {
                 Point p = e.TouchContact.GetPosition(mCanvas);
 
-                double fCurrentAngle    = System.Math.Atan2(p.Y - Width / 2, p.X - Height / 2);
+                double fCurrentAngle    = System.Math.Atan2(p.Y - Height / 2, p.X - Width / 2);
                 double fDeltaAngle      = (fCurrentAngle - _fLastAngle).Rad2Deg();
 
                 // Wraps the change into the range -180 to 180, so crossing the Atan2 seam at plus
@@ -237,7 +235,7 @@ namespace NarrowItDown.Controls
                 mRotateTransform.Angle = fNewAngle;
 
                 p = e.TouchContact.GetPosition(mCanvas);
-                _fLastAngle = System.Math.Atan2(p.Y - Width / 2, p.X - Height / 2);
+                _fLastAngle = System.Math.Atan2(p.Y - Height / 2, p.X - Width / 2);
             }
         }
         #endregion
@@ -300,7 +298,7 @@ namespace NarrowItDown.Controls
             mRotateTransform.Angle = FinalAngle;
 
             var spinnerResultMilestone = new Milestone("Spinner-Result");
-            spinnerResultMilestone.Attach(new MilestoneProperty("Final-Angle", FinalAngle));
+            spinnerResultMilestone.Attach(new MilestoneProperty("Final-Angle", FinalAngle, 0));
 
             TableManager.TestManager.ProcessMilestone(spinnerResultMilestone);
 
