@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.IO;
 
 using mivaVel.Content;
-using mivaVel.MtApp;
 using mivaVel.Preview;
 using mivaVel.Table;
-using mivaVel.Data;
 using mivaVel.Controls;
 using mivaVel.Extensions;
 using mivaVel.Input;

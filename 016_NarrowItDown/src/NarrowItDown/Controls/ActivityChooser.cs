@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Controls;
 using mivaVel.Extensions;
-using mivaVel.ContentTypes;
 
 namespace NarrowItDown.Controls
 {

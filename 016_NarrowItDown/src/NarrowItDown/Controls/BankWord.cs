@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using mivaVel.Controls;
 using System.Windows.Media.Effects;
 using System.Windows.Media;
-using mivaVel.ContentTypes;
 using NarrowItDown.Shaders;
 
 namespace NarrowItDown.Controls

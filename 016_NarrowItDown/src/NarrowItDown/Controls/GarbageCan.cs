@@ -4,7 +4,6 @@ using NarrowItDown.Resources;
 using mivaVel.Extensions;
 using System.Windows.Media;
 using mivaVel.Testing;
-using mivaVel.ContentTypes;
 using mivaVel.Table;
 
 namespace NarrowItDown.Controls

@@ -9,7 +9,6 @@ using mivaVel.Extensions;
 using System.Windows.Shapes;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using mivaVel.ContentTypes;
 
 namespace NarrowItDown.Controls
 {

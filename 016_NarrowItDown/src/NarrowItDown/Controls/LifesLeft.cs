@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using System;
 
 using mivaVel.Extensions;
-using mivaVel.Gestures;
 using mivaVel.Input;
 using mivaVel.Table;
 using mivaVel.Testing;

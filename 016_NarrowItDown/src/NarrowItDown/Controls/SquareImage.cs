@@ -7,7 +7,6 @@ using System.Timers;
 
 using mivaVel.Input;
 using mivaVel.Extensions;
-using mivaVel.Gestures;
 using mivaVel.Table;
 using mivaVel.Testing;
 
