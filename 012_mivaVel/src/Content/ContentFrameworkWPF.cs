@@ -37,13 +37,14 @@ namespace mivaVel.Content
         }
 
         /// <summary>
-        /// Queues the load; a missing name is refused at once, a missing file is reported through
-        /// Loaded with its error.
+        /// Queues the load; a missing name is refused at once, and it, like a missing file, is
+        /// reported through Loaded with its error (ImageArrayLoader counts every Loaded).
         /// </summary>
         private bool Load(string fileName, Func<string, object> load)
         {
             if (string.IsNullOrEmpty(fileName))
             {
+                m_dispatcher.BeginInvoke(new Action(() => OnLoaded(new ContentEventArgs(null, fileName, new ArgumentException("No content file name"), false))));
                 return false;
             }
 
