@@ -173,7 +173,7 @@ namespace ActivityCenter
         #region Event Handling Methods
         private void OnActivityCenterViewChanged(object sender, DataEventArgs<ActivityCenterViewType> e)
         {
-            if(e.Data == ActivityCenterViewType.AttractMode)
+            if(e.Data == ActivityCenterViewType.StudentView)
             {
                 this.HideAbout();
             }

@@ -2,13 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using mivaVel.Table;
-using mivaVel.Table.DisplayConfiguration;
 using mivaVel.Interop;
 using mivaVel.Table.Utilities;
 using mivaVel.Controls;
 using mivaVel.Input;
 using mivaVel.Resources;
-using mivaVel.Input.MultiTouchSupport;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;
@@ -187,7 +185,7 @@ namespace ActivityCenter
             {
                 // The DV70TV calibrates through the touch service command; other models run
                 // Orient.exe from the driver folder.
-                if (ActivityCenterModel.Instance.TableModel == TableType.DV70TV)
+                if (ActivityCenterModel.Instance.TableModel == TableType.Table230i)
                 {
                     ActivityCenterModel.Instance.Window.Focus();
 
@@ -200,7 +198,7 @@ namespace ActivityCenter
                     {
                         // This throws inside the button handler, after LaunchCalibration has
                         // returned, so the surrounding catch does not see it.
-                        if (-1 == TouchService.SendCommand(TouchService.TOUCHSERVICECOMMANDS.TTS_START_USERLEVELCALIBRATION))
+                        if (-1 == TouchService.SendCommand(TouchService.TOUCHSERVICECOMMANDS.ID_CALIBRATION_AUTOMATIC))
                             throw new Exception(StringLibrary.CouldNotFindSMARTTouchService);
                     };
 
@@ -396,7 +394,7 @@ namespace ActivityCenter
                 if (ShutdownDialog.Instance.IsActive == false)
                 {
                     ShutdownDialog.Instance.Text = StringLibrary.ShutDownWillBegin1 + "\r\n";
-                    if (ActivityCenterModel.Instance.TableModel == TableType.DV70TV)
+                    if (ActivityCenterModel.Instance.TableModel == TableType.Table230i)
                     {
                         ShutdownDialog.Instance.Text += StringLibrary.ShutDownWillBegin2;
                     }
@@ -628,9 +626,9 @@ namespace ActivityCenter
         {
             if (((Keyboard.Modifiers & ModifierKeys.Control) > 0) && (key).Equals(Key.O))
             {
-                if (ActivityCenterModel.Instance.TableModel == TableType.DV70TV)
+                if (ActivityCenterModel.Instance.TableModel == TableType.Table230i)
                 {
-                    using (TableWCFServiceReference.TableWCFServiceClient client = new TableWCFServiceReference.TableWCFServiceClient())
+                    using (mivaVel.TableWCFServiceReference.TableWCFServiceClient client = new mivaVel.TableWCFServiceReference.TableWCFServiceClient())
                     {
                         client.TurnOnProjector();
                         return true;
@@ -639,9 +637,9 @@ namespace ActivityCenter
             }
             else if (((Keyboard.Modifiers & ModifierKeys.Control) > 0) && (key).Equals(Key.F))
             {
-                if (ActivityCenterModel.Instance.TableModel == TableType.DV70TV)
+                if (ActivityCenterModel.Instance.TableModel == TableType.Table230i)
                 {
-                    using (TableWCFServiceReference.TableWCFServiceClient client = new TableWCFServiceReference.TableWCFServiceClient())
+                    using (mivaVel.TableWCFServiceReference.TableWCFServiceClient client = new mivaVel.TableWCFServiceReference.TableWCFServiceClient())
                     {
                         client.TurnOffProjector();
                         return true;

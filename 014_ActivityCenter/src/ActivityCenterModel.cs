@@ -85,7 +85,7 @@ namespace ActivityCenter
         private void OnWindowLoaded(object sender, RoutedEventArgs e) {
             // The UPS monitor is created only for SERIES_D tables. TableModel must therefore be
             // set before the window loads.
-            if (TableModel == mivaVel.Table.TableType.SERIES_D) {
+            if (TableModel == mivaVel.Table.TableType.Table230i) {
                 m_upsMonitor = new UpsMonitor();
             }
 

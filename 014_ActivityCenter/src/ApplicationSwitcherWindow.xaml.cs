@@ -33,7 +33,7 @@ using BackgroundWorker = System.ComponentModel.BackgroundWorker;
 
 using ActivityCenter.Controls;
 using ActivityCenter.CommunicationDispatcher;
-using ActivityCenter.TableWCFServiceReference;
+using mivaVel.TableWCFServiceReference;
 
 using mivaVel.Controls;
 using mivaVel.Extensions;
@@ -55,7 +55,7 @@ namespace ActivityCenter
         private ContentLoader m_content;
         public static ApplicationSwitcherWindow m_mainWindow = null;
         private CornerDockPanel m_cornerPanel;
-        private CornerCloseButton m_closeButton;
+        private ActivityCenter.Controls.CornerCloseButton m_closeButton;
         private CornerShutdownButton m_shutdownButton;
         private CornerTeacherButton m_teacherButton;
         private SecretTeacherButton m_teacherTrigger;
@@ -143,7 +143,7 @@ namespace ActivityCenter
 
                 bool bootRequest = System.Environment.CommandLine.EndsWith("-boot");
 
-                SetCanvasBackground(mivaVel.Resources.ImageLibrary.Background);
+                SetCanvasBackground(ActivityCenter.Resources.ImageLibrary.Background);
                 
                 m_teacherMenu = new TeacherMenu();
                 m_studentMenu = new StudentMenu();
@@ -160,7 +160,7 @@ namespace ActivityCenter
                 m_fileAccessThread.DoWork += fileAccessThread_DoWork;
                 m_fileAccessThread.RunWorkerCompleted += fileAccessThread_RunWorkerCompleted;
 
-                if (ActivityCenterModel.Instance.TableModel == TableType.TABLET_230i)
+                if (ActivityCenterModel.Instance.TableModel == TableType.Table230i)
                 {
                     CameraBusVerifier.Instance.mainCanvas = MainCanvas;
                     CameraBusVerifier.Instance.Dispatcher = this.Dispatcher;
@@ -193,7 +193,7 @@ namespace ActivityCenter
         {
             UpdateBackground();
 
-            if (view.Data == ActivityCenterViewType.StudentViewActivity)
+            if (view.Data == ActivityCenterViewType.StudentView)
             {
                 HideContentDialog();
                 ShowStudentMenu();
@@ -306,18 +306,18 @@ namespace ActivityCenter
             m_cornerPanel.Children.Add(m_shutdownButton);
 
             m_teacherButton = new CornerTeacherButton();
-            m_teacherButton.StartingDock = CornerDock.Right;
+            m_teacherButton.StartingDock = CornerDock.TopRightCorner;
             
             m_teacherButton.Visibility = System.Windows.Visibility.Hidden;
             m_teacherButton.ClickComplete += OnTeacherButtonClick;
             m_cornerPanel.Children.Add(m_teacherButton);
 
-            m_closeButton = new CornerCloseButton();
+            m_closeButton = new ActivityCenter.Controls.CornerCloseButton();
             m_closeButton.RequiredClicks = 1;
             m_closeButton.AutoClose = false;
             m_closeButton.ClickComplete += OnCloseButtonClickComplete;
-            m_closeButton.StartingDock = CornerDock.Top;
-            m_closeButton.DockState = CornerDockState.Hidden;
+            m_closeButton.StartingDock = CornerDock.TopLeftCorner;
+            m_closeButton.DockState = CornerDockState.CornerDockClosed;
             m_closeButton.Visibility = System.Windows.Visibility.Hidden;
             m_cornerPanel.Children.Add(m_closeButton);
 
@@ -331,7 +331,7 @@ namespace ActivityCenter
             MainCanvas.Children.Add(new TouchEffectCanvas());
             Panel.SetZIndex(TouchEffectCanvas.Instance, Int16.MaxValue - 1);
 
-            if (Display.ScreenAspectRatio != Display.AspectRatio.SixteenByTen)
+            if (Display.ScreenAspectRatio != Display.AspectRatio.Standard)
             {
                 ApplyAspectRatioScale();
             }
@@ -397,19 +397,19 @@ namespace ActivityCenter
                     {
                         if (client.Is230iTable())
                         {
-                            ActivityCenterModel.Instance.TableModel = TableType.TABLET_230i;
+                            ActivityCenterModel.Instance.TableModel = TableType.Table230i;
                             Logger.Log(LoggingEventType.Information, "Table Model: " + ActivityCenterModel.Instance.TableModel, System.Reflection.MethodBase.GetCurrentMethod());
                             break;
                         }
                         else if (client.Is442iTable())
                         {
-                            ActivityCenterModel.Instance.TableModel = TableType.TABLET_442i;
+                            ActivityCenterModel.Instance.TableModel = TableType.Table442i;
                             Logger.Log(LoggingEventType.Information, "Table Model: " + ActivityCenterModel.Instance.TableModel, System.Reflection.MethodBase.GetCurrentMethod());
                             break;
                         }
                         else
                         {
-                            ActivityCenterModel.Instance.TableModel = TableType.TABLE_UNKNOWN;
+                            ActivityCenterModel.Instance.TableModel = TableType.None;
                             Logger.Log(LoggingEventType.Information, "Table Model: " + ActivityCenterModel.Instance.TableModel, System.Reflection.MethodBase.GetCurrentMethod());
                             break;
                         }
@@ -466,7 +466,7 @@ namespace ActivityCenter
 
         private void OnTeacherTriggerGestureRelease(object sender, EventArgs e)
         {
-            if (ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentViewActivity)
+            if (ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentView)
             {
                 m_teacherButton.Visibility = System.Windows.Visibility.Hidden;
             }
@@ -474,7 +474,7 @@ namespace ActivityCenter
 
         private void OnTeacherTriggerGestureComplete(object sender, EventArgs e)
         {
-            if (ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentViewActivity)
+            if (ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentView)
             {
                 m_teacherButton.Visibility = System.Windows.Visibility.Visible;
             }
@@ -534,7 +534,7 @@ namespace ActivityCenter
                 this.m_content = new ContentLoader();
 
 
-                if (ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentViewActivity)
+                if (ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentView)
                 {
                     if (m_content.InstructionsText != "" || m_content.InstructionsAudioMode != AudioMode.None)
                     {
@@ -716,13 +716,13 @@ namespace ActivityCenter
 
         private void UpdateBackground()
         {
-            if (ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentViewActivity && m_content != null && m_content.Background != "")
+            if (ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentView && m_content != null && m_content.Background != "")
             {
                 SetCanvasBackground(new Uri(m_content.Background));
             }
             else
             {
-                SetCanvasBackground(mivaVel.Resources.ImageLibrary.Background);
+                SetCanvasBackground(ActivityCenter.Resources.ImageLibrary.Background);
             }
         }
 
@@ -987,7 +987,7 @@ namespace ActivityCenter
                 double dialogWidth = 1024 - screenEdgeGap;
                 double dialogHeight = 768 - screenEdgeGap; // decrease so that drop shadow is visible
 
-                if (Display.ScreenAspectRatio == Display.AspectRatio.SixteenByNine)
+                if (Display.ScreenAspectRatio == Display.AspectRatio.Widescreen)
                 {
                     dialogWidth = 768 * (16.0 / 9.0) - screenEdgeGap;
                     dialogHeight = 768 - screenEdgeGap; // decrease so that drop shadow is visible
@@ -1107,7 +1107,7 @@ namespace ActivityCenter
                 m_nowOpenImage = new Image();
                 m_nowOpenImage.Height = 18;
 
-                System.Windows.Media.Imaging.BitmapImage bitmap = mivaVel.Resources.ImageLibrary.ContentIcons.Activity16x9.ToBitmapImage();
+                System.Windows.Media.Imaging.BitmapImage bitmap = ActivityCenter.Resources.ImageLibrary.ContentIcons.Activity16x9.ToBitmapImage();
                 m_nowOpenImage.Source = bitmap;
 
                 m_nowOpenPanel = new StackPanel();
@@ -1201,7 +1201,7 @@ namespace ActivityCenter
             {
                 UpdateNowOpenLabel(e.ID);
                 m_content = new ContentLoader();
-                if (ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentViewActivity)
+                if (ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentView)
                 {
                     ShowStudentMenu();
                     if (m_content != null && m_content.Background != "")
@@ -1237,7 +1237,7 @@ namespace ActivityCenter
                 }
                 catch (Exception)
                 {
-                    m_nowOpenImage.Source = mivaVel.Resources.ImageLibrary.ContentIcons.Activity16x9.ToBitmapImage();
+                    m_nowOpenImage.Source = ActivityCenter.Resources.ImageLibrary.ContentIcons.Activity16x9.ToBitmapImage();
                 }
             }
         }

@@ -148,7 +148,7 @@ namespace ActivityCenter
         /// </summary>
         private bool IsUSBCameraConfigured()
         {
-            using (var serviceClient = new ActivityCenter.TableWCFServiceReference.TableWCFServiceClient())
+            using (var serviceClient = new mivaVel.TableWCFServiceReference.TableWCFServiceClient())
             {
                 if (serviceClient.HardwareTagExists(USB_TAG))
                 {
@@ -161,7 +161,7 @@ namespace ActivityCenter
 
         private bool IsUSBPointGreyCameraConfigured()
         {
-            using (var serviceClient = new ActivityCenter.TableWCFServiceReference.TableWCFServiceClient())
+            using (var serviceClient = new mivaVel.TableWCFServiceReference.TableWCFServiceClient())
             {
                 // Both the name tag and the USB tag must match. A missing name tag never equals
                 // the Point Grey name.
@@ -177,7 +177,7 @@ namespace ActivityCenter
 
         private bool IsAnyTableBoardDetected()
         {
-            using (var serviceClient = new ActivityCenter.TableWCFServiceReference.TableWCFServiceClient())
+            using (var serviceClient = new mivaVel.TableWCFServiceReference.TableWCFServiceClient())
             {
                 return (serviceClient.Is230iTable() || serviceClient.Is442iTable());
             }
@@ -185,7 +185,7 @@ namespace ActivityCenter
 
         private void LoadUSBCameraVIDPID()
         {
-            using (var serviceClient = new ActivityCenter.TableWCFServiceReference.TableWCFServiceClient())
+            using (var serviceClient = new mivaVel.TableWCFServiceReference.TableWCFServiceClient())
             {
                 m_vid = serviceClient.HardwareGetInfo(USB_VID_TAG);
                 m_pid = serviceClient.HardwareGetInfo(USB_PID_TAG);

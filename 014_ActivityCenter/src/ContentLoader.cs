@@ -3,7 +3,7 @@ using System.Xml.Linq;
 using mivaVel.ContentConverter;
 using mivaVel.Overlay;
 using mivaVel.Table;
-using ActivityCenter.Converters;
+using Converters;
 
 namespace ActivityCenter
 {
@@ -40,7 +40,7 @@ namespace ActivityCenter
         public ContentLoader()
         {
             m_instructionsText = "";
-            m_instructionsAudioMode = AudioMode.NoAudio;
+            m_instructionsAudioMode = AudioMode.None;
             m_instructionsAudioContent = "";
             m_background = "";
 

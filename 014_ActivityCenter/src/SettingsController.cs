@@ -201,7 +201,7 @@ namespace ActivityCenter
             }
             else
             {
-                m_selectedDisplaySetting = TableManager.DisplayType.Fill;
+                m_selectedDisplaySetting = TableManager.DisplayType.Stretch;
             }
         }
 
@@ -257,7 +257,7 @@ namespace ActivityCenter
         {
             // Leaving for the home screen closes the dialog without applying or cancelling the
             // selection.
-            if (e.Data == ActivityCenterViewType.HomeScreen)
+            if (e.Data == ActivityCenterViewType.StudentView)
             {
                 Hide();
             }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using mivaVel.Resources;
 using mivaVel.Table.Utilities;
-using mivaVel.Table.Communications;
 using CuttingEdge.Logging;
 using AppSign;
 using ActivityCenter.LocalContent.Models;

@@ -99,7 +99,7 @@ namespace ActivityCenter
 
 					btn.InnerText = Utilities.TotalLearners.ToString();
 				}
-				else if (menuOption == TeacherMenuModel.Options.Calibration)
+				else if (menuOption == TeacherMenuModel.Options.Calibrate)
 				{
 					ActivityCenterController.Instance.LaunchCalibration();
 				}

@@ -71,7 +71,7 @@ namespace ActivityCenter
 
             // The icon shows the mode you would switch to: stretch-to-fill shows the scale icon,
             // and the other way round.
-            if( TableManager.StretchOrScale == TableManager.DisplayType.StretchToFill )
+            if( TableManager.StretchOrScale == TableManager.DisplayType.Stretch )
                 m_options[ (int)Options.Settings ] = new MenuOption( mivaVel.Resources.StringLibrary.Settings, ImageLibrary.DisplaySettings.DisplayScale );
             else
                 m_options[ (int)Options.Settings ] = new MenuOption( mivaVel.Resources.StringLibrary.Settings, ImageLibrary.DisplaySettings.DisplayStretch );

@@ -15,7 +15,6 @@ using System.Xml.Linq;
 using ActivityCenter.Properties;
 using ActivityCenter.PelvaVia;
 using CuttingEdge.Logging;
-using mivaVel.Table.Networking;
 using mivaVel.Table.Utilities;
 using TableOverlay;
 using OverlayTcpServer;

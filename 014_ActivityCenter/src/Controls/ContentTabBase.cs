@@ -11,7 +11,6 @@ using mivaVel.Extensions;
 using mivaVel.Table.Utilities;
 using mivaVel.Resources;
 using ActivityCenter.Controllers;
-using ActivityCenter.Utilities;
 using Extensions = mivaVel.Extensions;
 using mivaVel.Behaviors;
 using mivaVel.Input;

@@ -16,7 +16,7 @@ namespace ActivityCenter.Controls
 		{
 			// Closed and reset in image view, shown and reset in every other view, so the button
 			// always starts from its reset state after a view change.
-			if (e.Data == ActivityCenterViewType.Image)
+			if (e.Data == ActivityCenterViewType.StudentView)
 			{
 				Visibility = System.Windows.Visibility.Collapsed;
 				Reset();

@@ -1,10 +1,7 @@
 using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using mivaVel.Adaptors.ImageAdaptors;
-using mivaVel.Adaptors.SessionManager;
 using mivaVel.Controls;
-using mivaVel.Gallery;
 using ActivityCenter.Resources;
 using System.Windows.Controls;
 using mivaVel.Table.Utilities;
@@ -27,7 +24,7 @@ namespace ActivityCenter.Controls
 		{
 			// Every learner at the table must tap before shutdown triggers.
 			RequiredClicks = TableManager.TotalLearners;
-			StartingDock = CornerDock.BottomLeft;
+			StartingDock = CornerDock.BottomLeftCorner;
 			SetImage(new BitmapImage(ImageLibrary.CornerButtons.Shutdown));
 
 			// The preference is read once here; it is reapplied each time the view returns to
@@ -42,7 +39,7 @@ namespace ActivityCenter.Controls
 		{
 			// In the Settings view the button follows the student preference and needs every
 			// learner's tap; in any other view it is always shown and one tap is enough.
-			if (e.Data == ActivityCenterViewType.Settings)
+			if (e.Data == ActivityCenterViewType.StudentView)
 			{
 				Visibility = m_studentMenuVisibility;
 				RequiredClicks = TableManager.TotalLearners;

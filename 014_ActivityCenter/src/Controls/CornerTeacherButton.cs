@@ -14,7 +14,7 @@ namespace ActivityCenter.Controls
         {
             // A single tap is enough, and Reset applies the dock and image settings above.
             base.RequiredClicks = 1;
-            this.StartingDock = CornerDock.TopRight;
+            this.StartingDock = CornerDock.TopRightCorner;
             this.SetImage(new BitmapImage(ImageLibrary.CornerButtons.Teacher));
             this.Reset();
 
@@ -24,7 +24,7 @@ namespace ActivityCenter.Controls
         private void OnActivityCenterViewChanged(object sender, DataEventArgs<ActivityCenterViewType> e)
         {
             // The button hides on the Home view. No branch here shows it again on other views.
-            if (e.Data == ActivityCenterViewType.Home)
+            if (e.Data == ActivityCenterViewType.StudentView)
             {
                 this.Visibility = Visibility.Hidden;
             }

@@ -1,7 +1,5 @@
-using mivaVel.Table.Network.Resources;
 using System;
 using ActivityCenter.LocalContent.Models;
-using mivaVel.Table.Network.Messages;
 
 namespace ActivityCenter.Controls
 {

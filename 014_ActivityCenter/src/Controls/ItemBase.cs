@@ -11,6 +11,7 @@ using mivaVel.Table.Utilities;
 using mivaVel.Controls;
 using ActivityCenter.Controls;
 using System.Windows.Media.Imaging;
+using StringLibrary = mivaVel.Resources.StringLibrary;
 
 namespace ActivityCenter.Controls
 {

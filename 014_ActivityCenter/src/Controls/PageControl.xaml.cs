@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using mivaVel.Controls;
-using ActivityCenter.Resources.ImageLibrary;
 using mivaVel.Extensions;
 using mivaVel.Resources;
 using ActivityCenter.Resources;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Windows.Controls;
-using mivaVel.Adaptors.ImageAdaptors;
 
 namespace ActivityCenter.Controls
 {
@@ -76,7 +75,7 @@ namespace ActivityCenter
 				m_process.EnableRaisingEvents = true;
 				m_process.Start();
 				// Touch processing pauses for half a second after launch only on V4 tables.
-				if (ActivityCenterModel.Instance.TableModel == TableType.V4)
+				if (ActivityCenterModel.Instance.TableModel == TableType.Table230i)
 				{
 					// In v4 Programs can steal touches/cursor
 					TouchService.SuspendTouchProcessing(APP_LAUNCH_TOUCH_SUSPEND_TIME);

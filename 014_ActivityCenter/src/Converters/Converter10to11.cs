@@ -3,7 +3,6 @@ using System.Linq;
 using mivaVel.ContentConverter;
 using System.Xml.Linq;
 using System.IO;
-using mivaVel.XmlHandling;
 
 
 namespace Converters

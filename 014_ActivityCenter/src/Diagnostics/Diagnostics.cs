@@ -18,7 +18,11 @@ namespace ActivityCenter.Diagnostics
         /// <summary>
         /// Non critical warning table might not perform well
         /// </summary>
-        NonCriticalWarning
+        NonCriticalWarning,
+        /// <summary>
+        /// No fault any more; State drops such messages
+        /// </summary>
+        Good
     }
 
     /// <summary>

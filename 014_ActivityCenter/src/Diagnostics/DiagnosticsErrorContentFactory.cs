@@ -5,6 +5,7 @@ using mivaVel.Table.Utilities;
 
 using ActivityCenter.DialogDomain;
 using ActivityCenter.Resources;
+using ImageLibrary = ActivityCenter.Resources.ImageLibrary;
 
 namespace ActivityCenter.Diagnostics
 {

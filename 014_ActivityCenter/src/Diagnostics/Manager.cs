@@ -86,7 +86,7 @@ namespace ActivityCenter.Diagnostics
             {
                 //If I am in kid mode and the alert is set by default to show in the kid view or both, then change
                 //the view type to TeacherView, not removing the message.
-                if ( ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.KidView && m_message.ViewState == ActivityCenterViewType.KidView && m_message.Severity != Severity.Critical)
+                if ( ActivityCenterModel.Instance.ViewMode == ActivityCenterViewType.StudentView && m_message.ViewState == ActivityCenterViewType.StudentView && m_message.Severity != Severity.CriticalError)
                 {
                     m_message.ViewState = ActivityCenterViewType.TeacherView;
                 }
@@ -135,8 +135,8 @@ namespace ActivityCenter.Diagnostics
                 // If we already have a critical message, ignore any
                 // message that is not critical.
                 if (null != currentMessage &&
-                    Severity.Critical == currentMessage.Severity &&
-                    Severity.Critical != message.Severity)
+                    Severity.CriticalError == currentMessage.Severity &&
+                    Severity.CriticalError != message.Severity)
                 {
                     continue;
                 }
@@ -183,7 +183,7 @@ namespace ActivityCenter.Diagnostics
             // Only Critical content gets the error dialog, which also suspends the running
             // activity; every other severity gets a warning dialog.
             Content errorContent = Factory.GetErrorContent((int)code);
-            if (Severity.Critical == errorContent.Severity)
+            if (Severity.CriticalError == errorContent.Severity)
             {
                 return CreateErrorDialog(errorContent.Model);
             }

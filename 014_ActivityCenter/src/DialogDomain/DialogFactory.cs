@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using ActivityCenter.DialogUI;
 using System.Windows.Threading;
 using ActivityCenter.Resources;
-using ActivityCenter.DialogUI.ActiveAssistDialogs;
 
 namespace ActivityCenter.DialogDomain
 {

@@ -4,10 +4,10 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using ActivityCenter.DialogDomain;
 using ActivityCenter.DialogUI;
-using ActivityCenter.Resources.ImageLibrary;
 
 namespace ActivityCenter.DialogDomain
 {
+    using Diagnostics = ActivityCenter.Resources.ImageLibrary.Diagnostics;
     /// <summary>
     /// Base for troubleshooting wizards; the static builders pick cable-plug pictures by the table
     /// computer's model.
@@ -38,9 +38,9 @@ namespace ActivityCenter.DialogDomain
 
             // The model is queried only on a 230i table; all other tables get null and the default
             // pictures.
-            if (ActivityCenterModel.Instance.TableModel == mivaVel.Table.TableType.Model230i)
+            if (ActivityCenterModel.Instance.TableModel == mivaVel.Table.TableType.Table230i)
             {
-                using (var tableWCFClient = new ActivityCenter.TableWCFServiceReference.TableWCFServiceClient())
+                using (var tableWCFClient = new mivaVel.TableWCFServiceReference.TableWCFServiceClient())
                 {
                     // Upper-cased so the comparison with the model constants ignores case.
                     computerModel = tableWCFClient.HardwareGetInfo("COMPUTER::MODEL");

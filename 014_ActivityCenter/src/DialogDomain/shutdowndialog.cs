@@ -30,13 +30,13 @@ namespace ActivityCenter.DialogDomain
         /// <remarks>
         /// http://msdn.microsoft.com/en-us/library/system.threading.timer.aspx
         /// </remarks>
-        private Timer m_timer;
+        private System.Threading.Timer m_timer;
 
         public ShutdownDialogController(IShutdownDialog dialog)
         {
             m_dialog = dialog;
             // A due time of 0 means the first check runs at once, on a thread-pool thread.
-            m_timer = new Timer(ProcessTimer, null, 0, UPDATE_INTERVAL);
+            m_timer = new System.Threading.Timer(ProcessTimer, null, 0, UPDATE_INTERVAL);
         }
 
         ~ShutdownDialogController()

@@ -241,10 +241,10 @@ namespace ActivityCenter.DialogUI
                 double hRecovery = 1.0, vRecovery = 1.0;
 
                 // horizontal recovery
-                hRecovery = Utilities.Display.GetHorizontalStretchRecovery(Utilities.Display.GetScreenWidth(), Utilities.Display.SCREENWIDTH, Utilities.Display.GetScreenHeight(), Utilities.Display.SCREENHEIGHT);
+                hRecovery = Utilities.Display.GetHorizontalStretchRecovery(Utilities.Display.GetScreenWidth(), Utilities.Display.TEMPLATE_SCREEN_WIDTH, Utilities.Display.GetScreenHeight(), Utilities.Display.TEMPLATE_SCREEN_HEIGHT);
 
                 // vertical recovery
-                vRecovery = Utilities.Display.GetVerticalStretchRecovery(Utilities.Display.GetScreenWidth(), Utilities.Display.SCREENWIDTH, Utilities.Display.GetScreenHeight(), Utilities.Display.SCREENHEIGHT);
+                vRecovery = Utilities.Display.GetVerticalStretchRecovery(Utilities.Display.GetScreenWidth(), Utilities.Display.TEMPLATE_SCREEN_WIDTH, Utilities.Display.GetScreenHeight(), Utilities.Display.TEMPLATE_SCREEN_HEIGHT);
 
                 // Corrects for the screen's aspect ratio differing from the library's reference
                 // size, so the dialog is not stretched.

@@ -69,7 +69,7 @@ namespace ActivityCenter.DialogUI
 
         private void OnActivityCenterViewChanged(object sender, DataEventArgs<ActivityCenterViewType> e)
         {
-            if (e.Data == ActivityCenterViewType.Closed)
+            if (e.Data == ActivityCenterViewType.StudentView)
             {
                 Dismiss();
             }

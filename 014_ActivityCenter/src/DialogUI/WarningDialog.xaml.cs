@@ -5,7 +5,6 @@ namespace ActivityCenter.DialogUI
     using System.Windows.Media;
     using System.Windows.Media.Animation;
     using ActivityCenter.DialogDomain;
-    using mivaVel.Animation;
     using mivaVel.Table.Utilities;
     using CuttingEdge.Logging;
 
@@ -26,8 +25,8 @@ namespace ActivityCenter.DialogUI
         {
             // Both recoveries are worked out once here, because the popup transforms below use
             // them before Show runs.
-            m_HorizontalRecovery = Display.GetHorizontalStretchRecovery(Display.GetScreenWidth(), Display.SCREENWIDTH, Display.GetScreenHeight(), Display.SCREENHEIGHT);
-            m_VerticalRecovery = Display.GetVerticalStretchRecovery(Display.GetScreenWidth(), Display.SCREENWIDTH, Display.GetScreenHeight(), Display.SCREENHEIGHT);
+            m_HorizontalRecovery = Display.GetHorizontalStretchRecovery(Display.GetScreenWidth(), Display.TEMPLATE_SCREEN_WIDTH, Display.GetScreenHeight(), Display.TEMPLATE_SCREEN_HEIGHT);
+            m_VerticalRecovery = Display.GetVerticalStretchRecovery(Display.GetScreenWidth(), Display.TEMPLATE_SCREEN_WIDTH, Display.GetScreenHeight(), Display.TEMPLATE_SCREEN_HEIGHT);
             // Only the side popups show; the centred window and its buttons stay hidden.
             Dialogwindow.Visibility = Visibility.Hidden;
             AddWarningMessage(model);

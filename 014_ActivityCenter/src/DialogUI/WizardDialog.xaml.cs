@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 
 using mivaVel.Table.Utilities;
-using mivaVel.Input.ConsolidatedTouch;
 using mivaVel.Controls;
 
 namespace ActivityCenter.DialogUI

@@ -1,7 +1,6 @@
 using System;
 using mivaVel.Web;
 using mivaVel.Resources;
-using mivaVel.LORLEVO;
 using ActivityCenter.ZALVINEX.UI;
 using ActivityCenter.DialogDomain;
 using mivaVel.Input;

@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 
 using Newtonsoft.Json;
-using mivaVel.Table.Utilities.Registry;
+using static mivaVel.Table.Utilities.Registry;
 
 namespace ActivityCenter.ZALVINEX
 {

@@ -8,7 +8,6 @@ using CM;
 using CM.SQLCE;
 using CM.TableData;
 
-using ActivityCenter.Modes.Common;
 using ActivityCenter.ZALVINEX;
 using mivaVel.Table.Utilities;
 

@@ -9,7 +9,6 @@ using System.Linq;
 using CuttingEdge.Logging;
 
 using mivaVel.Table.Utilities;
-using mivaVel.Table.CoreExtensions;
 
 namespace ActivityCenter.LocalContent.Models
 {

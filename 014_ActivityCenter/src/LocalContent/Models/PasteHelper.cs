@@ -10,12 +10,8 @@ using mivaVel;
 using mivaVel.Controls;
 using CM;
 using ActivityCenter.DialogUI;
-using ActivityCenter.Interface;
-using ActivityCenter.ContentAPI;
-using mivaVel.Table.Resources;
 using mivaVel.Resources;
 using mivaVel.Table.Utilities;
-using mivaVel.Utilities;
 
 namespace ActivityCenter.LocalContent.Models
 {

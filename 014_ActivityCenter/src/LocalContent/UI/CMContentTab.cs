@@ -19,6 +19,7 @@ using mivaVel.Input;
 using mivaVel.Table.Utilities;
 using mivaVel.Resources;
 using Timer = mivaVel.Table.Utilities.Timer;
+using ImageLibrary = ActivityCenter.Resources.ImageLibrary;
 
 
 namespace ActivityCenter.LocalContent.UI
@@ -856,7 +857,7 @@ namespace ActivityCenter.LocalContent.UI
             if (e.DropSource == Clipboard.Instance && PasteHelper.CanDropHere(e.Data, m_CurrentFolder, e.DropSource != this))
             {
                 if (PasteHelper.DnDContainsUSBData(e.Data))
-                   e.Indicator = DragAndDropData.IndicatorMode.PlusX;
+                   e.Indicator = DragAndDropData.IndicatorMode.Plus;
                 else
                    e.Indicator = DragAndDropData.IndicatorMode.Plus;
             }

@@ -108,11 +108,11 @@ namespace ActivityCenter.LocalContent.UI
             {
                 if (PasteHelper.DnDContainsUSBData(e.Data))
                 {
-                    e.Indicator = DragAndDropData.IndicatorMode.Copy;
+                    e.Indicator = DragAndDropData.IndicatorMode.Plus;
                 }
                 else
                 {
-                    e.Indicator = DragAndDropData.IndicatorMode.Move;
+                    e.Indicator = DragAndDropData.IndicatorMode.Plus;
                 }
             }
             e.Handled = true;

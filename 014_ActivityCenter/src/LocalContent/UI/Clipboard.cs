@@ -7,7 +7,6 @@ using mivaVel.Extensions;
 using mivaVel.Input;
 using mivaVel.Input.DragAndDrop;
 using mivaVel.Table.Utilities;
-using mivaVel.Table.Utilities.Registry;
 using mivaVel.Resources;
 using System;
 using System.Collections.Generic;
@@ -757,7 +756,7 @@ namespace ActivityCenter.LocalContent.UI
     {
       if (CanAccept(e.Data))
       {
-        e.Indicator = DragAndDropData.IndicatorMode.Add;
+        e.Indicator = DragAndDropData.IndicatorMode.Plus;
       }
       else
       {

@@ -2,14 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Management;
 using System.Windows;
-using mivaVel.IO.UsbDrives;
 using ActivityCenter.Controls;
 using ActivityCenter.DialogDomain;
 using ActivityCenter.LocalContent.Models;
-using ActivityCenter.LocalContent.Models.Activity;
-using ActivityCenter.LocalContent.Models.Interfaces;
-using ActivityCenter.LocalContent.Models.PasteHelper;
-using ActivityCenter.LocalContent.Models.Printing;
 using ActivityCenter.Models;
 using CM;
 using ItemBase = ActivityCenter.Controls.ItemBase;
@@ -38,7 +33,7 @@ namespace ActivityCenter.LocalContent.UI
         {
             foreach (var item in Contents)
             {
-                if (item.Type == PasteHelper.ItemType.USBItem ||
+                if (item.Type == PasteHelper.ItemType.USBFile ||
                     item.Type == PasteHelper.ItemType.USBFolderStructure)
                 {
                     return true;

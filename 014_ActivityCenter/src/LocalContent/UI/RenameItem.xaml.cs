@@ -1,7 +1,6 @@
 using System;
 using mivaVel.Input;
 using System.Net.Mail;
-using CM.MessageCodes;
 
 namespace ActivityCenter.LocalContent.UI
 {

@@ -6,9 +6,7 @@ using System.Windows.Media.Animation;
 using mivaVel;
 using mivaVel.Controls;
 using mivaVel.Input;
-using mivaVel.Utilities;
 using mivaVel.Resources;
-using mivaVel.Table.Resources;
 using mivaVel.Table.Utilities;
 
 namespace ActivityCenter.LocalContent.UI

@@ -18,13 +18,13 @@ namespace ActivityCenter.LocalContent.UI
                 // way the reading direction expects.
                 if (ActivityCenterModel.Instance.IsTableLocaleRightToLeft)
                 {
-                    if (value == DragAndDropData.IndicatorMode.Detaching)
+                    if (value == DragAndDropData.IndicatorMode.MoveLeft)
                     {
-                        value = DragAndDropData.IndicatorMode.Attaching;
+                        value = DragAndDropData.IndicatorMode.MoveRight;
                     }
-                    else if (value == DragAndDropData.IndicatorMode.Attaching)
+                    else if (value == DragAndDropData.IndicatorMode.MoveRight)
                     {
-                        value = DragAndDropData.IndicatorMode.Detaching;
+                        value = DragAndDropData.IndicatorMode.MoveLeft;
                     }
                 }
 
@@ -41,21 +41,21 @@ namespace ActivityCenter.LocalContent.UI
 
                     // After the right-to-left swap, Attaching always shows the right arrow and
                     // Detaching the left one.
-                    case DragAndDropData.IndicatorMode.Attaching:
+                    case DragAndDropData.IndicatorMode.MoveRight:
                         this.mPlusIndicator.Visibility = System.Windows.Visibility.Hidden;
                         this.mMoveRightIndicator.Visibility = System.Windows.Visibility.Visible;
                         this.mMoveLeftIndicator.Visibility = System.Windows.Visibility.Hidden;
                         this.mNoEntryIndicator.Visibility = System.Windows.Visibility.Hidden;
                         break;
 
-                    case DragAndDropData.IndicatorMode.Detaching:
+                    case DragAndDropData.IndicatorMode.MoveLeft:
                         this.mPlusIndicator.Visibility = System.Windows.Visibility.Hidden;
                         this.mMoveRightIndicator.Visibility = System.Windows.Visibility.Hidden;
                         this.mMoveLeftIndicator.Visibility = System.Windows.Visibility.Visible;
                         this.mNoEntryIndicator.Visibility = System.Windows.Visibility.Hidden;
                         break;
 
-                    case DragAndDropData.IndicatorMode.Hint_CancelDisallowed:
+                    case DragAndDropData.IndicatorMode.NoEntry:
                         this.mPlusIndicator.Visibility = System.Windows.Visibility.Hidden;
                         this.mMoveRightIndicator.Visibility = System.Windows.Visibility.Hidden;
                         this.mMoveLeftIndicator.Visibility = System.Windows.Visibility.Hidden;

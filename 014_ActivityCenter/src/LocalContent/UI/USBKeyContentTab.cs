@@ -15,6 +15,7 @@ using ActivityCenter.LocalContent.Controllers;
 using ActivityCenter.LocalContent.Models;
 using ActivityCenter.Resources;
 using DragEventArgs = mivaVel.Input.DragAndDrop.DragEventArgs;
+using ImageLibrary = ActivityCenter.Resources.ImageLibrary;
 
 namespace ActivityCenter.LocalContent.UI
 {
@@ -445,7 +446,7 @@ namespace ActivityCenter.LocalContent.UI
 			// this tab never receives files.
 			if (e.DropSource != this)
 			{
-				e.Indicator = DragAndDropData.IndicatorMode.Readonly;
+				e.Indicator = DragAndDropData.IndicatorMode.NoEntry;
 			}
 		}
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using mivaVel.Controls;
-using mivaVel.Gallery;
 using ActivityCenter.Controls;
 using System.ServiceModel;
 

@@ -2,12 +2,9 @@ using System;
 using System.IO;
 using System.Timers;
 
-using ActivityCenter.ZALVINEX.Model;
 using ActivityCenter.Controls;
 using ActivityCenter.Controllers;
-using ActivityCenter.Model;
 using ActivityCenter.ZALVINEX.UI;
-using ActivityCenter.ZALVINEX.Download;
 using mivaVel.Input;
 
 namespace ActivityCenter.ZALVINEX.Controllers

@@ -314,7 +314,7 @@ namespace ActivityCenter.ZALVINEX.UI
                 // Applications without a running download may already be installed, so their real
                 // state is worked out next.
                 State = ItemState.Download; // default
-                if (Type == ItemBase.Type.Application)
+                if (Type == ItemBase.Type.TableApplication)
                 {
                     DetermineApplicationState(engine);
                 }
@@ -504,7 +504,7 @@ namespace ActivityCenter.ZALVINEX.UI
         {
             #region Obtain DownloadNeeded Guid
             // Handle Applications as a special case
-            if (Type == ItemBase.Type.Application)
+            if (Type == ItemBase.Type.TableApplication)
             {
                 TableApplication app = TableApplicationManager.Instance.FindApp(ZalvinexGuid);
                 Guid installedGuid = Guid.Empty;

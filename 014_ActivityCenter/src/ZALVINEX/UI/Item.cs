@@ -408,5 +408,11 @@ namespace ActivityCenter.ZALVINEX.UI
             }
 
         }
+
+        public override IPasteItem BuildPasteItem()
+        {
+            // An exchange item is downloaded, never pasted; the clipboard is hidden on this tab.
+            throw new NotSupportedException();
+        }
     }
 }

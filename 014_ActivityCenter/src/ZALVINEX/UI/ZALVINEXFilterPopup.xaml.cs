@@ -8,11 +8,7 @@ using ActivityCenter.Controls;
 using mivaVel.Controls;
 using mivaVel.Input;
 using mivaVel.Resources;
-using mivaVel.Table.Resources;
 using OverlayTcpServer;
-using mivaVel.UI;
-using ActivityCenter.Interface;
-using mivaVel.Utilities;
 
 namespace ActivityCenter.ZALVINEX.UI
 {

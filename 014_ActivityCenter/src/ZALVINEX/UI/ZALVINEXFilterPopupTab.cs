@@ -89,7 +89,7 @@ namespace ActivityCenter.ZALVINEX.UI
         private void AdjustSizeForHiDef()
         {
             //item width slightly larger for wider columns
-            if(Display.ScreenAspectRatio == Display.AspectRatio.Ratio_16x9)
+            if(Display.ScreenAspectRatio == Display.AspectRatio.Widescreen)
             {
                 // At 16:9 the wider screen fits 24 items per page in 3 columns of 300 each (900
                 // total), against the default 16 items in a 600-wide area.

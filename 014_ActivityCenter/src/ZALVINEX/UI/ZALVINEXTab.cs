@@ -14,6 +14,7 @@ using mivaVel.Input.DragAndDrop;
 using mivaVel.Resources;
 using mivaVel.Table.Utilities;
 using DragEventArgs = mivaVel.Input.DragAndDrop.DragEventArgs;
+using ImageLibrary = ActivityCenter.Resources.ImageLibrary;
 
 namespace ActivityCenter.ZALVINEX.UI
 {
@@ -350,7 +351,7 @@ namespace ActivityCenter.ZALVINEX.UI
 			// Any drag not started by this tab is shown as impossible, and every drop is refused.
 			if (e.DropSource != this)
 			{
-				e.Indicator = DragAndDropData.IndicatorMode.ShowImpossible;
+				e.Indicator = DragAndDropData.IndicatorMode.NoEntry;
 			}
 		}
 

@@ -114,7 +114,7 @@ namespace mivaVel.Controls
         }
         void OnActivityCenterViewChanged(object sender, DataEventArgs<ActivityCenterViewType> e)
         {
-            if (e.Data == ActivityCenterViewType.KidView)
+            if (e.Data == ActivityCenterViewType.StudentView)
                 this.Visibility = Visibility.Visible;
             else
                 this.Visibility = Visibility.Hidden; 
@@ -168,7 +168,7 @@ namespace mivaVel.Controls
 
         private void OnTouchContactDown(Object sender, TouchContactEventArgs e)
         {
-            e.TouchContact.Capture(this, TouchContactCaptureMode.Self);
+            e.TouchContact.Capture(this, TouchContactCaptureMode.Element);
             // Hashtable.Add throws if the same contact ID goes down twice without an up.
             m_contacts.Add(e.TouchContact.ID, new PointerStabilityState(e.TouchContact.Position));
         }
