@@ -197,7 +197,7 @@ namespace CM.SQLCE
 
             TransactOperation(() =>
             {
-                mFolderTable.Rename(name, folderId);
+                mFolderTable.Rename(FixedWidth(name, Parameters.MaxTitleLength), folderId);
             });
         }
 
@@ -237,9 +237,9 @@ namespace CM.SQLCE
         /// </summary>
         private string DetermineThumbnail(string sourcePath)
         {
-            string[] thumbnailPostfices = { "Home\\icon.png", 
-                                            "Home\\Background.png", 
-                                            "Home\\Background.jpg" };
+            string[] thumbnailPostfices = { Path.Combine("Home", "icon.png"), 
+                                            Path.Combine("Home", "Background.png"), 
+                                            Path.Combine("Home", "Background.jpg") };
 
             foreach (string postFix in thumbnailPostfices)
             {
@@ -335,6 +335,15 @@ namespace CM.SQLCE
                     return null;
                 }
             }
+        }
+
+        /// <summary>
+        /// The stored thumbnail path of the pack, or null for an unknown id.
+        /// </summary>
+        public string GetThumbnailPath(Guid contentPackId)
+        {
+            ContentPackData cpData = GetContentPackData(contentPackId);
+            return (cpData != null) ? cpData.Thumbnail : null;
         }
 
         private ContentPackData ContentPackDataFromContentPackRow(Content.ContentPackRow row)
@@ -492,7 +501,7 @@ namespace CM.SQLCE
 
             TransactOperation(() =>
             {
-                mContentPackTable.SetTitle(name, contentPackId);
+                mContentPackTable.SetTitle(FixedWidth(name, Parameters.MaxTitleLength), contentPackId);
             });
         }
 
@@ -578,9 +587,9 @@ namespace CM.SQLCE
                     Directory.Delete(targetPath, true);
                 }
 
-                // The trailing backslash is stripped so that the link is given a plain path rather
+                // The trailing separator is stripped so that the link is given a plain path rather
                 // than a directory-style one.
-                if (targetPath.Last() == '\\')
+                if (targetPath.Last() == Path.DirectorySeparatorChar)
                 {
                     targetPath = targetPath.Substring(0, targetPath.Length - 1);
                 }
@@ -697,12 +706,12 @@ namespace CM.SQLCE
         }
 
         /// <summary>
-        /// Each index is named after its column, so a column name may be indexed only once in the
+        /// Each index is named after its table and column, as index names are shared by the whole
         /// database.
         /// </summary>
         private static void CreateIndex(string table, string column, SqlCeConnection connection)
         {
-            string commandString = string.Format("CREATE INDEX {0} ON {1} ({0})", column, table);
+            string commandString = string.Format("CREATE INDEX {1}_{0} ON {1} ({0})", column, table);
             using (SqlCeCommand command = new SqlCeCommand(commandString, connection))
             {
                 command.ExecuteNonQuery();
