@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Interop;
 using SBSDKComWrapperLib;
-using mivaVel.Snowbird;
 
 namespace TableOverlay
 {
