@@ -133,5 +133,11 @@ namespace mivaVel.Resources
         public static string ZALVINEXContent { get { return Get("ZALVINEXContent"); } }
         public static string ZALVINEXGeneralError { get { return Get("ZALVINEXGeneralError"); } }
         public static string ZALVINEXNetworkError { get { return Get("ZALVINEXNetworkError"); } }
+        public static string All { get { return Get("All"); } }
+        public static string Country { get { return Get("Country"); } }
+        public static string FileType { get { return Get("FileType"); } }
+        public static string Grade { get { return Get("Grade"); } }
+        public static string Subject { get { return Get("Subject"); } }
+        public static string ZALVINEXMultipleLocaleError { get { return Get("ZALVINEXMultipleLocaleError"); } }
     }
 }

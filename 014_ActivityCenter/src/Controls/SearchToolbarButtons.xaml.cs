@@ -58,7 +58,7 @@ namespace ActivityCenter.Controls
             if (this.IsEnabled)
             {
                 //change back to look /appear pressed
-                this.ButtonBorder.Background = SelectedBackgroundBrush;
+                this.ButtonBorder.Background = (Brush)this.ButtonBorder.Resources["SelectedBackgroundBrush"];
                 this.ButtonBorder.BorderBrush = Brushes.Gray;
 
                 //capture touch contacts

@@ -48,8 +48,8 @@ namespace ActivityCenter.LocalContent.UI
 
 
             // change the style of the gradient based on current registry value
-            this.mSelectedGradientTop.Color = Registry.Colors.SelectedItemTop;
-            this.mSelectedGradientBottom.Color = Registry.Colors.SelectedItemBottom;
+            ((System.Windows.Media.LinearGradientBrush)this.mBorder.Resources["SelectedBackgroundBrush"]).GradientStops[0].Color = Registry.Colors.SelectedItemTop;
+            ((System.Windows.Media.LinearGradientBrush)this.mBorder.Resources["SelectedBackgroundBrush"]).GradientStops[1].Color = Registry.Colors.SelectedItemBottom;
 
         }
 
@@ -221,7 +221,7 @@ namespace ActivityCenter.LocalContent.UI
                     // Selection sets both the border and the gradient background. Deselecting
                     // clears both back to transparent.
                     mBorder.BorderBrush = Brushes.CornflowerBlue;
-                    mBorder.Background = this.mSelectedBackgroundBrush;
+                    mBorder.Background = (System.Windows.Media.Brush)this.mBorder.Resources["SelectedBackgroundBrush"];
                 }
                 else
                 {

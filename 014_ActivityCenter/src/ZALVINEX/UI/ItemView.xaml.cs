@@ -100,7 +100,7 @@ namespace ActivityCenter.ZALVINEX.UI
                 if (this.m_selected)
                 {
                     this.mBorder.BorderBrush = System.Windows.Media.Brushes.CornflowerBlue;
-                    this.mBorder.Background = this.mSelectedBackgroundBrush;
+                    this.mBorder.Background = (System.Windows.Media.Brush)this.mBorder.Resources["SelectedBackgroundBrush"];
                     this.mOpenButton.Visibility = Visibility.Visible;
                 }
                 else
