@@ -125,7 +125,7 @@ namespace ActivityCenter
             InstallData = InstallDataClass.Load(RootFolder);     
 
             // Load up app info
-            string xmlPath = RootFolder + "\\info.xml";
+            string xmlPath = Path.Combine(RootFolder, "info.xml");
             if (!LoadApplicationInfo(xmlPath))
                 return;
 
@@ -196,7 +196,7 @@ namespace ActivityCenter
 
             // Re-read so that ExePath, IconPath and the signature check point at the installed
             // copy instead of the temp folder; the result is ignored.
-            LoadApplicationInfo(RootFolder + "\\info.xml");
+            LoadApplicationInfo(Path.Combine(RootFolder, "info.xml"));
         }
 
         #endregion
@@ -252,10 +252,10 @@ namespace ActivityCenter
                 XmlNode subNode;
                 // Defaults used by the legacy format; the new format may override the icon, the
                 // exe and the content folder.
-                IconPath = RootFolder + "\\icon.png";
+                IconPath = Path.Combine(RootFolder, "icon.png");
 
                 // Figure out where the .exe should be
-                ExePath = RootFolder + "\\" + BaseName + ".exe";
+                ExePath = Path.Combine(RootFolder, BaseName + ".exe");
 
                 // Figure out where the app starts up looking for content...
                 ContentPath = FileSystem.ContentRootPath + BaseName;
@@ -284,7 +284,7 @@ namespace ActivityCenter
                     }
 
                     if ((subNode = node.SelectSingleNode("Exe")) != null)
-                        ExePath = RootFolder + "\\" + subNode.InnerText.Trim();
+                        ExePath = Path.Combine(RootFolder, subNode.InnerText.Trim());
                     else
                     {
                         Logger.Log(LoggingEventType.Error, "Missing Exe tag in " + xmlPath);
@@ -324,7 +324,7 @@ namespace ActivityCenter
                     }
 
                     if ((subNode = node.SelectSingleNode("Icon")) != null)
-                        IconPath = RootFolder + "\\" + subNode.InnerText.Trim();
+                        IconPath = Path.Combine(RootFolder, subNode.InnerText.Trim());
                 }
             }
             catch (System.Exception e)
@@ -404,10 +404,10 @@ namespace ActivityCenter
             System.IO.Directory.CreateDirectory(FileSystem.ContentRootPath);
 
             // Grab either the .tableContent or .tableContentPack (and if both exist, don't freak out... either one will find it later)...
-            string contentPack = RootFolder + "\\" + BaseName + ".tableContent";
+            string contentPack = Path.Combine(RootFolder, BaseName + ".tableContent");
             // Falls back to the exe's name when no "<BaseName>.tableContent" exists.
             if (!File.Exists(contentPack))
-                contentPack = RootFolder + "\\" + Path.GetFileNameWithoutExtension(ExePath) + ".tableContent";
+                contentPack = Path.Combine(RootFolder, Path.GetFileNameWithoutExtension(ExePath) + ".tableContent");
 
             contentGuid = Guid.Empty;
             if (File.Exists(contentPack))

@@ -38,9 +38,9 @@ namespace AppSign
      
             // Read signature from infoFile
             string signatureFromInfoXml = "";
-            string folderPath = pathToExe.Substring(0, pathToExe.LastIndexOf('\\'));
+            string folderPath = Path.GetDirectoryName(pathToExe);
            
-            string infoFilePath = folderPath + "\\info.xml";
+            string infoFilePath = Path.Combine(folderPath, "info.xml");
             if (File.Exists(infoFilePath))
 	        {
                 //info.xml is looked up for "applicationSignature" node, if it is not found looks for "Signature" node.
@@ -104,7 +104,7 @@ namespace AppSign
         {
             string infoFile;
        
-            infoFile = pathToExe.Substring(0, pathToExe.LastIndexOf('\\')) + "\\info.xml";
+            infoFile = Path.Combine(Path.GetDirectoryName(pathToExe), "info.xml");
 
             // Make sure file exists before trying to hash it.
             if (!File.Exists(pathToExe))
