@@ -25,7 +25,13 @@ namespace ActivityCenter
         //
         //---------------------------------------------------------------------
 
-        public System.Windows.Media.Imaging.BitmapImage IconImage { get; private set; }
+        // Held as object so that the class loads where WPF is absent (the model runs under Mono).
+        private object m_iconImage;
+        public System.Windows.Media.Imaging.BitmapImage IconImage
+        {
+            get { return (System.Windows.Media.Imaging.BitmapImage)m_iconImage; }
+            private set { m_iconImage = value; }
+        }
 
         public string DisplayName { get; private set; }
         public string RootFolder { get; private set; }
