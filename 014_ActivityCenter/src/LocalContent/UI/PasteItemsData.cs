@@ -5,7 +5,6 @@ using System.Windows;
 using ActivityCenter.Controls;
 using ActivityCenter.DialogDomain;
 using ActivityCenter.LocalContent.Models;
-using ActivityCenter.Models;
 using CM;
 using ItemBase = ActivityCenter.Controls.ItemBase;
 using System.Dynamic;
