@@ -1,10 +1,11 @@
+extern alias Narrow;
 using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using Converters;
+using Narrow::Converters;
 using mivaVel.Overlay;
-using NarrowItDown;
+using Narrow::NarrowItDown;
 using Xunit;
 
 namespace Tests.NarrowItDown

@@ -1,7 +1,8 @@
+extern alias Narrow;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using NarrowItDown.Resources;
+using Narrow::NarrowItDown.Resources;
 using Xunit;
 
 namespace Tests.NarrowItDown

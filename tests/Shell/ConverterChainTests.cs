@@ -1,7 +1,8 @@
+extern alias Shell;
 using System;
 using System.IO;
 using System.Xml.Linq;
-using Converters;
+using Shell::Converters;
 using mivaVel.ContentConverter;
 using Xunit;
 

@@ -1,8 +1,9 @@
+extern alias Shell;
 using System;
 using System.IO;
-using ActivityCenter;
-using ActivityCenter.LocalContent.Models;
-using AppSign;
+using Shell::ActivityCenter;
+using Shell::ActivityCenter.LocalContent.Models;
+using Shell::AppSign;
 using Xunit;
 
 namespace Tests.Shell
