@@ -587,9 +587,9 @@ namespace CM.SQLCE
                     Directory.Delete(targetPath, true);
                 }
 
-                // The trailing separator is stripped so that the link is given a plain path rather
+                // The trailing backslash is stripped so that the link is given a plain path rather
                 // than a directory-style one.
-                if (targetPath.Last() == Path.DirectorySeparatorChar)
+                if (targetPath.Last() == '\\')
                 {
                     targetPath = targetPath.Substring(0, targetPath.Length - 1);
                 }
