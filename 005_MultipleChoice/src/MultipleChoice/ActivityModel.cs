@@ -10,6 +10,7 @@ namespace MultipleChoice
     {
         MajorityRules,
         AllMustAgree,
+        FirstWins,
     }
 
     public enum AnswerPanelOrientation
@@ -42,6 +43,7 @@ namespace MultipleChoice
         private const string RULES = "rules";
         private const string ALL_MUST_AGREE = "allmustagree";
         private const string MAJORITY_RULES = "majorityrules";
+        private const string FIRST_WINS = "firstwins";
         private const string CORRECT_REQUIRED = "correctrequired";
         private const string TRUE = "true";
         private const string QUESTION = "question";
@@ -110,6 +112,10 @@ namespace MultipleChoice
                 if (rule.Value == MAJORITY_RULES)
                 {
                     m_Rules = ActivityRules.MajorityRules;
+                }
+                if (rule.Value == FIRST_WINS)
+                {
+                    m_Rules = ActivityRules.FirstWins;
                 }
             }
 

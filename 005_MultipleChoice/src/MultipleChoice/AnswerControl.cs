@@ -7,7 +7,7 @@ using mivaVel.Controls;
 using System.Windows.Controls;
 using mivaVel.Content;
 using System.Windows.Media.Imaging;
-using MultipleChoice.Resources.ImageLibrary;
+using static MultipleChoice.Resources.ImageLibrary;
 using System.Windows.Media.Effects;
 
 namespace MultipleChoice

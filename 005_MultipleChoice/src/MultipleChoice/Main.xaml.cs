@@ -9,7 +9,7 @@ using mivaVel.Controls;
 using mivaVel.Table;
 using mivaVel.Input;
 using mivaVel.Preview;
-using MultipleChoice.Resources.ImageLibrary;
+using MultipleChoice.Resources;
 using mivaVel.Testing;
 using mivaVel.Overlay;
 namespace MultipleChoice
@@ -54,7 +54,7 @@ namespace MultipleChoice
         {
             // Content conversion must finish before config.xml is read; on failure nothing loads
             // and the activity stays empty.
-            IEnumerable<IContentConverter> converters = Converters.ConverterFactory.CreateConverters();
+            List<IConverter> converters = Converters.ConverterFactory.CreateConverters();
             bool selectedAllConverters = ContentConverter.Convert(converters);
 
             //stop loading if the content conversion did not complete
@@ -402,7 +402,7 @@ namespace MultipleChoice
                 OnCompletion(match.Correct);
             }
             //if majority agree then check that way
-            else if (m_ActivityModels[m_CurrentActivity].Rules == ActivityRules.MajorityMustAgree)
+            else if (m_ActivityModels[m_CurrentActivity].Rules == ActivityRules.MajorityRules)
             {
                 Dictionary<AnswerModel, int> counts = new Dictionary<AnswerModel, int>();
                 foreach (AnswerModel answer in m_SelectedAnswers)
@@ -440,6 +440,11 @@ namespace MultipleChoice
                 checkAnswers.Attach(new MilestoneProperty("Answers-MajorityCorrect", true));
 
                 OnCompletion(winner.Correct);
+            }
+            //the answer placed first decides
+            else if (m_ActivityModels[m_CurrentActivity].Rules == ActivityRules.FirstWins)
+            {
+                OnCompletion(m_SelectedAnswers.First().Correct);
             }
 
             TableManager.TestManager.ProcessMilestone(checkAnswers);

@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.Xml.Linq;
 using System.Linq;
 using mivaVel.ContentConverter;
-using mivaVel.DialogueBox;
 using mivaVel.Overlay;
 using mivaVel.Table;
-using mivaVel.TableAccess;
 using mivaVel.Controls;
 using System.Windows.Documents;
 
