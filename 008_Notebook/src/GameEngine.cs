@@ -140,9 +140,19 @@ namespace Notebook
                 return false;
             }
 
-			// FUTURE - BACKGROUND
-			BitmapImage background = LoadDefaultBackground();
-			SetBackground(background);
+			// the config background, else the built-in one
+			XAttribute xbackground = xlapp.Attribute(kBackgroundTag);
+			if (xbackground != null && xbackground.Value.Length > 0)
+			{
+				ContentManager backgroundContent = new ContentManager();
+				backgroundContent.Loaded += new ContentEventHandler(Background_Loaded);
+				backgroundContent.LoadImage(xbackground.Value);
+			}
+			else
+			{
+				BitmapImage background = LoadDefaultBackground();
+				SetBackground(background);
+			}
 
 			XElement xinstructions = xlapp.Element(kInstructions);
 			if (xinstructions != null)
@@ -240,7 +250,7 @@ namespace Notebook
 
 		private BitmapImage LoadDefaultBackground()
 		{
-			if (Display.ScreenAspectRatio == Display.AspectRatio.Ratio4by3)
+			if (Display.ScreenAspectRatio == Display.AspectRatio.Standard)
 			{
 				return new BitmapImage(ImageLibrary.Background);
 			}
@@ -394,7 +404,7 @@ namespace Notebook
 				m_NotebookInstance = new Process();
 				m_NotebookInstance.StartInfo.FileName = "notebook.exe";
 				m_NotebookInstance.StartInfo.WorkingDirectory = 
-					TableManager.ContentDirectory + "\\Notebook";
+					System.IO.Path.Combine(TableManager.ContentDirectory, "Notebook");
 				// Quotes are stripped from the path so it stays a single quoted argument.
 				m_NotebookInstance.StartInfo.Arguments = 
 					string.Format("--tablemode --file \"{0}\"",

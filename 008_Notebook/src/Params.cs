@@ -67,9 +67,7 @@ namespace Notebook
 
 		private static string GetParamsFileName()
 		{
-			// No separator is inserted, so ContentDirectory has to end with one for the path to
-			// resolve under its Notebook folder.
-			string szFilename = TableManager.ContentDirectory + "Notebook\\default.xml";
+			string szFilename = Path.Combine(TableManager.ContentDirectory, "Notebook", "default.xml");
 			return szFilename;
 		}
 

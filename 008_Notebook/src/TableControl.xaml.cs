@@ -5,7 +5,6 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Xml;
-using mivaVel.Table.Templates;
 using Notebook.Controls;
 using Notebook.Resources;
 using mivaVel.Content;
