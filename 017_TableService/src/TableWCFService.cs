@@ -1,3 +1,5 @@
+using mivaVel.TableWCFServiceReference;
+
 namespace Table_Service
 {
     /// <summary>

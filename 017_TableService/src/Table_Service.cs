@@ -97,7 +97,7 @@ namespace Table_Service
         [STAThread]
         static void Main()
         {
-            LogModel.Instance.TurnOnLog(Application.StartupPath + "\\" + LOG_FILE);
+            LogModel.Instance.TurnOnLog(System.IO.Path.Combine(Application.StartupPath, LOG_FILE));
             LogModel.Instance.Entry("Command Line", "Listing arguments", "starting");
             string[] cmdLineArgs = Environment.GetCommandLineArgs();
             foreach (string cmdLineArg in cmdLineArgs)
@@ -211,7 +211,7 @@ namespace Table_Service
             // input panel monitoring always run.
             if (SBSDKHelper.Instance.Is230iTable)
             {
-                TouchServiceLogModel.Instance.TurnOnLog(Application.StartupPath + "\\" + TOUCH_SERVICE_LOG_FILE);
+                TouchServiceLogModel.Instance.TurnOnLog(System.IO.Path.Combine(Application.StartupPath, TOUCH_SERVICE_LOG_FILE));
                 ProjectorModel.Instance.TurnOnProjector();
                 UPSModel.Instance.TurnOnMonitor();
                 // The touch monitor gets this window's handle so its messages reach WndProc, which

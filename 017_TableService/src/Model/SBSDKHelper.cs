@@ -131,7 +131,7 @@ namespace Table_Service.Model
                         SBSDKComWrapperLib._SBCSDK_BOARD_STATUS status;
 
                         bool zeroModelNumberFound = false;
-                        for (int count = 0; count <= nQueryBoards; count++)
+                        for (int count = 0; count < nQueryBoards; count++)
                         {
                             sbsdkPrivate.SBSDKGetBoardModelNumber(count, ref boardModel);
                             status = m_sbsdk.SBSDKGetBoardStatus(count);

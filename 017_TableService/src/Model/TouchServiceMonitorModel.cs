@@ -31,7 +31,7 @@ namespace Table_Service.Model
         private const int WM_CLEAN_EXIT = WM_APP + 0x04;
 
         private const string TOUCH_SERVICE_NAME = "SMARTTouchService";
-        private const string TOUCH_SERVICE_PATH = "\\SMART Touch Service\\";
+        private const string TOUCH_SERVICE_PATH = "SMART Touch Service";
 
         /// <summary>
         /// Timer period in milliseconds. All tick counts below are in units of this 250 ms round.
@@ -555,8 +555,8 @@ namespace Table_Service.Model
                 var assemblyPath = new DirectoryInfo(Assembly.GetExecutingAssembly().Location);
                 // The service folder is looked up two levels above the assembly file's path, under
                 // "SMART Touch Service".
-                m_workingDirTouchService = assemblyPath.Parent.Parent.FullName + TOUCH_SERVICE_PATH;
-                m_fullPathTouchService = m_workingDirTouchService + "SMARTTouchService.exe";
+                m_workingDirTouchService = Path.Combine(assemblyPath.Parent.Parent.FullName, TOUCH_SERVICE_PATH);
+                m_fullPathTouchService = Path.Combine(m_workingDirTouchService, "SMARTTouchService.exe");
                 LogModel.Instance.Entry("TouchServiceMonitor", "Touch Service paths are assigned", "Success");
                 if (File.Exists(m_fullPathTouchService))
                 {
