@@ -1,4 +1,3 @@
-extern alias TableSvc;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -7,7 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
-using TableSvc::mivaVel.TableWCFServiceReference;
+using mivaVel.TableWCFServiceReference;
 using Xunit;
 
 namespace Tests.TableService
@@ -93,9 +92,10 @@ namespace Tests.TableService
 
         public string Projector { get { return Read(Path.Combine(Root, "projector.log")); } }
 
+        // The framework's client (012), as the shell and the activities call the service.
         public ITableWCFService Client()
         {
-            return new ChannelFactory<ITableWCFService>(new BasicHttpBinding(), "http://127.0.0.1:" + Port + "/TableWCFService/").CreateChannel();
+            return new TableWCFServiceClient(new BasicHttpBinding(), new EndpointAddress("http://127.0.0.1:" + Port + "/TableWCFService/"));
         }
 
         public static bool Eventually(Func<bool> condition, int milliseconds = 20000)

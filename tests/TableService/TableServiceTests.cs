@@ -1,8 +1,7 @@
-extern alias TableSvc;
 using System;
 using System.IO;
 using System.Threading;
-using TableSvc::mivaVel.TableWCFServiceReference;
+using mivaVel.TableWCFServiceReference;
 using Xunit;
 
 namespace Tests.TableService

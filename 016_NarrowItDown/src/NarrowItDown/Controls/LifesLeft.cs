@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using System;
 
 using mivaVel.Extensions;
-using mivaVel.Gestures;
 using mivaVel.Input;
 using mivaVel.Table;
 using mivaVel.Testing;
@@ -174,8 +173,7 @@ namespace NarrowItDown.Controls
 			
             var LifeWonMilestone = new Milestone("Life-Won");
 
-            // This property name differs in case from "Life-Left" in LifeLost.
-            LifeWonMilestone.Attach(new MilestoneProperty("LIfe-Left", iStarsOn));
+            LifeWonMilestone.Attach(new MilestoneProperty("Life-Left", iStarsOn));
 
             TableManager.TestManager.ProcessMilestone(LifeWonMilestone);
         }
