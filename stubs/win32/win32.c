@@ -2,6 +2,8 @@
  * with <dllmap>). Named events work across processes: an event is a small file in $TMPDIR (or /tmp) holding its state,
  * and every open handle keeps a shared lock on it, so the event exists while a live process holds a handle to it.
  * Window calls find no window and do nothing. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
 #include <fcntl.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -96,14 +98,17 @@ int ResetEvent(void *handle)
     return event_set(handle, 0);
 }
 
+/* A wait also ends when the runtime shuts down (Environment.Exit), which waits for the calls of other threads to return;
+ * on Windows, ending the process ends the waiting thread. */
 uint32_t WaitForSingleObject(void *handle, uint32_t milliseconds)
 {
     event_t *e = handle;
     struct timespec pause = { 0, 20 * 1000 * 1000 };
     uint32_t waited = 0;
     char state[2];
+    int (*shutting_down)(void) = (int (*)(void))dlsym(RTLD_DEFAULT, "mono_runtime_is_shutting_down");
     for (;;) {
-        if (e == NULL || e->fd < 0 || pread(e->fd, state, 2, 0) != 2)
+        if (e == NULL || e->fd < 0 || pread(e->fd, state, 2, 0) != 2 || (shutting_down != NULL && shutting_down()))
             return WAIT_FAILED;
         if (state[0]) {
             if (!state[1])

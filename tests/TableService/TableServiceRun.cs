@@ -75,7 +75,10 @@ namespace Tests.TableService
         {
             using (Process process = Start(args))
             {
-                Assert.True(process.WaitForExit(60000), "TableService " + args + " did not exit");
+                bool exited = process.WaitForExit(30000);
+                if (!exited)
+                    process.Kill();
+                Assert.True(exited, "TableService " + args + " did not exit");
                 return process.ExitCode;
             }
         }

@@ -96,6 +96,7 @@ namespace Tests.TableService
         {
             using (TableServiceRun run = new TableServiceRun(withProjector: false))
             {
+                Assert.Equal(0, run.RunOnce("-q"));   // none running: it quits without serving
                 var first = run.StartService();
                 Assert.Equal(0, run.RunOnce("-q"));
                 Assert.True(first.WaitForExit(20000), "first instance still runs");
