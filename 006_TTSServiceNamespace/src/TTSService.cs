@@ -97,7 +97,7 @@ namespace TTSServiceNamespace
                 m_allMp3Players.Add(player);
             }
 
-            string soundsFolder = Directory.GetCurrentDirectory() + "\\Sounds";
+            string soundsFolder = Path.Combine(Directory.GetCurrentDirectory(), "Sounds");
             DirectoryInfo soundsFolderInfo = new DirectoryInfo(soundsFolder);
             var files = soundsFolderInfo.GetFiles("*.mp3");
             foreach (FileInfo mp3file in files)

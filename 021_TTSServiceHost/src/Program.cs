@@ -11,6 +11,8 @@ namespace TTSServiceHost
             AutoResetEvent autoEvent = new AutoResetEvent(false);
 
             ServiceHost host = new ServiceHost(typeof(TTSService));
+            if (args.Length > 0) // an address given on the command line (net.tcp://127.0.0.1:PORT/TTSService/) replaces the configured one
+                host.Description.Endpoints[0].ListenUri = (host.Description.Endpoints[0].Address = new EndpointAddress(args[0])).Uri;
 
             host.Open();
 
