@@ -23,8 +23,9 @@ namespace UtilitiesHelper
         }
 
         /// <summary>
-        /// Extracts every entry (an empty filename) or only the entry named filename into
-        /// destinationDirectory, keeping the entries' folders and overwriting files already there.
+        /// Extracts every entry (an empty filename) or only the entries whose path or file name is
+        /// filename (a pack's config.xml in each of its folders) into destinationDirectory, keeping
+        /// the entries' folders and overwriting files already there.
         /// </summary>
         public static void Unzip(string sourceZipFile, string destinationDirectory, string filename)
         {
@@ -32,7 +33,8 @@ namespace UtilitiesHelper
             {
                 foreach (ZipArchiveEntry entry in archive.Entries)
                 {
-                    if (!string.IsNullOrEmpty(filename) && !string.Equals(entry.FullName, filename, StringComparison.OrdinalIgnoreCase))
+                    if (!string.IsNullOrEmpty(filename) && !string.Equals(entry.FullName, filename, StringComparison.OrdinalIgnoreCase)
+                        && !string.Equals(entry.Name, filename, StringComparison.OrdinalIgnoreCase))
                     {
                         continue;
                     }

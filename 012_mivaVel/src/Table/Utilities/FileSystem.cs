@@ -204,7 +204,7 @@ namespace mivaVel.Table.Utilities
         {
             get
             {
-                return RootPath + @"Applications\";
+                return RootPath + "Applications" + Path.DirectorySeparatorChar;
             }
         }
 
@@ -215,7 +215,7 @@ namespace mivaVel.Table.Utilities
         {
             get
             {
-                return RootPath + @"_Archives\";
+                return RootPath + "_Archives" + Path.DirectorySeparatorChar;
             }
         }
 
@@ -237,7 +237,7 @@ namespace mivaVel.Table.Utilities
         {
             get
             {
-                return RootPath + @"tmp\contentroot\";
+                return RootPath + "tmp" + Path.DirectorySeparatorChar + "contentroot" + Path.DirectorySeparatorChar;
             }
         }
 
@@ -248,7 +248,7 @@ namespace mivaVel.Table.Utilities
         {
             get
             {
-                return RootPath + @"tmp\approot\";
+                return RootPath + "tmp" + Path.DirectorySeparatorChar + "approot" + Path.DirectorySeparatorChar;
             }
         }
 
@@ -426,11 +426,11 @@ namespace mivaVel.Table.Utilities
             //BUT THE PARENT FOLDER IS ITSELF A FOLDER
             //Finding where the '\'(which should only appear in a folder's name) appeared
             //allows us to forestall a recusive call for the first folder.
-            string firstFolder = folder.Substring(folder.LastIndexOf('\\'));
+            string firstFolder = folder.Substring(folder.LastIndexOf(Path.DirectorySeparatorChar));
 
             if (firstFolder.Length > 1)
             {
-                destinationFolder += firstFolder + '\\';
+                destinationFolder += firstFolder + Path.DirectorySeparatorChar;
             }
 
             if (false == Directory.Exists(destinationFolder))

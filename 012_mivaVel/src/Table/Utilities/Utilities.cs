@@ -39,7 +39,13 @@ namespace mivaVel.Table.Utilities
         private static int NUM_LEARNERS_MIN = 1;
         private static int NUM_LEARNERS_MAX = 8;
 
-        public static FontFamily STANDARD_FONT_FAMILY = new FontFamily("Arial");
+        // Held as object and made on first use so that the class loads where WPF is absent (its
+        // file and link helpers run under Mono).
+        private static object m_standardFontFamily;
+        public static FontFamily STANDARD_FONT_FAMILY
+        {
+            get { return (FontFamily)(m_standardFontFamily ?? (m_standardFontFamily = new FontFamily("Arial"))); }
+        }
 
         private static void LoadVersionInfo()
         {
@@ -245,7 +251,7 @@ namespace mivaVel.Table.Utilities
                 return;
             }
 
-            UIDispatcher.BeginInvoke(action);
+            UIDispatcher.BeginInvoke(DispatcherPriority.Normal, action);
         }
 
         public static void RunCommand(string exeFileName, string arguments, bool waitForExit)

@@ -285,12 +285,14 @@ namespace ActivityCenter.LocalContent.Models
                 Guid newContentId = m_InternalDB.AddTableContentFile(sourcePath, ZalvinexGuid, thumbnail, targetFolderId, targetFolderName);
 
                 ContentSyncModel contentSyncModel = new ContentSyncModel();
-                // The pack data is looked up before the empty-guid check, so a failed add can
-                // reach a null cpData.
-                ContentPackData cpData = m_InternalDB.GetContentPackData(newContentId);
-                // Repairs apps that lack content inside the newly unpacked archive folder, named
-                // after the pack.
-                contentSyncModel.FixupAppsMissingContent(Path.Combine( mivaVel.Table.Utilities.FileSystem.ArchivesRootPath, cpData.Name ));
+                // A failed add (empty guid) has no pack to look up or repair.
+                if (newContentId != Guid.Empty)
+                {
+                    ContentPackData cpData = m_InternalDB.GetContentPackData(newContentId);
+                    // Repairs apps that lack content inside the newly unpacked archive folder, named
+                    // after the pack.
+                    contentSyncModel.FixupAppsMissingContent(Path.Combine( mivaVel.Table.Utilities.FileSystem.ArchivesRootPath, cpData.Name ));
+                }
 
                 // An empty guid signals that the add failed, so no event is raised.
                 if (OnActivityAdded != null && newContentId != Guid.Empty)

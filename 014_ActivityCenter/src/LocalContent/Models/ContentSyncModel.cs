@@ -161,7 +161,7 @@ namespace ActivityCenter.LocalContent.Models
 			{
 				if (FileSystem.IsTableContentFile(file))
 				{
-					string specialFolderPath = FileSystem.ArchivesRootPath + System.IO.Path.GetFileNameWithoutExtension(file) + "\\";
+					string specialFolderPath = FileSystem.ArchivesRootPath + System.IO.Path.GetFileNameWithoutExtension(file) + Path.DirectorySeparatorChar;
 					if(System.IO.Directory.Exists(specialFolderPath))
 					{
 						return true;
@@ -170,7 +170,7 @@ namespace ActivityCenter.LocalContent.Models
 				else if (FileSystem.IsTableApplicationFile(file))
 				{
 					string appName = System.IO.Path.GetFileNameWithoutExtension(file) + ".app";
-					string specialFolderPath = FileSystem.ApplicationRootPath + appName + "\\";
+					string specialFolderPath = FileSystem.ApplicationRootPath + appName + Path.DirectorySeparatorChar;
 					if (System.IO.Directory.Exists(specialFolderPath))
 					{
 						return true;
@@ -200,7 +200,7 @@ namespace ActivityCenter.LocalContent.Models
 				do
 				{
 					newAppName = appName.Replace(appName, appName + " (" + count + ")");
-					specialFolderPath = FileSystem.ArchivesRootPath + newAppName + "\\";
+					specialFolderPath = FileSystem.ArchivesRootPath + newAppName + Path.DirectorySeparatorChar;
 					++count;
 				} while (System.IO.Directory.Exists(specialFolderPath));
 
@@ -247,7 +247,7 @@ namespace ActivityCenter.LocalContent.Models
 			/// <summary>
 			/// BaseName is the first path segment below rootDirectory. For example,
 			/// "C:\Content\Maps\cfg\config.xml" with root "C:\Content" gives "Maps". file must
-			/// start with rootDirectory and contain a backslash after that segment.
+			/// start with rootDirectory and contain a path separator after that segment.
 			/// </summary>
 			public ContentVersion(string file, string rootDirectory)
 			{
@@ -256,7 +256,7 @@ namespace ActivityCenter.LocalContent.Models
 				// Name stays empty and Version stays "0.0" when the file cannot be loaded as XML.
 				BuildFromFile(file);
 
-				if (rootDirectory.EndsWith("\\"))
+				if (rootDirectory.EndsWith(Path.DirectorySeparatorChar.ToString()))
 				{
 					BaseName = file.Substring(rootDirectory.Length);
 				}
@@ -265,7 +265,7 @@ namespace ActivityCenter.LocalContent.Models
 					BaseName = file.Substring(rootDirectory.Length + 1);
 				}
 
-				BaseName = BaseName.Substring(0, BaseName.IndexOf("\\"));
+				BaseName = BaseName.Substring(0, BaseName.IndexOf(Path.DirectorySeparatorChar));
 			}
 
 			public ContentVersion(string name, string version, string basename)

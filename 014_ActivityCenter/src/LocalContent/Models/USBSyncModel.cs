@@ -171,10 +171,9 @@ namespace ActivityCenter.LocalContent.Models
                 if (FileSystem.IsTableContentFile(filePath))
                 {
                     // Content is copied to the temp folder under a name that does not clash with
-                    // existing content. The name is cut after the last backslash, so this relies
-                    // on Windows-style separators.
+                    // existing content. The name is cut after the last path separator.
                     string nonClashingContentName = ContentSyncModel.GetNonClashingContentName(filePath);
-                    nonClashingContentName = nonClashingContentName.Substring(nonClashingContentName.LastIndexOf("\\") + 1);
+                    nonClashingContentName = nonClashingContentName.Substring(nonClashingContentName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                     string temporaryPath = Path.GetTempPath() + nonClashingContentName;
                     
                     // Skips the copy when the source is already the temp copy, because a file
@@ -245,9 +244,9 @@ namespace ActivityCenter.LocalContent.Models
 
             ContentSyncModel contentSyncModel = new ContentSyncModel();
             string unzippedTempContentDirectory = FileSystem.ContentTempPath;
-            // Drops the trailing backslash because the directory is passed without one to
+            // Drops the trailing separator because the directory is passed without one to
             // GetMissingApplications and GetContentVersions.
-            if (unzippedTempContentDirectory.EndsWith("\\"))
+            if (unzippedTempContentDirectory.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 unzippedTempContentDirectory = unzippedTempContentDirectory.Substring(0, unzippedTempContentDirectory.Length - 1);
 
             List<string> missingApplications = contentSyncModel.GetMissingApplications(unzippedTempContentDirectory, false);
@@ -345,7 +344,7 @@ namespace ActivityCenter.LocalContent.Models
             try
             {
                 // Setup file search
-                IntPtr handle = new WindowInteropHelper(Application.Current.MainWindow).Handle;
+                IntPtr handle = MainWindowHandle();
 
                 IOHandlerModel.Instance.Setup(handle);
 
@@ -360,6 +359,12 @@ namespace ActivityCenter.LocalContent.Models
             {
                 // Some platforms do not have this DLL installed
             }
+        }
+
+        // Apart so that SetupUSBSync compiles where WPF is absent and its catch takes the failure.
+        private static IntPtr MainWindowHandle()
+        {
+            return new WindowInteropHelper(Application.Current.MainWindow).Handle;
         }
 
         /// <summary>
