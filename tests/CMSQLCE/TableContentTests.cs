@@ -188,8 +188,8 @@ namespace Tests.CMSQLCE
             Assert.True(Directory.Exists(existing));
         }
 
-        // The link itself is made by 012's Utilities.CreateSymbolicLink, whose class holds WPF fields that
-        // Mono cannot load, so only the refusals before it run here.
+        // The link itself (012's Utilities.CreateSymbolicLink over the kernel32 stand-in) is checked by the
+        // shell's library test, tests/Shell/ContentJobsTests.cs.
         [Fact]
         public void RetrieveContentPack_IsFalseForAnUnknownPackOrAMissingFolder()
         {

@@ -251,6 +251,8 @@ namespace mivaVel.Table.Utilities
                 return;
             }
 
+            // Normal is the priority the plain BeginInvoke queues at, named here for Mono's WindowsBase,
+            // which has only the overloads that take one.
             UIDispatcher.BeginInvoke(DispatcherPriority.Normal, action);
         }
 
