@@ -178,6 +178,10 @@ namespace ActivityCenter
                 if (ActivityCenterModel.Instance.TableLocale == "es-MX") {
                     ActivityCenterModel.Instance.TableLocale = "es-ES";
                 }
+                // The view starts as StudentView, so no ViewChanged shows the student view at start.
+                LoadActivityCenterContentAtStartup();
+                ShowStudentMenu();
+                PlayStartupSound();
                 LanguageAndEulaController languageAndEulaController = new LanguageAndEulaController();
                 languageAndEulaController.DoStartupTasks();
             }

@@ -20,6 +20,9 @@ namespace mivaVel.Overlay
     /// Sends XML requests to a local overlay service over TCP and runs each caller's callback on
     /// the caller's dispatcher once the service acks the packet token, after MAX_TIMEOUT ms, or
     /// when sending fails.
+    /// Callbacks are queued on the caller's dispatcher at Send priority, in the order they come,
+    /// without the sending or ack thread waiting for them (the client runs under Mono too, whose
+    /// Dispatcher.Invoke from another thread never returns).
     /// </summary>
     public class OverlayClient
     {
@@ -235,7 +238,7 @@ namespace mivaVel.Overlay
                 {
                     // Unable to send the message, immediately call the callback.
                     if (callback != null)
-                        dispatcher.Invoke(callback);
+                        dispatcher.BeginInvoke(DispatcherPriority.Send, callback);
                 }
 
                 // Add the callback to the list to be invoked on ack.
@@ -247,7 +250,7 @@ namespace mivaVel.Overlay
             {
                 // Not connected.
                 if (callback != null)
-                    dispatcher.Invoke(callback);
+                    dispatcher.BeginInvoke(DispatcherPriority.Send, callback);
             }
         }
 
@@ -263,7 +266,7 @@ namespace mivaVel.Overlay
                         TimeSpan elapsedTime = DateTime.Now - pair.Value.SentTime;
                         if (elapsedTime.TotalMilliseconds > MAX_TIMEOUT)
                         {
-                            pair.Value.Dispatcher.Invoke(pair.Value.Action);
+                            pair.Value.Dispatcher.BeginInvoke(DispatcherPriority.Send, pair.Value.Action);
                             pair.Value.Action = null;
                         }
                     }
@@ -285,10 +288,10 @@ namespace mivaVel.Overlay
 
                         // Use a Regex to split all the responses into individual xml strings.
                         Regex rx = new Regex("(<Packet.*?</Packet>)", RegexOptions.Singleline);
-                        // Split with a capturing group returns each matched Packet plus the text
-                        // between matches. A packet cut off at the 1024-byte buffer edge is not
-                        // matched and fails to parse.
-                        string[] allResponses = rx.Split( serverResp );
+                        // Only the matched Packets are read: text between them (the service's
+                        // "Exception Thrown" notes) would fail to parse and lose the acks after it.
+                        // A packet cut off at the 1024-byte buffer edge is not matched.
+                        string[] allResponses = rx.Matches( serverResp ).Cast<Match>().Select( m => m.Value ).ToArray();
 
                         foreach (string responseStr in allResponses)
                         {
@@ -309,7 +312,7 @@ namespace mivaVel.Overlay
                                         {
                                             // Invoke the callback.
                                             if (this.m_Callbacks[serverToken].Action != null)
-                                                this.m_Callbacks[serverToken].Dispatcher.Invoke(this.m_Callbacks[serverToken].Action);
+                                                this.m_Callbacks[serverToken].Dispatcher.BeginInvoke(DispatcherPriority.Send, this.m_Callbacks[serverToken].Action);
 
                                             // Remove the callback from our list.
                                             this.m_Callbacks.Remove(serverToken);
@@ -328,7 +331,7 @@ namespace mivaVel.Overlay
                             // entries are dropped.
                             foreach (KeyValuePair<int, OverlayCallback> pair in m_Callbacks)
                                 if (pair.Value.Action != null)
-                                    pair.Value.Dispatcher.Invoke(pair.Value.Action);
+                                    pair.Value.Dispatcher.BeginInvoke(DispatcherPriority.Send, pair.Value.Action);
                             m_Callbacks.Clear();
                         }
                     }

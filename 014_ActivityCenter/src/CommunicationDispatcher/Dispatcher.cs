@@ -33,6 +33,7 @@ namespace ActivityCenter.CommunicationDispatcher
         private const string INSTRUCTION_NODE = "Instruction";
         private const string AUDIO_NODE = "Audio";
         private const string AUDIO_STOP = "AudioStop";
+        private const string REPLAY_COMPLIMENT = "ReplayCompliment";
 
         private const string AUDIO_MODE = "audioMode";
         private const string AUDIO_CONTENT = "audioContent";
@@ -55,7 +56,9 @@ namespace ActivityCenter.CommunicationDispatcher
 
         private OverlayServer m_TcpServer;
 
-        private TableOverlay.Compliments m_complimentsWindow;
+        // Held as object so that the class loads where WPF is absent (its message handling runs under Mono).
+        private object m_complimentsWindowObject;
+        private TableOverlay.Compliments m_complimentsWindow { get { return (TableOverlay.Compliments)m_complimentsWindowObject; } set { m_complimentsWindowObject = value; } }
 
         private bool m_TTSRestartScheduled = false;
         private DispatcherTimer m_restartTimer;
@@ -305,7 +308,7 @@ namespace ActivityCenter.CommunicationDispatcher
                     StopAllSound();
                 }
                 // Ignore instructions if given a token
-                else if (compliment != null)
+                else if (compliment != null || docElement.Element(REPLAY_COMPLIMENT) != null)
                 {
                     DispatchCompliment();
                 }
@@ -560,7 +563,7 @@ namespace ActivityCenter.CommunicationDispatcher
         {
             Logger.Log(LoggingEventType.Information, "Hiding Compliment window.", MethodInfo.GetCurrentMethod());
 
-            m_complimentsWindow.HideCompliment();
+            m_complimentsWindow?.HideCompliment();
         }
 
         # region IMessageHandler Impl
@@ -575,14 +578,11 @@ namespace ActivityCenter.CommunicationDispatcher
             // tags
             var pattern = @"(<Packet.*?</Packet>)";
             var test = new Regex(pattern, RegexOptions.Singleline);
-            var messages = test.Split(msg);
+            var messages = test.Matches(msg);
 
-            foreach (var xmlMsg in messages)
+            foreach (Match xmlMsg in messages)
             {
-                if (!String.IsNullOrEmpty(xmlMsg))
-                {
-                    DispatchMessage(xmlMsg, client);
-                }
+                DispatchMessage(xmlMsg.Value, client);
             }            
         }
 
@@ -636,7 +636,7 @@ namespace ActivityCenter.CommunicationDispatcher
             }
 
             m_TTSServiceHost = new Process();
-            m_TTSServiceHost.StartInfo.FileName = "TTSServiceHost.exe";
+            m_TTSServiceHost.StartInfo.FileName = Path.Combine(FileSystem.ActivityCenterRootPath, "TTSServiceHost.exe");
             m_TTSServiceHost.StartInfo.WorkingDirectory = FileSystem.ActivityCenterRootPath;
             m_TTSServiceHost.StartInfo.CreateNoWindow = true;
             m_TTSServiceHost.StartInfo.UseShellExecute = false;
@@ -694,6 +694,7 @@ namespace ActivityCenter.CommunicationDispatcher
             if (m_TTSRestartScheduled == false)
             {
                 // Check to see if the working set is over our threshold, restart if it has
+                m_TTSServiceHost.Refresh();
                 if (m_TTSServiceHost.WorkingSet64 > MAX_TTS_WORKINGSET)
                 {
                     m_TTSRestartScheduled = true;

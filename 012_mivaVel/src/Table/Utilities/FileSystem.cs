@@ -226,7 +226,7 @@ namespace mivaVel.Table.Utilities
         {
             get
             {
-                return RootPath + @"Table Activities\";
+                return RootPath + "Table Activities" + Path.DirectorySeparatorChar;
             }
         }
 
