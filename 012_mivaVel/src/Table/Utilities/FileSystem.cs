@@ -294,7 +294,7 @@ namespace mivaVel.Table.Utilities
             {
                 // This path depends on the process's current directory, not on the install path,
                 // so it can change when the working directory changes.
-                return Environment.CurrentDirectory + @"\DiagnosticsState.xml";
+                return Path.Combine(Environment.CurrentDirectory, "DiagnosticsState.xml");
             }
         }
         #endregion
