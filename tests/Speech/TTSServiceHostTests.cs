@@ -101,15 +101,15 @@ namespace Tests.Speech
         public void SpeakSaysTheTextSlowlyWithBlanks()
         {
             Assert.True(m_host.Client.Speak("Fill in the ____ now", false));
-            int said = m_host.Find("System.Speech: says \"Fill in the [blank] now\" slowly", 0, 0);
-            Assert.True(said >= 0 && m_host.Find("System.Speech: done", said, 0) > said);
+            int said = m_host.Find("System.Speech: says \"Fill in the [blank] now\" slowly");
+            Assert.True(said >= 0 && m_host.Find("System.Speech: done", said) > said);
         }
 
         [Fact]
         public void SpellSaysEachLetter()
         {
             Assert.True(m_host.Client.Spell("cat", false));
-            Assert.True(m_host.Find("System.Speech: says \"c a t\"", 0, 0) >= 0);
+            Assert.True(m_host.Find("System.Speech: says \"c a t\"") >= 0);
         }
 
         [Fact]
@@ -120,8 +120,8 @@ namespace Tests.Speech
             try
             {
                 Assert.True(m_host.Client.PlayFile(file, false));
-                int played = m_host.Find("WMPLib: playing " + file, 0, 0);
-                Assert.True(played >= 0 && m_host.Find("WMPLib: stopped " + file, played, 0) > played);
+                int played = m_host.Find("WMPLib: playing " + file);
+                Assert.True(played >= 0 && m_host.Find("WMPLib: stopped " + file, played) > played);
             }
             finally { File.Delete(file); }
         }
@@ -140,12 +140,12 @@ namespace Tests.Speech
         {
             int from = m_host.Lines;
             Assert.True(m_host.Client.PlayRandomSound(false));
-            int played = m_host.Find("WMPLib: playing " + Path.Combine(TTSHost.Folder, "Sounds", "Random"), from, 0);
-            Assert.True(played >= 0 && m_host.Find("WMPLib: stopped", played, 0) > played);
+            int played = m_host.Find("WMPLib: playing " + Path.Combine(TTSHost.Folder, "Sounds", "Random"), from);
+            Assert.True(played >= 0 && m_host.Find("WMPLib: stopped", played) > played);
         }
 
         [Fact]
-        public void StopAllSoundCutsSpeechShort()
+        public async Task StopAllSoundCutsSpeechShort()
         {
             string text = "This sentence would take the stand-in speaker more than ten seconds to say slowly, so stopping all sound must cut it short.";
             var watch = Stopwatch.StartNew();
@@ -153,7 +153,7 @@ namespace Tests.Speech
             var speaking = Task.Run(() => speaker.Speak(text, false));
             Assert.True(m_host.Find(text) >= 0);
             Assert.True(m_host.Client.StopAllSound());
-            Assert.True(speaking.Wait(5000) && speaking.Result);
+            Assert.True(await Task.WhenAny(speaking, Task.Delay(5000)) == speaking && await speaking);
             Assert.True(watch.ElapsedMilliseconds < 8000);
             Assert.True(m_host.Find("System.Speech: cancelled") >= 0);
             speaker.Close();
