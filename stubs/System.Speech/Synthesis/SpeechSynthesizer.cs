@@ -7,8 +7,8 @@ using System.Threading;
 
 namespace System.Speech.Synthesis
 {
-    public enum SayAs { SpellOut, Text }
-    public enum PromptRate { NotSet, ExtraFast, Fast, Medium, Slow, ExtraSlow }
+    public enum SayAs { SpellOut }
+    public enum PromptRate { NotSet, Slow }
 
     public class PromptStyle
     {
@@ -19,13 +19,13 @@ namespace System.Speech.Synthesis
     public class PromptBuilder
     {
         internal readonly StringBuilder Text = new StringBuilder();
-        internal PromptRate Rate = PromptRate.Medium;
+        internal PromptRate Rate;
 
         public void AppendText(string textToSpeak) { Text.Append(textToSpeak); }
 
         public void AppendTextWithHint(string textToSpeak, SayAs sayAs)
         {
-            Text.Append(sayAs == SayAs.SpellOut ? string.Join(" ", textToSpeak.ToCharArray()) : textToSpeak);
+            Text.Append(string.Join(" ", textToSpeak.ToCharArray())); // SayAs.SpellOut: letter by letter
         }
 
         public void StartStyle(PromptStyle style) { Rate = style.Rate; }
