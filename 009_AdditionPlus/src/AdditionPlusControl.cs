@@ -119,8 +119,8 @@ namespace AdditionPlus
             m_questionEdgeDockPanel.Margin = new Thickness(QuestionEdgePanelThickness);
             m_questionEdgeDockPanel.Children.Add(m_topQuestionTextBlock);
             m_questionEdgeDockPanel.Children.Add(m_bottomQuestionTextBlock);
-            EdgeDockPanel.SetEdgeDock(m_topQuestionTextBlock, EdgeDock.Top);
-            EdgeDockPanel.SetEdgeDock(m_bottomQuestionTextBlock, EdgeDock.Bottom);
+            EdgeDockPanel.SetEdgeDock(m_topQuestionTextBlock, EdgeDock.TopEdge);
+            EdgeDockPanel.SetEdgeDock(m_bottomQuestionTextBlock, EdgeDock.BottomEdge);
 
             m_leftAnswerTextBlock.FontSize = AnswerFontSize;
             m_leftAnswerTextBlock.Foreground = new SolidColorBrush(Colors.Orange);
@@ -148,10 +148,10 @@ namespace AdditionPlus
             m_answerEdgeDockPanel.Children.Add(m_bottomAnswerTextBlock);
             m_answerEdgeDockPanel.Children.Add(m_rightAnswerTextBlock);
             m_answerEdgeDockPanel.Children.Add(m_topAnswerTextBlock);
-            EdgeDockPanel.SetEdgeDock(m_leftAnswerTextBlock, EdgeDock.Left);
-            EdgeDockPanel.SetEdgeDock(m_bottomAnswerTextBlock, EdgeDock.Bottom);
-            EdgeDockPanel.SetEdgeDock(m_rightAnswerTextBlock, EdgeDock.Right);
-            EdgeDockPanel.SetEdgeDock(m_topAnswerTextBlock, EdgeDock.Top);
+            EdgeDockPanel.SetEdgeDock(m_leftAnswerTextBlock, EdgeDock.LeftEdge);
+            EdgeDockPanel.SetEdgeDock(m_bottomAnswerTextBlock, EdgeDock.BottomEdge);
+            EdgeDockPanel.SetEdgeDock(m_rightAnswerTextBlock, EdgeDock.RightEdge);
+            EdgeDockPanel.SetEdgeDock(m_topAnswerTextBlock, EdgeDock.TopEdge);
 
             m_leftDenominationPanel.Orientation = System.Windows.Controls.Orientation.Horizontal;
             m_bottomDenominationPanel.Orientation = System.Windows.Controls.Orientation.Horizontal;
@@ -168,10 +168,10 @@ namespace AdditionPlus
             m_denominationEdgeDockPanel.Children.Add(m_bottomDenominationPanel);
             m_denominationEdgeDockPanel.Children.Add(m_rightDenominationPanel);
             m_denominationEdgeDockPanel.Children.Add(m_topDenominationPanel);
-            EdgeDockPanel.SetEdgeDock(m_leftDenominationPanel, EdgeDock.Left);
-            EdgeDockPanel.SetEdgeDock(m_bottomDenominationPanel, EdgeDock.Bottom);
-            EdgeDockPanel.SetEdgeDock(m_rightDenominationPanel, EdgeDock.Right);
-            EdgeDockPanel.SetEdgeDock(m_topDenominationPanel, EdgeDock.Top);
+            EdgeDockPanel.SetEdgeDock(m_leftDenominationPanel, EdgeDock.LeftEdge);
+            EdgeDockPanel.SetEdgeDock(m_bottomDenominationPanel, EdgeDock.BottomEdge);
+            EdgeDockPanel.SetEdgeDock(m_rightDenominationPanel, EdgeDock.RightEdge);
+            EdgeDockPanel.SetEdgeDock(m_topDenominationPanel, EdgeDock.TopEdge);
 
             // The lowest z-index keeps the play area and frame behind the text and denomination
             // strips added afterwards.
@@ -430,7 +430,7 @@ namespace AdditionPlus
                     audioContent
                 )
                 {
-                    IsStayInBoundsEnabled = false,
+                    IsStayInboundsEnabled = false,
                 };
 
                 // The cloner holds an animated copy while a plain copy sits in the strip; each
@@ -443,7 +443,7 @@ namespace AdditionPlus
                     audioMode,
                     audioContent
                 );
-                ((DraggableDenomination)touchCloner.Source).IsStayInBoundsEnabled = false;
+                ((DraggableDenomination)touchCloner.Source).IsStayInboundsEnabled = false;
                 touchCloner.CloneContainer = m_mainCanvas;
                 touchCloner.Margin = new Thickness(DenominationClonerMargin, 0, DenominationClonerMargin, 0);
                 touchCloner.CloneAdded += TouchCloner_CloneAdded;
@@ -621,7 +621,7 @@ namespace AdditionPlus
 
         /// <summary>
         /// Values arrive in the smallest unit and are divided by 100 before formatting, so 1250
-        /// shows as $12.50 under en-US. Rods skip the division and the currency symbol and show the
+        /// shows as $12.50 under en-US. Blocks skip the division and the currency symbol and show the
         /// count as is, so 1250 shows as 1250.
         /// </summary>
         private string GetAnswerString(double value)
@@ -633,34 +633,34 @@ namespace AdditionPlus
             {
                 switch (m_question.QuestionType)
                 {
-                    case DenominationType.Mexican:
+                    case DenominationType.Mexico:
                         answerString = (value / 100.0).ToString("C", new CultureInfo("es-MX"));
                         break;
-                    case DenominationType.Chinese:
+                    case DenominationType.China:
                         answerString = (value / 100.0).ToString("C", new CultureInfo("zh-CN"));
                         break;
-                    case DenominationType.Aus:
+                    case DenominationType.Australia:
                         answerString = (value / 100.0).ToString("C", new CultureInfo("en-AU"));
                         break;
-                    case DenominationType.Russian:
+                    case DenominationType.Russia:
                         answerString = (value / 100.0).ToString("C", new CultureInfo("ru-RU"));
                         break;
-                    case DenominationType.Brazilian:
+                    case DenominationType.Brazil:
                         answerString = (value / 100.0).ToString("C", new CultureInfo("pt-BR"));
                         break;
-                    case DenominationType.Canadian:
+                    case DenominationType.Canada:
                         answerString = (value / 100.0).ToString("C", new CultureInfo("en-CA"));
                         break;
-                    case DenominationType.American:
+                    case DenominationType.US:
                         answerString = (value / 100.0).ToString("C", new CultureInfo("en-US"));
                         break;
-                    case DenominationType.French:
+                    case DenominationType.Europe:
                         answerString = (value / 100.0).ToString("C", new CultureInfo("fr-FR"));
                         break;
-                    case DenominationType.British:
+                    case DenominationType.UK:
                         answerString = (value / 100.0).ToString("C", new CultureInfo("en-GB"));
                         break;
-                    case DenominationType.Rods:
+                    case DenominationType.Block:
                         answerString = (value).ToString();
                         break;
                     default:

@@ -37,6 +37,13 @@ namespace AdditionPlus
 			
 			m_additionPlusControl = new AdditionPlusControl();
             LayoutRoot.Children.Add(m_additionPlusControl);
+
+			TableToolbar toolbar = new TableToolbar();
+			toolbar.IsNextButtonEnabled = m_additionPlusControl.IsNextQuestionSupported;
+			toolbar.IsPreviousButtonEnabled = m_additionPlusControl.IsPrevQuestionSupported;
+			toolbar.NextButtonClick += m_additionPlusControl.TableToolbar_NextQuestionClick;
+			toolbar.PreviousButtonClick += m_additionPlusControl.TableToolbar_PreviousQuestionClick;
+			LayoutRoot.Children.Add(toolbar);
 			
 			// Children added later draw on top, so the touch effects overlay the game and the
 			// close button sits above both.

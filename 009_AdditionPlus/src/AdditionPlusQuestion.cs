@@ -300,21 +300,19 @@ namespace AdditionPlus
                 case DenominationDistribution.All:
                     switch (TableManager.TotalLearners)
                     {
-                        // Under All, every seat holds a reference to the same list object, not a
-                        // copy. Adding to one seat's set changes them all, and changes the full
-                        // set too.
-                        case 1: m_bottomDenominationSet = m_fullDenominationSet; break;
-                        case 2: m_bottomDenominationSet = m_fullDenominationSet;
-                                m_topDenominationSet    = m_fullDenominationSet; break;
-                        case 3: m_bottomDenominationSet = m_fullDenominationSet;
-                                m_topDenominationSet    = m_fullDenominationSet;
-                                m_leftDenominationSet   = m_fullDenominationSet; break;
+                        // Under All, every seat gets its own copy of the full set.
+                        case 1: m_bottomDenominationSet = new List<int>(m_fullDenominationSet); break;
+                        case 2: m_bottomDenominationSet = new List<int>(m_fullDenominationSet);
+                                m_topDenominationSet    = new List<int>(m_fullDenominationSet); break;
+                        case 3: m_bottomDenominationSet = new List<int>(m_fullDenominationSet);
+                                m_topDenominationSet    = new List<int>(m_fullDenominationSet);
+                                m_leftDenominationSet   = new List<int>(m_fullDenominationSet); break;
                         // Four or more learners, and also zero or a negative count, fall through
                         // here and fill all four seats.
-                        default: m_bottomDenominationSet = m_fullDenominationSet;
-                                 m_topDenominationSet    = m_fullDenominationSet;
-                                 m_leftDenominationSet   = m_fullDenominationSet;
-                                 m_rightDenominationSet  = m_fullDenominationSet; break;
+                        default: m_bottomDenominationSet = new List<int>(m_fullDenominationSet);
+                                 m_topDenominationSet    = new List<int>(m_fullDenominationSet);
+                                 m_leftDenominationSet   = new List<int>(m_fullDenominationSet);
+                                 m_rightDenominationSet  = new List<int>(m_fullDenominationSet); break;
                     }
                     break;
                 case DenominationDistribution.Subset:

@@ -187,32 +187,32 @@ namespace Addition
                 Canvas.SetZIndex(edge, MAX_Z_VALUE);
 
                 // CAD is used for any activity type the switch below does not list.
-                DenominationType denominationType = DenominationType.CAD;
+                DenominationType denominationType = DenominationType.Canada;
                 switch (m_ActivityType)
                 {
                     case ActivityType.USD:
-                        denominationType = DenominationType.USD;
+                        denominationType = DenominationType.US;
                         break;
                     case ActivityType.EUR:
-                        denominationType = DenominationType.EUR;
+                        denominationType = DenominationType.Europe;
                         break;
                     case ActivityType.GBP:
-                        denominationType = DenominationType.GBP;
+                        denominationType = DenominationType.UK;
                         break;
                     case ActivityType.BRL:
-                        denominationType = DenominationType.BRL;
+                        denominationType = DenominationType.Brazil;
                         break;
                     case ActivityType.RUB:
-                        denominationType = DenominationType.RUB;
+                        denominationType = DenominationType.Russia;
                         break;
                     case ActivityType.AUD:
-                        denominationType = DenominationType.AUD;
+                        denominationType = DenominationType.Australia;
                         break;
                     case ActivityType.MXN:
-                        denominationType = DenominationType.MXN;
+                        denominationType = DenominationType.Mexico;
                         break;
                     case ActivityType.CNY:
-                        denominationType = DenominationType.CNY;
+                        denominationType = DenominationType.China;
                         break;
                     case ActivityType.Block:
                         denominationType = DenominationType.Block;
@@ -226,7 +226,7 @@ namespace Addition
                     {
                         DraggableDenomination dragDenom = new DraggableDenomination(model.Value, denominationType);
 
-                        if (model.AudioMode != AudioMode.Off)
+                        if (model.AudioMode != AudioMode.None)
                         {
                             dragDenom.AudioMode = model.AudioMode;
                             String text = TTSUtility.ReplaceCurrencyValuesWithTTSFriendlyString(m_ActivityType.ToString(), model.AudioContent);
@@ -256,7 +256,7 @@ namespace Addition
             GenerateQuestion();
             LoadActivity();
 
-            if (mLoader.InstructionsText != null || mLoader.InstructionsAudioMode != AudioMode.Off)
+            if (mLoader.InstructionsText != null || mLoader.InstructionsAudioMode != AudioMode.None)
             {
                 TableManager.PlayInstruction(mLoader.InstructionsText, mLoader.InstructionsAudioMode, mLoader.InstructionsAudioContent,
                     new Action(PlayQuestionAudio));
@@ -321,7 +321,7 @@ namespace Addition
                 // Changes the symbol to a word so text-to-speech reads it.
                 audioText = audioText.Replace(" - ", " minus ");
                 audioText = TTSUtility.ReplaceCurrencyValuesWithTTSFriendlyString(m_ActivityType.ToString(), audioText);
-                TableManager.PlayAudio(AudioMode.TTS, audioText);
+                TableManager.PlayAudio(AudioMode.Speak, audioText);
             }
         }
 
@@ -344,19 +344,19 @@ namespace Addition
                 // band outside the answer area. For Bottom, y ranges over 588..768-height.
                 switch ((EdgeDock)TableManager.Random.Next(4))
                 {
-                    case EdgeDock.Left:
+                    case EdgeDock.LeftEdge:
                         x = TableManager.Random.NextDouble() * (LEFT_ANSWER_MARGIN - width);
                         y = TableManager.Random.NextDouble() * (768 - height);
                         break;
-                    case EdgeDock.Bottom:
+                    case EdgeDock.BottomEdge:
                         x = TableManager.Random.NextDouble() * (1024 - width);
                         y = TableManager.Random.NextDouble() * (BOTTOM_ANSWER_MARGIN - height) + (768 - BOTTOM_ANSWER_MARGIN);
                         break;
-                    case EdgeDock.Right:
+                    case EdgeDock.RightEdge:
                         x = TableManager.Random.NextDouble() * (RIGHT_ANSWER_MARGIN - width) + (1024 - RIGHT_ANSWER_MARGIN);
                         y = TableManager.Random.NextDouble() * (768 - height);
                         break;
-                    case EdgeDock.Top:
+                    case EdgeDock.TopEdge:
                         x = TableManager.Random.NextDouble() * (1024 - width);
                         y = TableManager.Random.NextDouble() * (TOP_ANSWER_MARGIN - height);
                         break;
@@ -443,7 +443,7 @@ namespace Addition
             {
                 String audioText = m_QuestionControl.GetAnswerString(answer);
                 audioText = TTSUtility.GetTTSFriendlyString(m_ActivityType.ToString(), audioText);
-                TableManager.PlayAudio(AudioMode.TTS, audioText);
+                TableManager.PlayAudio(AudioMode.Speak, audioText);
             }
 
             if (answer == m_MathEquation.Answer)

@@ -44,7 +44,7 @@ namespace Addition
         /// </summary>
         public ContentLoader(XDocument root)
         {
-            m_InstructionsAudioMode = AudioMode.Off;
+            m_InstructionsAudioMode = AudioMode.None;
 
             m_ActivityType = Addition.ActivityType.Fingers;
             m_DenominationModels = new List<DenominationModel>();

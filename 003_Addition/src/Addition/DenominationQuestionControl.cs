@@ -52,7 +52,7 @@ namespace Addition
         /// Holds each counted piece at most once, so m_DenominationSum always equals the sum of
         /// Value over this list.
         /// </summary>
-        private System.Collections.Generic.List<DenominationControl> m_DenominationControls;
+        private System.Collections.Generic.List<DraggableDenomination> m_DenominationControls;
 
         private int m_DenominationSum;
 
@@ -78,7 +78,7 @@ namespace Addition
         public DenominationQuestionControl(ActivityType type)
             : base(type)
         {
-            m_DenominationControls = new System.Collections.Generic.List<DenominationControl>();
+            m_DenominationControls = new System.Collections.Generic.List<DraggableDenomination>();
             m_DenominationSum = 0;
             m_NumberInDenomination = 0;
 
@@ -116,25 +116,25 @@ namespace Addition
             m_QuestionTopTextBlock.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
             m_QuestionTopTextBlock.Effect = new DropShadowEffect();
             m_QuestionEdgeDockPanel.Children.Add(m_QuestionTopTextBlock);
-            EdgeDockPanel.SetEdgeDock(m_QuestionTopTextBlock, EdgeDock.Top);
+            EdgeDockPanel.SetEdgeDock(m_QuestionTopTextBlock, EdgeDock.TopEdge);
 
             m_QuestionBottomTextBlock.FontSize = FONT_SIZE;
             m_QuestionBottomTextBlock.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
             m_QuestionBottomTextBlock.Effect = new DropShadowEffect();
             m_QuestionEdgeDockPanel.Children.Add(m_QuestionBottomTextBlock);
-            EdgeDockPanel.SetEdgeDock(m_QuestionBottomTextBlock, EdgeDock.Bottom);
+            EdgeDockPanel.SetEdgeDock(m_QuestionBottomTextBlock, EdgeDock.BottomEdge);
 
             m_AnswerTopTextBlock.FontSize = FONT_SIZE;
             m_AnswerTopTextBlock.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
             m_AnswerTopTextBlock.Effect = new DropShadowEffect();
             m_AnswerEdgeDockPanel.Children.Add(m_AnswerTopTextBlock);
-            EdgeDockPanel.SetEdgeDock(m_AnswerTopTextBlock, EdgeDock.Top);
+            EdgeDockPanel.SetEdgeDock(m_AnswerTopTextBlock, EdgeDock.TopEdge);
 
             m_AnswerBottomTextBlock.FontSize = FONT_SIZE;
             m_AnswerBottomTextBlock.Foreground = new SolidColorBrush(System.Windows.Media.Colors.White);
             m_AnswerBottomTextBlock.Effect = new DropShadowEffect();
             m_AnswerEdgeDockPanel.Children.Add(m_AnswerBottomTextBlock);
-            EdgeDockPanel.SetEdgeDock(m_AnswerBottomTextBlock, EdgeDock.Bottom);
+            EdgeDockPanel.SetEdgeDock(m_AnswerBottomTextBlock, EdgeDock.BottomEdge);
 
             // The text panels overlay the answer area, so they must ignore hit testing or they
             // would block touches meant for the pieces beneath.

@@ -73,13 +73,13 @@ namespace Addition
             m_EdgeDockPanel.Children.Add(m_TopTextBlock);
             // The text is shown at both the top and bottom edges so children on either side of the
             // table can read it.
-            EdgeDockPanel.SetEdgeDock(m_TopTextBlock, EdgeDock.Top);
+            EdgeDockPanel.SetEdgeDock(m_TopTextBlock, EdgeDock.TopEdge);
 
             m_BottomTextBlock.FontSize = FONT_SIZE;
             m_BottomTextBlock.Foreground = new SolidColorBrush(Colors.White);
             m_BottomTextBlock.Effect = new DropShadowEffect();
             m_EdgeDockPanel.Children.Add(m_BottomTextBlock);
-            EdgeDockPanel.SetEdgeDock(m_BottomTextBlock, EdgeDock.Bottom);
+            EdgeDockPanel.SetEdgeDock(m_BottomTextBlock, EdgeDock.BottomEdge);
 
             m_AnswerUpdatedTimer.Interval = TimeSpan.FromMilliseconds(FINGERS_DELAY);
             m_AnswerUpdatedTimer.Tick += new EventHandler(AnswerUpdatedTimer_Tick);

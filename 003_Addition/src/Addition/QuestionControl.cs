@@ -19,7 +19,7 @@ namespace Addition
         /// could not be created; formatting then uses the current thread culture.
         /// </summary>
         private System.Globalization.CultureInfo m_CultureInfo;
-        private mivaVel.Denominations.MathEquation m_MathEquation;
+        private MathEquation m_MathEquation;
         private int m_CurrentAnswer;
         private System.Windows.Media.ScaleTransform m_ScaleTransform;
         #endregion
@@ -118,7 +118,7 @@ namespace Addition
         /// Resets the Question Control.
         /// </summary>
         /// <param name="equation"></param>
-        public virtual void Reset(mivaVel.Denominations.MathEquation equation)
+        public virtual void Reset(MathEquation equation)
         {
             // Min and max are pinned to the same values, so the control is always laid out at
             // exactly 1024x768 and scaled as a whole.
