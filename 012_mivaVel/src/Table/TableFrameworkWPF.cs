@@ -25,6 +25,14 @@ namespace mivaVel.Table
 
         private bool m_bIsFullScreen;
 
+        private EventHandler m_fullScreenChanged;
+
+        public override event EventHandler FullScreenChanged
+        {
+            add { m_fullScreenChanged += value; }
+            remove { m_fullScreenChanged -= value; }
+        }
+
         /// <summary>
         /// This method returns the folder containing the content.
         /// </summary>
@@ -51,10 +59,10 @@ namespace mivaVel.Table
                 {
                     switch (Display.ScreenAspectRatio)
                     {
-                        case Display.AspectRatio.Four_Three:
+                        case Display.AspectRatio.Standard:
                             tapRadius = DEFAULT_230_TAP_RADIUS;
                             break;
-                        case Display.AspectRatio.Sixteen_Nine:
+                        case Display.AspectRatio.Widescreen:
                         default:
                             tapRadius = DEFAULT_442_TAP_RADIUS;
                             break;
@@ -223,7 +231,12 @@ namespace mivaVel.Table
                         }
                     }
                 }
+                bool changed = m_bIsFullScreen != value;
                 m_bIsFullScreen = value;
+                if (changed && m_fullScreenChanged != null)
+                {
+                    m_fullScreenChanged(this, EventArgs.Empty);
+                }
             }
         }
 
