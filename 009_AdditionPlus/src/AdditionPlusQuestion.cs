@@ -12,7 +12,6 @@ using System.Windows.Threading;
 
 using mivaVel.Content;
 using mivaVel.Controls;
-using mivaVel.Controls.Animation;
 using mivaVel.Table;
 
 using mivaVel.Overlay;

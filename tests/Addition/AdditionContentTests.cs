@@ -1,9 +1,10 @@
+extern alias AdditionApp;
 using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using Addition;
-using Converters;
+using AdditionApp::Addition;
+using AdditionApp::Converters;
 using mivaVel.ContentConverter;
 using mivaVel.Overlay;
 using Xunit;

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
+using mivaVel.Resources;
 
 namespace mivaVel.Denominations.Controls
 {
@@ -27,7 +28,7 @@ namespace mivaVel.Denominations.Controls
             Height = SIZE;
 
             Image image = new Image();
-            image.Source = new BitmapImage(new Uri("pack://application:,,,/mivaVel;component/Denominations/Images/" + type + ".png"));
+            image.Source = new BitmapImage(ResourceHelper.GetSharedResourceUri("Images/Denominations/" + type + ".png"));
             image.Stretch = Stretch.Fill;
             Children.Add(image);
 
