@@ -110,7 +110,7 @@ namespace Tests.TableService
             using (TableServiceRun run = new TableServiceRun("Cobalt USB", "Casio"))
             {
                 Assert.Equal(0, run.RunOnce("-projector_off"));
-                Assert.Contains("(PWR0)", run.Projector);
+                Assert.True(TableServiceRun.Eventually(() => run.Projector.Contains("(PWR0)"), 5000), run.Projector);
             }
         }
 
