@@ -28,6 +28,8 @@ namespace mivaVel.Testing
         private int m_nextMilestone;
         private int m_failures;
         private string m_milestoneFile;
+        private string m_touchFile;
+        private bool m_touchesStarted;
 
         /// <summary>
         /// The seed of the table's random numbers in test runs, the same in every run.
@@ -58,8 +60,9 @@ namespace mivaVel.Testing
             m_milestones = new List<Milestone>();
             m_nextMilestone = 0;
             m_failures = 0;
+            m_touchesStarted = false;
             m_milestoneFile = Path.Combine(directory, name + MILESTONE_FILE_EXT);
-            string touchFile = Path.Combine(directory, name + TOUCH_FILE_EXT);
+            m_touchFile = Path.Combine(directory, name + TOUCH_FILE_EXT);
 
             switch (m_state)
             {
@@ -69,7 +72,6 @@ namespace mivaVel.Testing
 
                 case TableManager.TestState.Record:
                     Directory.CreateDirectory(directory);
-                    m_emulator.StartRecord(touchFile);
                     break;
 
                 case TableManager.TestState.Play:
@@ -77,11 +79,6 @@ namespace mivaVel.Testing
                     {
                         m_milestones.Add(new Milestone(element));
                     }
-                    m_emulator.StartPlayback(touchFile);
-                    break;
-
-                case TableManager.TestState.Update:
-                    m_emulator.StartPlayback(touchFile);
                     break;
             }
         }
@@ -89,11 +86,39 @@ namespace mivaVel.Testing
         public void AttachTouchDevice(TouchDeviceBase device)
         {
             m_emulator.AttachTouchDevice(device);
+            StartTouches();
         }
 
         public void SetEmulateTouchDevice(EmulateTouchDevice device)
         {
             m_emulator.EmulateTouchDevice = device;
+            StartTouches();
+        }
+
+        /// <summary>
+        /// Touches are recorded, or played back, from the moment the input framework hands over
+        /// its first device.
+        /// </summary>
+        private void StartTouches()
+        {
+            if (m_touchesStarted)
+            {
+                return;
+            }
+
+            switch (m_state)
+            {
+                case TableManager.TestState.Record:
+                    m_touchesStarted = true;
+                    m_emulator.StartRecord(m_touchFile);
+                    break;
+
+                case TableManager.TestState.Play:
+                case TableManager.TestState.Update:
+                    m_touchesStarted = true;
+                    m_emulator.StartPlayback(m_touchFile);
+                    break;
+            }
         }
 
         /// <summary>
@@ -125,7 +150,11 @@ namespace mivaVel.Testing
         /// </summary>
         public void Close()
         {
-            m_emulator.Stop();
+            if (m_touchesStarted)
+            {
+                m_emulator.Stop();
+                m_touchesStarted = false;
+            }
 
             switch (m_state)
             {
