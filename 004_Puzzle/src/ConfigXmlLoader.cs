@@ -4,7 +4,6 @@ using mivaVel.Overlay;
 using mivaVel.Content;
 using System.Xml.Linq;
 using System.IO;
-using mivaVel.DataStructures;
 
 namespace Puzzle
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using mivaVel.Controls;
-using mivaVel.Controls.Ink;
 using System.Windows.Controls;
 using mivaVel.Input;
 using mivaVel.Table;
@@ -10,16 +9,7 @@ using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using mivaVel.Content;
-using mivaVel.Controls.VisualKeyboard;
-using mivaVel.PythonManager;
-using mivaVel.Html;
-using mivaVel.PdfManager;
-using mivaVel.Feedback;
-using mivaVel.Overlay.VideoOverlay;
-using mivaVel.DataStructures;
 using mivaVel.Overlay;
-using mivaVel.Fonts;
-using mivaVel.Stroke;
 
 namespace Puzzle
 {

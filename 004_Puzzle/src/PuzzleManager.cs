@@ -56,7 +56,7 @@ namespace Puzzle
       {
         // Only the file name is passed on, since ContentManager looks it up inside the app content
         // folder.
-        string filename = file.Substring(file.LastIndexOf(@"\") + 1);
+        string filename = Path.GetFileName(file);
         cm.LoadXml(filename);
       }
 
@@ -122,7 +122,9 @@ namespace Puzzle
 
       ContentManager cm = new ContentManager();
       cm.Loaded += new ContentEventHandler(Background_Loaded);
-      cm.LoadImage(null);
+      // The puzzle's own background, else the one config.xml names.
+      string background = m_Puzzles[m_CurrentPuzzle].Background;
+      cm.LoadImage(string.IsNullOrEmpty(background) ? loader.Background : background);
 
       // An unknown config name leaves the outline canvas unchanged, so the previous outline stays
       // visible.

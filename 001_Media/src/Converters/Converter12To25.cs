@@ -1,7 +1,6 @@
 using System;
 using mivaVel.ContentConverter;
 using System.Xml.Linq;
-using mivaVel.Utilities;
 
 namespace Converters
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using mivaVel.Overlay;
-using mivaVel.LicensingManager;
 
 namespace Media
 {

@@ -1,7 +1,5 @@
 using mivaVel.Controls;
 using mivaVel.Extensions;
-using mivaVel.NUI.BehaviorProvider;
-using mivaVel.NUI.Behaviors;
 using Media.Resources;
 using System;
 using System.Linq;

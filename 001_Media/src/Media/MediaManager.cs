@@ -116,6 +116,11 @@ namespace Media
     private Action m_docCamFetcher;
 
     /// <summary>
+    /// The running fetch, handed back to EndInvoke
+    /// </summary>
+    private IAsyncResult m_docCamFetchResult;
+
+    /// <summary>
     /// Dispatcher timer for repeating capturing
     /// </summary>
     private DispatcherTimer m_docCamChecker;
@@ -139,10 +144,10 @@ namespace Media
       // The canvas is pinned to the fixed presentation size so that the random placement and the
       // centred camera position below always use the same bounds.
       m_MediaCanvas = new Canvas();
-      m_MediaCanvas.MinWidth = PRESENTATION_WIDTH;
-      m_MediaCanvas.MinHeight = PRESENTATION_HEIGHT;
-      m_MediaCanvas.MaxWidth = PRESENTATION_WIDTH;
-      m_MediaCanvas.MaxHeight = PRESENTATION_HEIGHT;
+      m_MediaCanvas.MinWidth = WIDTH;
+      m_MediaCanvas.MinHeight = HEIGHT;
+      m_MediaCanvas.MaxWidth = WIDTH;
+      m_MediaCanvas.MaxHeight = HEIGHT;
       Children.Add(m_MediaCanvas);
       Loaded += new RoutedEventHandler(MediaManager_Loaded);
       Unloaded += new RoutedEventHandler(MediaManager_Unloaded);
@@ -187,7 +192,7 @@ namespace Media
       StopDocumentCameraFetch();
       // This relies on InitializeDocumentCamera having run; if Loaded returned early after a
       // failed conversion, the fetcher and the timer are still null here.
-      m_docCamFetcher.EndInvoke(null);
+      m_docCamFetcher.EndInvoke(m_docCamFetchResult);
       m_docCamChecker.Stop();
     }
 
@@ -249,8 +254,8 @@ namespace Media
       // The top-left corner is chosen so a 200 by 200 item stays inside the canvas; with a 1024 by
       // 768 presentation, X falls in 0..823 and Y in 0..567.
       var position = new Point(
-        TableManager.Random.Next((int)(PRESENTATION_WIDTH - TARGET_WIDTH)),
-        TableManager.Random.Next((int)(PRESENTATION_HEIGHT - TARGET_HEIGHT)));
+        TableManager.Random.Next((int)(WIDTH - TARGET_WIDTH)),
+        TableManager.Random.Next((int)(HEIGHT - TARGET_HEIGHT)));
       var size = new Size(TARGET_WIDTH, TARGET_HEIGHT);
       // Random.Next(100) gives 0..99, so the starting tilt is between -50 and 49 degrees.
       double angle = TableManager.Random.Next(ANGLE_RANDOM) - ANGLE_ADJUSTMENT;
@@ -291,7 +296,7 @@ namespace Media
         milestone.Attach(new MilestoneProperty("Image-Loading", model.FileName));
         milestone.Attach(new MilestoneProperty("Image-Position", position.ToString()));
         milestone.Attach(new MilestoneProperty("Image-Size", size.ToString()));
-        milestone.Attach(new MilestoneProperty("Image-Angle", angle));
+        milestone.Attach(new MilestoneProperty("Image-Angle", angle, 0));
         TableManager.TestManager.ProcessMilestone(milestone);
       }
       else if (model.FileName.EndsWith(".avi") ||
@@ -320,7 +325,7 @@ namespace Media
               failedMilestone.Attach(new MilestoneProperty("Video-Unsupportred", control.ToString()));
               failedMilestone.Attach(new MilestoneProperty("Video-Position", position.ToString()));
               failedMilestone.Attach(new MilestoneProperty("Video-Size", size.ToString()));
-              failedMilestone.Attach(new MilestoneProperty("Video-Angle", angle));
+              failedMilestone.Attach(new MilestoneProperty("Video-Angle", angle, 0));
               TableManager.TestManager.ProcessMilestone(failedMilestone);
             }
             else
@@ -348,7 +353,7 @@ namespace Media
         milestone.Attach(new MilestoneProperty("Video-Loading", model.FileName));
         milestone.Attach(new MilestoneProperty("Video-Position", position.ToString()));
         milestone.Attach(new MilestoneProperty("Video-Size", size.ToString()));
-        milestone.Attach(new MilestoneProperty("Video-Angle", angle));
+        milestone.Attach(new MilestoneProperty("Video-Angle", angle, 0));
         TableManager.TestManager.ProcessMilestone(milestone);
       }
     }
@@ -369,8 +374,8 @@ namespace Media
       milestone.Attach(new MilestoneProperty("Image-TransformX", image.TranslateTransform.X, TESTING_RESTPOSITION_TOLERANCE));
       milestone.Attach(new MilestoneProperty("Image-TransformY", image.TranslateTransform.Y, TESTING_RESTPOSITION_TOLERANCE));
       milestone.Attach(new MilestoneProperty("Image-Angle", image.RotateTransform.Angle, TESTING_RESTANGLE_TOLERANCE));
-      milestone.Attach(new MilestoneProperty("Image-ScaleX", image.ScaleTransform.ScaleX));
-      milestone.Attach(new MilestoneProperty("Image-ScaleY", image.ScaleTransform.ScaleY));
+      milestone.Attach(new MilestoneProperty("Image-ScaleX", image.ScaleTransform.ScaleX, 0));
+      milestone.Attach(new MilestoneProperty("Image-ScaleY", image.ScaleTransform.ScaleY, 0));
       TableManager.TestManager.ProcessMilestone(milestone);
     }
 
@@ -386,8 +391,8 @@ namespace Media
       milestone.Attach(new MilestoneProperty("Video-TransformX", video.TranslateTransform.X, TESTING_RESTPOSITION_TOLERANCE));
       milestone.Attach(new MilestoneProperty("Video-TransformY", video.TranslateTransform.Y, TESTING_RESTPOSITION_TOLERANCE));
       milestone.Attach(new MilestoneProperty("Video-Angle", video.RotateTransform.Angle, TESTING_RESTANGLE_TOLERANCE));
-      milestone.Attach(new MilestoneProperty("Video-ScaleX", video.ScaleTransform.ScaleX));
-      milestone.Attach(new MilestoneProperty("Video-ScaleY", video.ScaleTransform.ScaleY));
+      milestone.Attach(new MilestoneProperty("Video-ScaleX", video.ScaleTransform.ScaleX, 0));
+      milestone.Attach(new MilestoneProperty("Video-ScaleY", video.ScaleTransform.ScaleY, 0));
       TableManager.TestManager.ProcessMilestone(milestone);
     }
 
@@ -400,14 +405,14 @@ namespace Media
       if (m_docCamControl == null)
       {
         // Create Button
-        BitmapImage bmp = new BitmapImage(ImageLibrary.DocumentCamera.Button);
+        BitmapImage bmp = new BitmapImage(Resources.ImageLibrary.DocumentCamera.Button);
         m_docCamButton = new TouchImageButton(bmp, bmp.PixelWidth, bmp.PixelHeight);
         m_docCamButton.Click += OnDocumentCameraOpened;
         Main main = TableManager.RootControl as Main;
         // This assumes the root control is Main and that its corner dock panel already exists;
         // otherwise the cast yields null and this line throws.
         main.m_cornerDockPanel.Children.Insert(0, m_docCamButton);
-        CornerDockPanel.SetCornerDock(m_docCamButton, CornerDock.BottomRight, true);
+        CornerDockPanel.SetCornerDock(m_docCamButton, CornerDock.BottomRightCorner, true);
         // The button is scaled by both this manager's scale and the presentation recovery factors,
         // so it matches the scaled table content.
         m_docCamButton.SetScaleTransform(ScaleTransform.ScaleX * HorizontalRecovery, ScaleTransform.ScaleY * VerticalRecovery);
@@ -423,7 +428,7 @@ namespace Media
         Milestone milestone = new Milestone("Init-DocCam");
         milestone.Attach(new MilestoneProperty("DocCam-position", position.ToString()));
         milestone.Attach(new MilestoneProperty("DocCam-size", size.ToString()));
-        milestone.Attach(new MilestoneProperty("DocCam-angle", angle));
+        milestone.Attach(new MilestoneProperty("DocCam-angle", angle, 0));
         TableManager.TestManager.ProcessMilestone(milestone);
 
         m_docCamControl = new DraggableDocumentCamera(position, size, angle, m_Presentation, m_MinScale, m_MaxScale);
@@ -485,7 +490,7 @@ namespace Media
         m_docCamRefresh = true;
         m_docCamFetcher = new Action(DocumentCameraFetch);
         // BeginInvoke runs the loop on a thread-pool thread, so it never blocks the UI thread.
-        m_docCamFetcher.BeginInvoke(null, null);
+        m_docCamFetchResult = m_docCamFetcher.BeginInvoke(null, null);
       }
     }
 
@@ -592,7 +597,7 @@ namespace Media
       Milestone milestone = new Milestone("DocCam-Capture");
       milestone.Attach(new MilestoneProperty("Capture-position", position.ToString()));
       milestone.Attach(new MilestoneProperty("Capture-size", size.ToString()));
-      milestone.Attach(new MilestoneProperty("Capture-angle", angle));
+      milestone.Attach(new MilestoneProperty("Capture-angle", angle, 0));
       TableManager.TestManager.ProcessMilestone(milestone);
 
       // Hide Camera
