@@ -56,7 +56,7 @@ namespace Puzzle
       {
         // Only the file name is passed on, since ContentManager looks it up inside the app content
         // folder.
-        string filename = Path.GetFileName(file);
+        string filename = System.IO.Path.GetFileName(file);
         cm.LoadXml(filename);
       }
 

@@ -405,7 +405,7 @@ namespace Media
       if (m_docCamControl == null)
       {
         // Create Button
-        BitmapImage bmp = new BitmapImage(Resources.ImageLibrary.DocumentCamera.Button);
+        BitmapImage bmp = new BitmapImage(Media.Resources.ImageLibrary.DocumentCamera.Button);
         m_docCamButton = new TouchImageButton(bmp, bmp.PixelWidth, bmp.PixelHeight);
         m_docCamButton.Click += OnDocumentCameraOpened;
         Main main = TableManager.RootControl as Main;

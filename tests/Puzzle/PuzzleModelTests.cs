@@ -1,0 +1,75 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Puzzle;
+using Xunit;
+
+namespace Tests.Puzzle
+{
+    /// <summary>
+    /// A puzzle file as PuzzleManager reads it: a *.config in the content folder whose tangrams root
+    /// becomes a PuzzleModel. (The placement rule, PuzzleManager.CheckPosition/CheckAngle, lives in a
+    /// WPF control and is not reachable under Mono.)
+    /// </summary>
+    public class PuzzleModelTests
+    {
+        [Fact]
+        public void ConfigFileGivesPiecesTargetsAndBackground()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            string file = Path.Combine(Path.GetTempPath(), "fox-" + Guid.NewGuid().ToString("N") + ".config");
+            try
+            {
+                File.WriteAllText(file,
+                    "<tangrams><start Background=\"fox.png\">" +
+                    "<block X=\"10.5\" Y=\"20\" Angle=\"45\" Type=\"3\" />" +
+                    "<block Type=\"4\" Locked=\"1\" />" +
+                    "<block Locked=\"2\" />" +
+                    "</start><end>" +
+                    "<block X=\"300\" Y=\"200\" Angle=\"180\" Type=\"3\" />" +
+                    "<block Type=\"4\" Filled=\"1\" />" +
+                    "</end></tangrams>");
+
+                XElement root = XDocument.Load(file).Element("tangrams");
+                PuzzleModel model = new PuzzleModel(Path.GetFileName(file), root);
+
+                Assert.Equal(Path.GetFileName(file), model.ConfigFile);
+                Assert.Equal("fox.png", model.Background);
+
+                Assert.Equal(3, model.TangramModels.Count);
+                TangramModel piece = model.TangramModels[0];
+                Assert.Equal(new[] { 10.5, 20, 45 }, new[] { piece.StartX, piece.StartY, piece.StartAngle });
+                Assert.Equal(TangramType.Parallelogram, piece.TangramType);
+                Assert.False(piece.Locked);
+                Assert.Equal(TangramType.Square, model.TangramModels[1].TangramType);
+                Assert.True(model.TangramModels[1].Locked);
+                // Missing attributes give 0,0 at angle 0, a large triangle; only Locked="1" locks.
+                TangramModel bare = model.TangramModels[2];
+                Assert.Equal(new[] { 0.0, 0, 0 }, new[] { bare.StartX, bare.StartY, bare.StartAngle });
+                Assert.Equal(TangramType.LargeTriangle, bare.TangramType);
+                Assert.False(bare.Locked);
+
+                Assert.Equal(new[] { false, true }, model.TargetModels.Select(t => t.Filled));
+                TargetModel target = model.TargetModels[0];
+                Assert.Equal(new[] { 300.0, 200, 180 }, new[] { target.X, target.Y, target.Angle });
+                Assert.Equal(TangramType.Parallelogram, target.TangramType);
+            }
+            finally
+            {
+                File.Delete(file);
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AFileWithoutStartBackgroundOrEndIsRefused()
+        {
+            Assert.Throws<NullReferenceException>(() => new PuzzleModel("a.config", XElement.Parse("<tangrams><end /></tangrams>")));
+            Assert.Throws<NullReferenceException>(() => new PuzzleModel("a.config", XElement.Parse("<tangrams><start><block /></start><end /></tangrams>")));
+            Assert.Throws<NullReferenceException>(() => new PuzzleModel("a.config", XElement.Parse("<tangrams><start Background=\"b.png\" /></tangrams>")));
+        }
+    }
+}
