@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using mivaVel.Content;
 using Puzzle;
 using Xunit;
 
@@ -61,6 +62,38 @@ namespace Tests.Puzzle
             {
                 File.Delete(file);
                 CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void LoadXmlHandsEachFileToTheHandlerSubscribedWhenItIsCalled()
+        {
+            // PuzzleManager_Loaded swaps handlers between config.xml and the puzzle files and builds
+            // the first round right after, so each LoadXml must raise Loaded before it returns.
+            string dir = Path.Combine(Path.GetTempPath(), "puzzle-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "config.xml"), "<TableApplication name=\"Puzzle\" background=\"bg.png\" />");
+                File.WriteAllText(Path.Combine(dir, "fox.config"), "<tangrams><start Background=\"fox.png\" /><end /></tangrams>");
+                XDocument config = null;
+                PuzzleModel puzzle = null;
+                ContentEventHandler onConfig = (s, e) => config = e.Content as XDocument;
+                ContentEventHandler onPuzzle = (s, e) => puzzle = new PuzzleModel(e.ContentFileName, ((XDocument)e.Content).Element("tangrams"));
+
+                ContentManager cm = new ContentManager();
+                cm.Loaded += onConfig;
+                Assert.True(cm.LoadXml(Path.Combine(dir, "config.xml")));
+                cm.Loaded -= onConfig;
+                cm.Loaded += onPuzzle;
+                Assert.True(cm.LoadXml(Path.Combine(dir, "fox.config")));
+
+                Assert.Equal("Puzzle", config.Root.Attribute("name").Value);
+                Assert.Equal("fox.png", puzzle.Background);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
             }
         }
 

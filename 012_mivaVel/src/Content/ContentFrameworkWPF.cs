@@ -12,8 +12,8 @@ using mivaVel.Table;
 namespace mivaVel.Content
 {
     /// <summary>
-    /// Loads content from the app's folder under the table content directory. Each load finishes
-    /// on the dispatcher of the thread that created the framework, after the Load call has
+    /// Loads content from the app's folder under the table content directory. Each load but XML's
+    /// finishes on the dispatcher of the thread that created the framework, after the Load call has
     /// returned, and raises Loaded with the content (BitmapImage, MediaElement, XDocument, string
     /// or the deserialized object) or with the error.
     /// </summary>
@@ -37,25 +37,21 @@ namespace mivaVel.Content
         }
 
         /// <summary>
-        /// Queues the load; a missing name is refused at once, a missing file is reported through
-        /// Loaded with its error.
+        /// Queues the load (XML is read at once: Loaded is raised before LoadXml returns, as
+        /// Puzzle relies on); a missing name or file is reported through Loaded with its error, so
+        /// Background_Loaded falls back to the default background.
         /// </summary>
-        private bool Load(string fileName, Func<string, object> load)
+        private bool Load(string fileName, Func<string, object> load, bool inline = false)
         {
-            if (string.IsNullOrEmpty(fileName))
-            {
-                return false;
-            }
-
-            string path = GetPath(fileName);
-            bool exists = File.Exists(path);
-            m_dispatcher.BeginInvoke(new Action(() =>
+            string path = string.IsNullOrEmpty(fileName) ? null : GetPath(fileName);
+            bool exists = path != null && File.Exists(path);
+            Action finish = () =>
             {
                 object content = null;
                 Exception error = null;
                 try
                 {
-                    if (!File.Exists(path))
+                    if (path == null || !File.Exists(path))
                     {
                         throw new FileNotFoundException("Content file not found", path);
                     }
@@ -69,7 +65,11 @@ namespace mivaVel.Content
                     error = e;
                 }
                 OnLoaded(new ContentEventArgs(content, fileName, error, false));
-            }));
+            };
+            if (inline)
+                finish();
+            else
+                m_dispatcher.BeginInvoke(finish);
             return exists;
         }
 
@@ -99,7 +99,7 @@ namespace mivaVel.Content
 
         public override bool LoadXml(string fileName)
         {
-            return Load(fileName, path => XDocument.Load(path));
+            return Load(fileName, path => XDocument.Load(path), true);
         }
 
         public override bool LoadText(string fileName)
