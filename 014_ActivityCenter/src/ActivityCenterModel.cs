@@ -38,7 +38,8 @@ namespace ActivityCenter
             ActivityCenterModel.m_debug = true;
         }
         
-        private ApplicationSwitcherWindow m_window;
+        // Held as object (and cast on read) so the model loads where WPF is absent.
+        private object m_window;
     	
         public event EventHandler WindowLoaded;
 
@@ -66,17 +67,17 @@ namespace ActivityCenter
         }
 
         public ApplicationSwitcherWindow Window{ 
-            get { return m_window;}
+            get { return (ApplicationSwitcherWindow)m_window;}
             set {
                 m_window = value;
 
                 // Loaded has already fired for a window that is loaded, so WindowLoaded is raised
                 // at once. Otherwise it would never be raised.
-                if (m_window.IsLoaded) {
+                if (value.IsLoaded) {
                     OnWindowLoaded(this, new RoutedEventArgs());
                 } else {
                     // Not loaded yet, so wait for it to be loaded.
-                    m_window.Loaded += OnWindowLoaded;
+                    value.Loaded += OnWindowLoaded;
                 }            
             
             }
