@@ -20,7 +20,7 @@ namespace Tests.Online
     /// <summary>
     /// The content exchange stand-in on a free 127.0.0.1 port, named in the registry and handed to the
     /// client as the shell's window does (QueryBuilder.OverwriteExchangeAddress(Registry.ZALVINEXServer)),
-    /// with the search filters a teacher saved (en_US, Mathematics, Grade 4).
+    /// with the search filters a teacher saved (en_US, Mathematics, Grade 3).
     /// </summary>
     public class Exchange : IDisposable
     {
@@ -33,7 +33,7 @@ namespace Tests.Online
             Microsoft.Win32.Registry.SetValue(Registry.SMARTTableRegistryKey, "DownloadQueryResponseTimeout", "2");
             Registry.DefaultQueryLocales = new[] { "en_US" };
             Registry.DefaultQuerySubjects = new[] { "math" };
-            Registry.DefaultQueryGrades = new[] { "grade4" };
+            Registry.DefaultQueryGrades = new[] { "grade3" };
             QueryBuilder.OverwriteExchangeAddress(Registry.ZALVINEXServer);
         }
 
@@ -120,7 +120,7 @@ namespace Tests.Online
             Assert.Equal(new[] { "Mathematics", "Science", "Language Arts" }, filter.Subjects.Select(s => s.DisplayName));
             Assert.Equal(new[] { "grade1", "grade2", "grade3", "grade4" }, filter.Grades.Select(g => g.CodeName));
             Assert.Equal("math", filter.Subjects.Single(s => s.IsSelected).CodeName);
-            Assert.Equal("grade4", filter.Grades.Single(g => g.IsSelected).CodeName);
+            Assert.Equal("grade3", filter.Grades.Single(g => g.IsSelected).CodeName);
         }
 
         [Fact]
@@ -181,7 +181,9 @@ namespace Tests.Online
             download.TargetPath = Path.GetTempPath();
             List<DownloadHandler.ProgressEventArgs> reports = Run(download);
 
-            Assert.True(reports.Last().IsFinished);
+            // (the test's synchronization context may hand reports on out of order)
+            Assert.Contains(reports, r => r.IsFinished);
+            Assert.DoesNotContain(reports, r => r.IsError);
             Assert.Contains(reports, r => !r.IsFinished && r.DownloadedPercent > 0 && r.DownloadedPercent < 100);
             Assert.Equal(item.fileName, download.OriginalName);
             Assert.Equal(item.fileSize, new FileInfo(download.OutputFilename).Length);
