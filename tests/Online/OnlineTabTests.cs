@@ -199,6 +199,12 @@ namespace Tests.Online
             Assert.Equal("Fractions Pizza", pack.Title);
             Assert.True(File.Exists(Path.Combine(ContentInstall.Archives, pack.Name, "Home", "Background.jpg")));
             File.Delete(download.OutputFilename);
+
+            // Open (Item.OnOpenActivity): the pack becomes the current content; it needs no activity.
+            Directory.CreateDirectory(Path.GetDirectoryName(FileSystem.ContentDirectory)); // the install's Content folder
+            Assert.True(library.RetrieveContentPack(id, FileSystem.ContentDirectory));
+            Assert.True(File.Exists(Path.Combine(FileSystem.ContentDirectory, "Home", "Background.jpg")));
+            Assert.True(string.IsNullOrEmpty(new Shell::ActivityCenter.LocalContent.Models.ContentSyncModel().GetMissingApplicationsMessage(FileSystem.ContentDirectory)));
         }
 
         [Fact]
