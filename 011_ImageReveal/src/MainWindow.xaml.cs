@@ -16,6 +16,7 @@ using System.Windows.Threading;
 using mivaVel.Table;
 using mivaVel.Testing;
 using System.Xml.Linq;
+using Utilities = mivaVel.Table.Utilities;
 
 
 namespace ImageReveal
@@ -114,7 +115,7 @@ namespace ImageReveal
 
             // Create the Close Button
             m_button = new CornerCloseButton();
-            m_button.StartingDock = CornerDock.UpperRight;
+            m_button.StartingDock = CornerDock.TopRightCorner;
             m_corner.Children.Add(m_button);
 
             LayoutRoot.Children.Add(m_corner);
@@ -436,7 +437,7 @@ namespace ImageReveal
 
                 if (introText != string.Empty || introAudio != string.Empty)
                 {
-                    TableManager.PlayInstruction(introText, mivaVel.Overlay.AudioMode.TextToSpeechAndAudio, introAudio);
+                    TableManager.PlayInstruction(introText, mivaVel.Overlay.AudioMode.File, introAudio);
                 }
 
                 var milestone = new Milestone("LoadInstructionsConfig");
@@ -846,7 +847,7 @@ namespace ImageReveal
             {
                 GlobalVariables.audioContents = new string[3];
                 GlobalVariables.audioModes = new mivaVel.Overlay.AudioMode[3];
-                qw.AudioMode = mivaVel.Overlay.AudioMode.NoAudio;
+                qw.AudioMode = mivaVel.Overlay.AudioMode.None;
                 XPathDocument answersDoc = new XPathDocument(contentDir + selectedFile);
                 XPathNavigator navigator = answersDoc.CreateNavigator();
                 XmlNamespaceManager ns = new XmlNamespaceManager(navigator.NameTable);
@@ -871,7 +872,7 @@ namespace ImageReveal
                     qw.AudioMode = (mivaVel.Overlay.AudioMode)Enum.Parse(typeof(mivaVel.Overlay.AudioMode), questionAudioMode, true);
                     qw.AudioContent = qtn.GetAttribute(kAudioContent, ns.DefaultNamespace);
                 }
-                if (qw.AudioMode != mivaVel.Overlay.AudioMode.NoAudio)
+                if (qw.AudioMode != mivaVel.Overlay.AudioMode.None)
                 {
                     TableManager.PlayAudio(qw.AudioMode, qw.AudioContent, null);
                 }
@@ -945,7 +946,7 @@ namespace ImageReveal
 
         /// <summary>
         /// Fills audioModes and audioContents for answers A, B and C from three consecutive sibling
-        /// elements. A sibling without an audio mode leaves NoAudio. If the siblings run out,
+        /// elements. A sibling without an audio mode leaves None. If the siblings run out,
         /// MoveToNext stays on the last node, so its values are read again.
         /// </summary>
         private void SetAudioModeAndContent(XPathNavigator navigator, XmlNamespaceManager ns)
@@ -953,7 +954,7 @@ namespace ImageReveal
             string modeStr;
             for (int i = 0; i < 3; i++)
             {
-                GlobalVariables.audioModes[i] = mivaVel.Overlay.AudioMode.NoAudio;
+                GlobalVariables.audioModes[i] = mivaVel.Overlay.AudioMode.None;
                 modeStr = navigator.GetAttribute(kAudioMode, ns.DefaultNamespace);
                 if (modeStr != "")
                 {
@@ -1052,14 +1053,14 @@ namespace ImageReveal
                     string questionAudioMode = answerNode.GetAttribute(kAudioMode, ns.DefaultNamespace);
                     if (questionAudioMode == "")
                     {
-                        qw.AudioMode = mivaVel.Overlay.AudioMode.NoAudio;
+                        qw.AudioMode = mivaVel.Overlay.AudioMode.None;
                     }
                     else
                     {
                         qw.AudioMode = (mivaVel.Overlay.AudioMode)Enum.Parse(typeof(mivaVel.Overlay.AudioMode), questionAudioMode, true);
                         qw.AudioContent = answerNode.GetAttribute(kAudioContent, ns.DefaultNamespace);
                     }
-                    if (qw.AudioMode != mivaVel.Overlay.AudioMode.NoAudio)
+                    if (qw.AudioMode != mivaVel.Overlay.AudioMode.None)
                     {
                         TableManager.PlayAudio(qw.AudioMode, qw.AudioContent);
                     }
@@ -1368,9 +1369,9 @@ namespace ImageReveal
                             }
                             // The spoken compliment follows the current question's audio mode. A
                             // silent question gets a silent compliment.
-                            if (qw.AudioMode != mivaVel.Overlay.AudioMode.NoAudio)
+                            if (qw.AudioMode != mivaVel.Overlay.AudioMode.None)
                             {
-                                TableManager.PlayAudio(mivaVel.Overlay.AudioMode.TextToSpeech, kComplimentText);
+                                TableManager.PlayAudio(mivaVel.Overlay.AudioMode.Speak, kComplimentText);
                             }
                         }
                     }
@@ -1422,9 +1423,9 @@ namespace ImageReveal
                                     msgCloseTimer.Interval = new TimeSpan(0, 0, 4);
                                     msgCloseTimer.Start();
                                 }
-                                if (qw.AudioMode != mivaVel.Overlay.AudioMode.NoAudio)
+                                if (qw.AudioMode != mivaVel.Overlay.AudioMode.None)
                                 {
-                                    TableManager.PlayAudio(mivaVel.Overlay.AudioMode.TextToSpeech, kTryAgainText);
+                                    TableManager.PlayAudio(mivaVel.Overlay.AudioMode.Speak, kTryAgainText);
                                 }
                             }
                         }
@@ -1711,7 +1712,6 @@ namespace ImageReveal
             this.solvingImage = false;
             this.subjectQuestionsUsed = new List<SubjectQuestion>();
             this.solvedSquares = 0;
-            this.availableSpots = 0;
             LoadHiddenImage();
             LoadSubjects();
             //Used to limit the number of Players to 4.

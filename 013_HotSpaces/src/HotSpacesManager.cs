@@ -8,7 +8,6 @@ using mivaVel.Content;
 using System.Windows;
 using mivaVel.Table;
 using HotSpaces.Resources;
-using mivaVel.Tools;
 using mivaVel.Input;
 using mivaVel;
 using mivaVel.Preview;

@@ -4,7 +4,6 @@ using System.Windows.Media;
 using System.Windows;
 using mivaVel.Content;
 using System.Windows.Media.Imaging;
-using mivaVel.Tools;
 using mivaVel.Input;
 using System;
 using mivaVel.Resources;

@@ -70,6 +70,7 @@ namespace HotSpaces
             m_OutlineStoryboard = new Storyboard();
             m_GlowStoryboard = new Storyboard();
             m_ScaleTransform = new ScaleTransform();
+            LayoutTransform = m_ScaleTransform;
             Loaded += new RoutedEventHandler(RegionControl_Loaded);
         }
 
