@@ -121,8 +121,8 @@ namespace HotSpots
             // start of (136.6,148.8).
             if (distance <= HotSpots.HotSpotsManager.ANSWER_DISTANCE_THRESHOLD)
             {
-                double dX = m_End.X - m_Start.X;
-                double dY = m_End.Y - m_Start.Y;
+                double dX = m_Start.X - m_End.X;
+                double dY = m_Start.Y - m_End.Y;
                 // When start equals end the distance is zero and the scale is infinite, which
                 // makes the new start non-finite.
                 double scale = (HotSpots.HotSpotsManager.ANSWER_DISTANCE_THRESHOLD + 1) / distance;

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests write through the log file helper (Logger, internal).
+[assembly: InternalsVisibleTo("Tests")]
