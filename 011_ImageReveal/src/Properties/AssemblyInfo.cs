@@ -1,4 +1,0 @@
-using System.Runtime.CompilerServices;
-
-// The tests write through the log file helper (Logger, internal).
-[assembly: InternalsVisibleTo("Tests")]
