@@ -1,3 +1,4 @@
+extern alias Shell;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -8,7 +9,7 @@ using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
-using ActivityCenter.PelvaVia;
+using Shell::ActivityCenter.PelvaVia;
 using Xunit;
 
 namespace Tests.Speech
