@@ -83,6 +83,16 @@ namespace Tests.Shell
         }
     }
 
+    /// <summary>
+    /// Mono's WCF, having matched a client endpoint by its contract's ConfigurationName, looks that name up again among the
+    /// types of each loaded assembly and fails on the shell's (its WPF types don't load here). This assembly, loaded first in
+    /// the shell's domain, holds the name, so the lookup ends here.
+    /// </summary>
+    [System.ServiceModel.ServiceContract(ConfigurationName = "PelvaVia.ITTSService")]
+    internal interface SpeechContractName
+    {
+    }
+
     /// <summary>The shell's side, in its domain: a UI thread that creates the dispatcher, and an activity's overlay client.</summary>
     public sealed class InShell : MarshalByRefObject
     {
