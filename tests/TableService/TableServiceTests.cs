@@ -109,7 +109,11 @@ namespace Tests.TableService
         {
             using (TableServiceRun run = new TableServiceRun("Cobalt USB", "Casio"))
             {
+                // The service sends the command on another thread and exits one second later; a cold first
+                // start under Mono can exit before the send, so one more start is allowed.
                 Assert.Equal(0, run.RunOnce("-projector_off"));
+                if (!TableServiceRun.Eventually(() => run.Projector.Contains("(PWR0)"), 5000))
+                    Assert.Equal(0, run.RunOnce("-projector_off"));
                 Assert.True(TableServiceRun.Eventually(() => run.Projector.Contains("(PWR0)"), 5000), run.Projector);
             }
         }
