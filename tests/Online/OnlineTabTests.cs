@@ -95,20 +95,6 @@ namespace Tests.Online
             return Search(builder).results.Single();
         }
 
-        private static List<DownloadHandler.ProgressEventArgs> Run(DownloadHandler handler)
-        {
-            List<DownloadHandler.ProgressEventArgs> reports = new List<DownloadHandler.ProgressEventArgs>();
-            ManualResetEvent done = new ManualResetEvent(false);
-            handler.ProgressUpdated += (o, e) =>
-            {
-                lock (reports) reports.Add(e);
-                if (e.IsFinished || e.IsError) done.Set();
-            };
-            handler.Go();
-            Assert.True(done.WaitOne(20000), "the download neither finished nor failed");
-            return reports;
-        }
-
         [Fact]
         public void FilterListsLoadFromTheServerWithTheSavedDefaultsSelected()
         {
@@ -179,7 +165,7 @@ namespace Tests.Online
             download.CancelTimeout = Registry.Download.CancelTimeout;
             download.URL = Uri.UnescapeDataString(item.downloadLocation);
             download.TargetPath = Path.GetTempPath();
-            List<DownloadHandler.ProgressEventArgs> reports = Run(download);
+            List<DownloadHandler.ProgressEventArgs> reports = Tests.Shell.DownloadHandlerTests.Run(download);
 
             // (the test's synchronization context may hand reports on out of order)
             Assert.Contains(reports, r => r.IsFinished);

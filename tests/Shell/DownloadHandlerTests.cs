@@ -57,7 +57,7 @@ namespace Tests.Shell
             m_listener.Close();
         }
 
-        private List<DownloadHandler.ProgressEventArgs> Run(DownloadHandler handler)
+        internal static List<DownloadHandler.ProgressEventArgs> Run(DownloadHandler handler)
         {
             List<DownloadHandler.ProgressEventArgs> reports = new List<DownloadHandler.ProgressEventArgs>();
             ManualResetEvent done = new ManualResetEvent(false);
