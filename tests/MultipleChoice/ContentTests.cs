@@ -81,9 +81,11 @@ namespace Tests.MultipleChoice
             Assert.Equal(new[] { "6", "2", "4" }, first.AnswerModels.Select(a => a.Text));
             Assert.Equal(new[] { false, false, true }, first.AnswerModels.Select(a => a.Correct));
 
-            // Decoys take the place of the other answers; the first-wins rule is kept.
+            // Decoys take the place of the other answers. The 2.5 player has no first-wins rule:
+            // the converter writes no rules attribute and the activity plays as all-must-agree.
             ActivityModel apple = fruit.Single();
-            Assert.Equal(ActivityRules.FirstWins, apple.Rules);
+            Assert.DoesNotContain("firstwins", config.ToString());
+            Assert.Equal(ActivityRules.AllMustAgree, apple.Rules);
             Assert.True(apple.CorrectRequired);
             Assert.Equal(QuestionAnchor.Bottom, apple.QuestionModel.Anchor);
             Assert.Equal(new[] { "pear", null, "apple" }, apple.AnswerModels.Select(a => a.Text));
@@ -107,7 +109,8 @@ namespace Tests.MultipleChoice
             Assert.True(Convert());
 
             ContentLoader loader = new ContentLoader(XDocument.Load(m_dir + "config.xml"));
-            Assert.Equal(new[] { ActivityRules.MajorityRules, ActivityRules.AllMustAgree, ActivityRules.FirstWins },
+            // The player knows no first-wins rule: that activity keeps the default, all-must-agree.
+            Assert.Equal(new[] { ActivityRules.MajorityRules, ActivityRules.AllMustAgree, ActivityRules.AllMustAgree },
                 loader.ActivityModels.Select(a => a.Rules).ToArray());
             Assert.True(loader.ActivityModels[0].AnswerModels.Single().Correct);
         }

@@ -10,7 +10,6 @@ namespace MultipleChoice
     {
         MajorityRules,
         AllMustAgree,
-        FirstWins,
     }
 
     public enum AnswerPanelOrientation
@@ -43,7 +42,6 @@ namespace MultipleChoice
         private const string RULES = "rules";
         private const string ALL_MUST_AGREE = "allmustagree";
         private const string MAJORITY_RULES = "majorityrules";
-        private const string FIRST_WINS = "firstwins";
         private const string CORRECT_REQUIRED = "correctrequired";
         private const string TRUE = "true";
         private const string QUESTION = "question";
@@ -112,10 +110,6 @@ namespace MultipleChoice
                 if (rule.Value == MAJORITY_RULES)
                 {
                     m_Rules = ActivityRules.MajorityRules;
-                }
-                if (rule.Value == FIRST_WINS)
-                {
-                    m_Rules = ActivityRules.FirstWins;
                 }
             }
 

@@ -441,11 +441,6 @@ namespace MultipleChoice
 
                 OnCompletion(winner.Correct);
             }
-            //the answer placed first decides
-            else if (m_ActivityModels[m_CurrentActivity].Rules == ActivityRules.FirstWins)
-            {
-                OnCompletion(m_SelectedAnswers.First().Correct);
-            }
 
             TableManager.TestManager.ProcessMilestone(checkAnswers);
         }

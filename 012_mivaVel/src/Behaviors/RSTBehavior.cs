@@ -21,7 +21,7 @@ namespace mivaVel.Behaviors
         private bool m_bIsRotateEnabled = true;
         private bool m_bIsScaleEnabled = true;
         private bool m_bIsTranslateEnabled = true;
-        private bool m_bIsZoomSnapBackEnabled = true;
+        private bool m_bIsZoomSnapBackEnabled = false;
         private Point m_originalScale = new Point(1.0, 1.0);
 
         private FrameworkElement m_element;

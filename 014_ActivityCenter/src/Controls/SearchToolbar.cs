@@ -29,7 +29,7 @@ namespace ActivityCenter.Controls
 
         public SearchToolbarButton BackButton { get; private set; }
         public SearchToolbarButton NewFolderButton { get; private set; }
-        public Button FilterButton { get; private set; }
+        public TouchButton FilterButton { get; private set; }
         public TextBlock FolderName { get; private set; }
         public Rectangle VerticalSeparator { get; private set; }
         public ColumnDefinition SearchExprCol { get; private set; }
@@ -77,7 +77,7 @@ namespace ActivityCenter.Controls
             m_filterArrow.Margin = new Thickness(5, 0, 0, 0);
             filterContent.Children.Add(m_filterText);
             filterContent.Children.Add(m_filterArrow);
-            FilterButton = new Button();
+            FilterButton = new TouchButton();
             FilterButton.Content = filterContent;
             FilterButton.Margin = new Thickness(5, 4, 5, 4);
             FilterButton.Click += delegate { if (SearchFilterClick != null) SearchFilterClick(this, EventArgs.Empty); };

@@ -19,7 +19,6 @@ namespace Converters.Models.Version11To12
         private const string RULES = "rules";
         private const string ALL_MUST_AGREE = "allmustagree";
         private const string MAJORITY_RULES = "majorityrules";
-        private const string FIRST_WINS = "firstwins";
         private const string CORRECT_REQUIRED = "correctrequired";
         private const string TRUE = "true";
         private const string FALSE = "false";
@@ -157,6 +156,7 @@ namespace Converters.Models.Version11To12
                 XAttribute feedback = new XAttribute(FEEDBACK, m_Feedback);
                 activity.Add(feedback);
             }
+            // FirstWins writes no rules attribute, so a reader falls back to its own default.
             if (m_Rules == Rules.AllMustAgree)
             {
                 XAttribute rules = new XAttribute(RULES, ALL_MUST_AGREE);
@@ -165,11 +165,6 @@ namespace Converters.Models.Version11To12
             else if (m_Rules == Rules.MajorityRules)
             {
                 XAttribute rules = new XAttribute(RULES, MAJORITY_RULES);
-                activity.Add(rules);
-            }
-            else if (m_Rules == Rules.FirstWins)
-            {
-                XAttribute rules = new XAttribute(RULES, FIRST_WINS);
                 activity.Add(rules);
             }
             if (m_CorrectRequired)
