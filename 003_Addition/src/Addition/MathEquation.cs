@@ -62,7 +62,12 @@ namespace Addition
             if (answer == 0)
             {
                 // Guarantees a nonzero answer the pieces can make when no piece was kept.
-                answer = denominations[TableManager.Random.Next(denominations.Count)].Value;
+                List<DenominationModel> available = denominations.FindAll(d => d.Count > 0);
+                if (available.Count == 0)
+                {
+                    return randomEquation;
+                }
+                answer = available[TableManager.Random.Next(available.Count)].Value;
             }
 
             // The operator must be set before the operands, because each operand setter recomputes
