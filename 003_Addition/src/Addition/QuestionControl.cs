@@ -71,6 +71,7 @@ namespace Addition
         {
             m_ActivityType = type;
             m_ScaleTransform = new System.Windows.Media.ScaleTransform();
+            LayoutTransform = m_ScaleTransform;
             // An ArgumentException from the CultureInfo constructor, thrown for a culture name the
             // system does not recognise, is swallowed so the control still builds and falls back
             // to the thread culture.
