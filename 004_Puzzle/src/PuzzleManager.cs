@@ -60,9 +60,9 @@ namespace Puzzle
         cm.LoadXml(filename);
       }
 
-      // This relies on config.xml having loaded as XML; otherwise loader is still null at this
+      // Instructions play only if config.xml loaded as XML; otherwise loader is still null at this
       // point.
-      if (!string.IsNullOrEmpty(loader.InstructionsText) || loader.InstructionsAudioMode != AudioMode.None)
+      if (loader != null && (!string.IsNullOrEmpty(loader.InstructionsText) || loader.InstructionsAudioMode != AudioMode.None))
       {
         TableManager.PlayInstruction(loader.InstructionsText, loader.InstructionsAudioMode, loader.InstructionsAudioContent);
       }
@@ -124,7 +124,7 @@ namespace Puzzle
       cm.Loaded += new ContentEventHandler(Background_Loaded);
       // The puzzle's own background, else the one config.xml names.
       string background = m_Puzzles[m_CurrentPuzzle].Background;
-      cm.LoadImage(string.IsNullOrEmpty(background) ? loader.Background : background);
+      cm.LoadImage(string.IsNullOrEmpty(background) && loader != null ? loader.Background : background);
 
       // An unknown config name leaves the outline canvas unchanged, so the previous outline stays
       // visible.
@@ -223,6 +223,7 @@ namespace Puzzle
           points.Add(new Point(472, 253));
           break;
         default:
+          foreach (Tangram old in m_BgShape.Children.OfType<Tangram>().ToList()) { m_BgShape.Children.Remove(old); }
           return;
       }
       shape.Points = points;
