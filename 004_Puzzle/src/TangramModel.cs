@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 
 namespace Puzzle
 {
@@ -50,19 +51,19 @@ namespace Puzzle
             XAttribute a = root.Attribute("X");
             if (a != null)
             {
-                // The number is parsed with the current culture, so the decimal separator in the
-                // file must match the machine. A malformed value throws FormatException.
-                m_StartX = double.Parse(a.Value);
+                // The number is parsed with the invariant culture, so the file uses a dot as the
+                // decimal separator on every machine. A malformed value throws FormatException.
+                m_StartX = double.Parse(a.Value, CultureInfo.InvariantCulture);
             }
             a = root.Attribute("Y");
             if (a != null)
             {
-                m_StartY = double.Parse(a.Value);
+                m_StartY = double.Parse(a.Value, CultureInfo.InvariantCulture);
             }
             a = root.Attribute("Angle");
             if (a != null)
             {
-                m_StartAngle = double.Parse(a.Value);
+                m_StartAngle = double.Parse(a.Value, CultureInfo.InvariantCulture);
             }
             a = root.Attribute("Type");
             if (a != null)
