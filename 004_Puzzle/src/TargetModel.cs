@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace Puzzle
@@ -35,17 +36,17 @@ namespace Puzzle
             XAttribute a = root.Attribute("X");
             if (a != null)
             {
-                m_X = double.Parse(a.Value);
+                m_X = double.Parse(a.Value, CultureInfo.InvariantCulture);
             }
             a = root.Attribute("Y");
             if (a != null)
             {
-                m_Y = double.Parse(a.Value);
+                m_Y = double.Parse(a.Value, CultureInfo.InvariantCulture);
             }
             a = root.Attribute("Angle");
             if (a != null)
             {
-                m_Angle = double.Parse(a.Value);
+                m_Angle = double.Parse(a.Value, CultureInfo.InvariantCulture);
             }
             a = root.Attribute("Type");
             if (a != null)
