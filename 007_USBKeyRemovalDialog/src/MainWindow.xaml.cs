@@ -112,9 +112,13 @@ namespace USBKeyRemovalDialog
         Show();
         Focus();
         // The helper's exit code becomes this program's exit code.
-        p.WaitForExit();
-        int exitCode = p.ExitCode;
-        Environment.Exit(exitCode);
+        p.Exited += (s, e) =>
+        {
+          p.WaitForExit();
+          int exitCode = p.ExitCode;
+          Environment.Exit(exitCode);
+        };
+        p.EnableRaisingEvents = true;
       }
       else
       {
