@@ -431,9 +431,13 @@ namespace Notebook
 
 		void m_NotebookInstance_Exited(object sender, EventArgs e)
 		{
-			m_NotebookInstance.Dispose();
+			Process exitedInstance = (Process)sender;
+			exitedInstance.Dispose();
 			// Clearing the instance allows the next selection to start a lesson.
-			m_NotebookInstance = null;
+			if (Interlocked.CompareExchange(ref m_NotebookInstance, null, exitedInstance) != exitedInstance)
+			{
+				return;
+			}
 			Win32.RestoreScreenOrientation();
 			Win32.MoveCursorOffScreen();
 		}
