@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using System.Xml.Linq;
+using System.Globalization;
 
 using System.Windows;
 using System.Windows.Controls;
@@ -214,11 +215,11 @@ namespace AdditionPlus
             XElement xAnswer = questionElement.Element("answerFloat");
             if (xAnswer != null)
             {
-                // If the value is not a whole number, Convert throws and the answer stays 0, so a
+                // If the value is not a number, Convert throws and the answer stays 0, so a
                 // total of 0 would count as correct.
                 m_iCorrectAnswer = 0; //Default
 
-                try { m_iCorrectAnswer = Convert.ToInt32(xAnswer.Value); }
+                try { m_iCorrectAnswer = Convert.ToInt32(Convert.ToDouble(xAnswer.Value, CultureInfo.InvariantCulture)); }
                 catch { }
             }
 
