@@ -1720,6 +1720,15 @@ namespace ImageReveal
             {
                 totalLearners = 4;
             }
+            AnswerButtons2.Visibility = Visibility.Visible;
+            AnswerButtons3.Visibility = Visibility.Visible;
+            AnswerButtons4.Visibility = Visibility.Visible;
+            LoadNotePad2.Visibility = Visibility.Visible;
+            LoadNotePad3.Visibility = Visibility.Visible;
+            LoadNotePad4.Visibility = Visibility.Visible;
+            SolveImage2.Visibility = Visibility.Visible;
+            SolveImage3.Visibility = Visibility.Visible;
+            SolveImage4.Visibility = Visibility.Visible;
             ObjectsVisibilityBasedonPlayers();
         }
 
