@@ -85,13 +85,18 @@ namespace mivaVel.Behaviors
             {
                 UIElement parent = m_element.Parent as UIElement;
 
-                // After a reparent, one event is skipped because positions in the old and new
-                // parent are not comparable. m_previousParent is set only here, so while it is
-                // still null this check never triggers.
+                // After a reparent, one event is skipped and the previous position cleared,
+                // because positions in the old and new parent are not comparable.
                 if (null != m_previousParent && parent != m_previousParent)
                 {
                     m_previousParent = parent;
+                    m_dPreviousPositionX = null;
+                    m_dPreviousPositionY = null;
                     parent = null;
+                }
+                else
+                {
+                    m_previousParent = parent;
                 }
 
                 if (null == parent)
