@@ -353,9 +353,8 @@ namespace mivaVel.Behaviors
             {
                 if (m_bIsRotateEnabled)
                 {
-                    // Only positive angle steps reach MinFlickAngle, so a counter-clockwise flick
-                    // is never continued.
-                    if (m_dFlickAngle >= MinFlickAngle)
+                    // Angle steps of at least MinFlickAngle in either direction are continued.
+                    if (Math.Abs(m_dFlickAngle.Value) >= MinFlickAngle)
                     {
                         double dAngle = this.AssociatedObject.RotateTransform.Angle + m_dFlickAngle.Value * RotateSpeed;
                         this.AssociatedObject.AnimateRotate(
@@ -386,7 +385,7 @@ namespace mivaVel.Behaviors
             }
             else if (m_dFlickAngle.HasValue && m_dFlickVectorX.HasValue && m_dFlickVectorY.HasValue)
             {
-                if (m_bIsRotateEnabled && m_dFlickAngle >= MinFlickAngle)
+                if (m_bIsRotateEnabled && Math.Abs(m_dFlickAngle.Value) >= MinFlickAngle)
                 {
                     double dLength = Math.Sqrt(m_dFlickVectorX.Value * m_dFlickVectorX.Value +
                         m_dFlickVectorY.Value * m_dFlickVectorY.Value);
