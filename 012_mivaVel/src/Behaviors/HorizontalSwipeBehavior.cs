@@ -389,10 +389,9 @@ namespace mivaVel.Behaviors
 				if (parent != null)
 				{
 					Point position = e.TouchContact.GetPosition(parent);
-					// This compares with the raw m_swipeWidth and not SwipeWidth, so when it is
-					// unset (zero) any move to the right of the parent's origin ends the contact
-					// as if it were lifted.
-					if (position.X < 0 || position.X > m_swipeWidth)
+					// This compares with SwipeWidth, so when the width is unset (zero) the
+					// element's actual width bounds the move before the contact ends as if lifted.
+					if (position.X < 0 || position.X > SwipeWidth)
 					{
 						FrameworkElement_TouchContactUp(sender, e);
 					}
