@@ -647,6 +647,10 @@ namespace mivaVel.Controls
       this.IsStayInboundsEnabled = false;
       this.IsFlickEnabled = false;
       this.IsDoubleTapEnabled = false;
+      this.IsRadialOrientEnabled = false;
+      this.IsPresentationScalingEnabled = false;
+      this.IsMoveToTopOnTouchEnabled = false;
+      this.IsRotateAroundCenterEnabled = false;
     }
   }
 }
