@@ -468,6 +468,10 @@ namespace mivaVel.Controls
                 System.Windows.Media.Imaging.BitmapSource label = m_curve.RenderCurvedText(m_text);
                 m_label.Source = label;
             }
+            else
+            {
+                m_label.Source = null;
+            }
         }
 
         /// <summary>
