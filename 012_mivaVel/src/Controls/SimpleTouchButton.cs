@@ -51,7 +51,10 @@ namespace mivaVel.Controls
 
             // Adding the rectangle again without removing it first would throw, for example when a
             // second contact goes down without releasing.
-            Children.Add(pressedShape);
+            if (!Children.Contains(pressedShape))
+            {
+                Children.Add(pressedShape);
+            }
             // These private properties hide the base ones, so inside this class they also resize
             // the overlay.
             pressedShape.Width = Width;
