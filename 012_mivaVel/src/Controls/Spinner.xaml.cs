@@ -19,16 +19,18 @@ namespace mivaVel.Controls
 		public void Hide()
 		{
 			var fadeOut = Resources["FadeOut"] as System.Windows.Media.Animation.Storyboard;
-			// A new Completed handler is added on every Hide, so repeated calls raise HideComplete
-			// more than once per fade.
-			fadeOut.Completed += (s, e) =>
-			{
-				if (HideComplete != null)
-					HideComplete(s, e);
-			};
+			// The Completed handler is attached at most once, so HideComplete is raised once per fade.
+			fadeOut.Completed -= OnFadeOutCompleted;
+			fadeOut.Completed += OnFadeOutCompleted;
 			// Begin(this) targets the control's Opacity; the storyboards come from Spinner.xaml
 			// resources.
 			fadeOut.Begin(this);
+		}
+
+		private void OnFadeOutCompleted(object s, EventArgs e)
+		{
+			if (HideComplete != null)
+				HideComplete(s, e);
 		}
 
 		public void Show()
