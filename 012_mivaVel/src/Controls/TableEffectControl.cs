@@ -387,6 +387,7 @@ namespace mivaVel.Controls
                 {
                     // Peek rather than Dequeue: the next effect must stay at the head until its
                     // own fade completes.
+                    m_bIsPlayingEffect = false;
                     this.PlayEffect(m_effectQueue.Peek());
                 }
                 else
