@@ -103,9 +103,16 @@ namespace mivaVel.Controls
         /// </summary>
         public void Reset()
         {
-            // Reset does not restore the off text.
+            // Reset restores the off appearance.
             isOn = false;
-            Background = mBGOffBrush;
+            if (mBGOffBrush != null)
+            {
+                Background = mBGOffBrush;
+            }
+            if (!String.IsNullOrEmpty(mTextOff))
+            {
+                Content = mTextOff;
+            }
         }
     }
 }
