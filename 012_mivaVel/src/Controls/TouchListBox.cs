@@ -193,7 +193,7 @@ namespace mivaVel.Controls
 							// Hit-tests again at m_ptLast on each tick so paging stops once the
 							// thumb reaches the finger. m_ptLast is a screen point, while the hit
 							// test uses element coordinates.
-							VisualTreeHelper.HitTest(this, this.m_hitTestFilter, this.m_hitTestCallback, new PointHitTestParameters(m_ptLast));
+							VisualTreeHelper.HitTest(this, this.m_hitTestFilter, this.m_hitTestCallback, new PointHitTestParameters(this.PointFromScreen(m_ptLast)));
 
 							if (m_hitTestResult.Contains(track.Thumb))
 							{
@@ -223,7 +223,7 @@ namespace mivaVel.Controls
 						{
 							// Clear previous results and do a hit test.
 							this.m_hitTestResult.Clear();
-							VisualTreeHelper.HitTest(this, this.m_hitTestFilter, this.m_hitTestCallback, new PointHitTestParameters(m_ptLast));
+							VisualTreeHelper.HitTest(this, this.m_hitTestFilter, this.m_hitTestCallback, new PointHitTestParameters(this.PointFromScreen(m_ptLast)));
 
 							if (m_hitTestResult.Contains(track.Thumb))
 							{
@@ -278,7 +278,7 @@ namespace mivaVel.Controls
 					Track track = grid.Children[1] as Track;
 					// Converts the touch point on the track into a scroll value that is used
 					// directly as the vertical offset.
-					double fToOffset = track.ValueFromPoint(touchPt);
+					double fToOffset = track.ValueFromPoint(track.PointFromScreen(e.TouchContact.Position));
 
 					// scroll to the newest thumb position.
 					sv.ScrollToVerticalOffset(fToOffset);
@@ -313,7 +313,10 @@ namespace mivaVel.Controls
 			}
 
 			//update pointer's position 
-			thePointersOnParent[e.TouchContact.ID] = e.TouchContact.Position;
+			if (thePointersOnParent.ContainsKey(e.TouchContact.ID))
+			{
+				thePointersOnParent[e.TouchContact.ID] = e.TouchContact.Position;
+			}
 		}
 
 		private void OnTouchContactUp(Object sender, TouchContactEventArgs e)
