@@ -37,7 +37,7 @@ namespace mivaVel.Controls
 
 		private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
-			if (!(bool)e.NewValue)
+			if (!(bool)e.NewValue && IsFocused)
 				KeyboardOff();
 		}
 
@@ -63,6 +63,7 @@ namespace mivaVel.Controls
 		{
 			// Any touch anywhere on the root now closes the keyboard first; see
 			// OnRootTouchPreview.
+			TouchInputManager.RemovePreviewTouchContactDownHandler(TableManager.RootControl, OnRootTouchPreview);
 			TouchInputManager.AddPreviewTouchContactDownHandler(TableManager.RootControl, OnRootTouchPreview);
 
 			// Launch the touch screen keyboard when clicking on the textbox.
