@@ -388,8 +388,8 @@ namespace mivaVel.Extensions
 
             double dotproduct = vector1.X * vector2.X + vector1.Y * vector2.Y;
             // Result in radians within [0, π]. Rounding can push the dot product just outside [-1,
-            // 1], in which case Acos returns NaN.
-            return Math.Acos(dotproduct);
+            // 1], so it is clamped to that range before Acos.
+            return Math.Acos(Math.Max(-1.0, Math.Min(1.0, dotproduct)));
         }
 
         public static bool SetBackground(this Control control, Uri uri)
