@@ -177,19 +177,21 @@ namespace mivaVel.Extensions
         {
             Size size = new Size(width, height);
 
+            frameworkElement.RenderTransform = transform;
             frameworkElement.Measure(size);
             frameworkElement.Arrange(new Rect(size));
 
             // Create a parent grid to wrap the element.
             Grid parentGrid = new Grid();
             // Adding to the Grid throws if the element already has a logical or visual parent. The
-            // transform argument is not applied here.
+            // transform argument is applied as the element's RenderTransform above.
             parentGrid.Children.Add(frameworkElement);
 
             // Pbgra32 keeps the alpha channel, so transparent areas stay transparent in the
             // capture.
             RenderTargetBitmap bitmap = new RenderTargetBitmap((int)size.Width, (int)size.Height, 96, 96, PixelFormats.Pbgra32);
             bitmap.Render(parentGrid);
+            parentGrid.Children.Remove(frameworkElement);
 
             return bitmap;
         }
@@ -301,9 +303,9 @@ namespace mivaVel.Extensions
 				return false;
 			}
 
-			// The smaller of the two rects is sampled, not the intersection, so points outside the
-			// overlap are still probed against the other element.
-			Rect boundingRect = thisRect.Width * thisRect.Height < otherRect.Width * otherRect.Height ? thisRect : otherRect;
+			// Only the intersection is sampled, so no point outside the overlap is probed against
+			// the other element.
+			Rect boundingRect = testRect;
 
 			int collisionPixelCount = 0;
 			Point point = new Point();
