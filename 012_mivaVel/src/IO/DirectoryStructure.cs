@@ -246,8 +246,8 @@ namespace mivaVel.IO
         {
             get
             {
-                // This returns true when a root exists.
-                return Root != null;
+                // This returns true when no root exists.
+                return Root == null;
             }
         }
 
