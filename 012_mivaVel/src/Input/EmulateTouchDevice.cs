@@ -29,9 +29,12 @@ namespace mivaVel.Input
         {   
             get
             {
-                var toReturn = new List<TouchContact>(m_TouchContacts.Count);
-                foreach (var contact in m_TouchContacts.Values) toReturn.Add(contact);
-                return toReturn.AsReadOnly();
+                lock (this)
+                {
+                    var toReturn = new List<TouchContact>(m_TouchContacts.Count);
+                    foreach (var contact in m_TouchContacts.Values) toReturn.Add(contact);
+                    return toReturn.AsReadOnly();
+                }
             }
         }
 
