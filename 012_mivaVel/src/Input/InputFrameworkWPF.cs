@@ -117,15 +117,14 @@ namespace mivaVel.Input
             {
                 if (value)
                 {
-                    // These branches only reassign the flag to the value it already has; enabling
-                    // emulation does not itself re-enable either mouse device.
-                    if (m_bIsMultiMouseEnabled)
+                    // Enabling emulation re-enables whichever mouse device is in use.
+                    if (m_bIsMultiMouseEnabled && mMouseInput != null)
                     {
-                        m_bIsMultiMouseEnabled = true;    //make sure to set the multiTouch device enable state
+                        mMouseInput.IsEnabled = true;    //make sure to set the multiTouch device enable state
                     }
                     else if (m_mouseTouchDevice != null)
                     {
-                        m_bIsMultiMouseEnabled = false;       //make sure to set the multiTouch device enable state
+                        m_mouseTouchDevice.IsEnabled = true;       //make sure to set the multiTouch device enable state
                     }
                 }
                 else
