@@ -197,6 +197,7 @@ namespace mivaVel.Input
             {
                 RemoveContact(mouseMode.Contact);
                 mouseMode.Contact = null;
+                CalculateCenter();
             }
         }
 
