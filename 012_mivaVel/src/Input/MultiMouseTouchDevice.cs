@@ -42,16 +42,16 @@ namespace mivaVel.Input
             window.Closed += m_RootControl_Closed;
 
             string[] mouseCursorPaths = new string[]{
-                @"C:\Projects\Table\AltaRen\Table\Libraries\mivaVel\mivaVel.WPF\Resources\Images\Input\Cursor1.cur",
-                @"C:\Projects\Table\AltaRen\Table\Libraries\mivaVel\mivaVel.WPF\Resources\Images\Input\Cursor2.cur",
-                @"C:\Projects\Table\AltaRen\Table\Libraries\mivaVel\mivaVel.WPF\Resources\Images\Input\Cursor3.cur",
-                @"C:\Projects\Table\AltaRen\Table\Libraries\mivaVel\mivaVel.WPF\Resources\Images\Input\Cursor4.cur",
-                @"C:\Projects\Table\AltaRen\Table\Libraries\mivaVel\mivaVel.WPF\Resources\Images\Input\Cursor5.cur",
-                @"C:\Projects\Table\AltaRen\Table\Libraries\mivaVel\mivaVel.WPF\Resources\Images\Input\Cursor6.cur",
-                @"C:\Projects\Table\AltaRen\Table\Libraries\mivaVel\mivaVel.WPF\Resources\Images\Input\Cursor7.cur",
-                @"C:\Projects\Table\AltaRen\Table\Libraries\mivaVel\mivaVel.WPF\Resources\Images\Input\Cursor8.cur",
-                @"C:\Projects\Table\AltaRen\Table\Libraries\mivaVel\mivaVel.WPF\Resources\Images\Input\Cursor9.cur",
-                @"C:\Projects\Table\AltaRen\Table\Libraries\mivaVel\mivaVel.WPF\Resources\Images\Input\Cursor10.cur",
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\Images\Input\Cursor1.cur"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\Images\Input\Cursor2.cur"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\Images\Input\Cursor3.cur"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\Images\Input\Cursor4.cur"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\Images\Input\Cursor5.cur"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\Images\Input\Cursor6.cur"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\Images\Input\Cursor7.cur"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\Images\Input\Cursor8.cur"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\Images\Input\Cursor9.cur"),
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\Images\Input\Cursor10.cur"),
             };
             // Each slot gets the cursor file when it exists, otherwise the stock hand cursor, so
             // no slot is left null.
