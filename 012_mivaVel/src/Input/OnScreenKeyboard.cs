@@ -76,12 +76,14 @@ namespace mivaVel.Input
                     m_keyboardAppProcess.Start();
 
                     // Wait until the Keyboard app has properly started
+                    var startWait = Stopwatch.StartNew();
                     do
                     {
                         m_keyboardAppProcess.Refresh();
                         m_keyboardAppProcess.WaitForInputIdle();
                         m_keyboardHandle = m_keyboardAppProcess.MainWindowHandle;
-                    } while (m_keyboardHandle == System.IntPtr.Zero);
+                    } while (m_keyboardHandle == System.IntPtr.Zero &&
+                        startWait.ElapsedMilliseconds < KEYBOARD_CLOSE_WAIT_TIME);
 
                     SetKeyboardTopmost();
                     
