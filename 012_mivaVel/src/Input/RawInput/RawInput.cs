@@ -75,7 +75,7 @@ namespace mivaVel.Input.RawInput
         }
     }
     /// <summary>
-    /// ulButtons is the only stored field. The 16-bit views are computed from it: 0x00010078 gives
+    /// ulButtons is the only stored field. The 16-bit views are computed from it: 0x00780001 gives
     /// usButtonFlags 0x0001 (eLeftButtonDown) and usButtonData 0x0078.
     /// </summary>
     [StructLayout(LayoutKind.Explicit, Size = 4)]
@@ -131,13 +131,13 @@ namespace mivaVel.Input.RawInput
         /// The devices's button data. For keyboard devices, this field is reserved and must be zero. For mouse
         /// devices, this field contains the mouse scroll amounts.
         /// </summary>
-        public short usButtonData { get { return (short)(ulButtons & 0xFFFF); } }
+        public short usButtonData { get { return (short)((ulButtons & 0xFFFF0000) >> 16); } }
 
         /// <summary>
         /// The device's button flags. This field contains informmation about button transitions, as well as
         /// information about other mouse functions that are not otherwise available.
         /// </summary>
-        public short usButtonFlags { get { return (short)((ulButtons & 0xFFFF0000) >> 16); } }
+        public short usButtonFlags { get { return (short)(ulButtons & 0xFFFF); } }
 
         /// <summary>
         /// Returns whether the button flags a particular flag or not
