@@ -43,13 +43,13 @@ namespace mivaVel.Input.RawInput
         /// <summary>
         /// Union to store either usButtonFlags or usButtonData.
         /// </summary>
-        [FieldOffset(2)]
+        [FieldOffset(4)]
         public RawMouseUnion mouseUnion;
 
         /// <summary>
         /// Raw state of the mouse buttons.
         /// </summary>
-        [FieldOffset(6)]
+        [FieldOffset(8)]
         public int ulRawButtons;
 
         /// <summary>
