@@ -295,8 +295,8 @@ namespace mivaVel.Table
                         string origVal = mc[1].Value.Replace("\\\"", "\"");  // retrieve the first quoted string, without the escape chars
                         string localVal = mc[5].Value.Replace("\\\"", "\"");  // retrieve the third quoted string, without the escape chars
 
-                        // Add throws on a duplicate key, which stops parsing at that line.
-                        this.localizedStrings.Add(origVal, localVal);  // save the matched key/value
+                        // A duplicate key replaces the value stored for it earlier.
+                        this.localizedStrings[origVal] = localVal;  // save the matched key/value
                     }
                     line = sr.ReadLine();
                 }
