@@ -24,6 +24,7 @@ namespace mivaVel.Table
         private const string m_TableLocaleTag = "TableLocale";
 
         private bool m_bIsFullScreen;
+        private bool m_bRestoreMultiMouse;
 
         private EventHandler m_fullScreenChanged;
 
@@ -214,9 +215,10 @@ namespace mivaVel.Table
                             parentWindow.WindowStyle = System.Windows.WindowStyle.None;
                             parentWindow.WindowState = System.Windows.WindowState.Maximized;
                             
-                            if (TouchInputManager.IsMultiMouseEnabled)
+                            if (m_bRestoreMultiMouse || TouchInputManager.IsMultiMouseEnabled)
                             {
                                 TouchInputManager.IsMultiMouseEnabled = true;
+                                m_bRestoreMultiMouse = false;
                             }
                             
                         }
@@ -226,6 +228,7 @@ namespace mivaVel.Table
                             parentWindow.WindowState = System.Windows.WindowState.Normal;
                             if (TouchInputManager.IsMultiMouseEnabled)
                             {
+                                m_bRestoreMultiMouse = true;
                                 TouchInputManager.IsMultiMouseEnabled = false;
                             }
                         }
@@ -327,7 +330,7 @@ namespace mivaVel.Table
             {
                 // A read failure here falls back to the untranslated strings. If the dictionary
                 // was already being filled, any partial content stays in use.
-                using (FileStream fs = new FileStream(stringFile, FileMode.Open))
+                using (FileStream fs = new FileStream(stringFile, FileMode.Open, FileAccess.Read))
                 {
                     this.BuildLocalizedStringsDictionary(fs);
                 }
