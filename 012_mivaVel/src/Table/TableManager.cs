@@ -302,14 +302,22 @@ namespace mivaVel.Table
 
         /// <summary>
         /// Any close handler that returns false cancels the whole close. With several subscribers,
-        /// only the last handler's return value decides. The test manager closes before the
+        /// every handler is asked. The test manager closes before the
         /// framework.
         /// </summary>
         public static void Close()
         {
             if (CloseRequested != null)
             {
-                if (!CloseRequested(new object(), new EventArgs()))
+                var cancel = false;
+                foreach (BoolEventHandler handler in CloseRequested.GetInvocationList())
+                {
+                    if (!handler(new object(), new EventArgs()))
+                    {
+                        cancel = true;
+                    }
+                }
+                if (cancel)
                 {
                     return;
                 }
