@@ -661,10 +661,10 @@ namespace mivaVel.Table.Utilities
         {
             try
             {
-                // Opening with FileMode.Open uses ReadWrite access and no sharing. The open fails
-                // while another process still holds the file, and also when the file is missing or
-                // read-only, so false does not always mean "still copying".
-                using (new FileStream(filename, FileMode.Open))
+                // Opening for reading shares only reading. The open fails while another process
+                // still writes the file, and also when the file is missing, so false does not
+                // always mean "still copying".
+                using (new FileStream(filename, FileMode.Open, FileAccess.Read))
                 {
                     return true;
                 }
@@ -911,12 +911,12 @@ namespace mivaVel.Table.Utilities
             byte[] byteListB = new byte[count];
 
             //Reading in bytes
-            using (FileStream fsA = new FileStream(fileA.FullName, FileMode.Open))
+            using (FileStream fsA = new FileStream(fileA.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
-                using (FileStream fsB = new FileStream(fileB.FullName, FileMode.Open))
+                using (FileStream fsB = new FileStream(fileB.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     // A single Read call is assumed to fill the buffer. Both streams are opened
-                    // with no sharing, so a file that is open elsewhere makes this throw.
+                    // for reading only and allow other processes to keep the files open.
                     fsA.Read(byteListA, 0, count);
                     fsB.Read(byteListB, 0, count);
                 }
