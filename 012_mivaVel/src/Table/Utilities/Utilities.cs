@@ -360,15 +360,21 @@ namespace mivaVel.Table.Utilities
                     process.EnableRaisingEvents = true;
                     process.Exited += (s, args) => Win32.MoveCursorOffScreen(); 
                     process.Start();
-                    // This polls until the process reports a main window. WaitForInputIdle blocks
-                    // until its message loop is idle, and Refresh is needed because
-                    // MainWindowHandle is cached.
+                    // This polls until the process reports a main window, giving up after about
+                    // 5 seconds. WaitForInputIdle blocks until its message loop is idle, and
+                    // Refresh is needed because MainWindowHandle is cached.
+                    int tries = 20;
                     do
                     {
                         process.Refresh();
                         process.WaitForInputIdle();
                         winHandle = process.MainWindowHandle;
-                    } while (winHandle == IntPtr.Zero);
+                        if (winHandle == IntPtr.Zero)
+                        {
+                            Thread.Sleep(250);
+                        }
+                        tries--;
+                    } while (tries > 0 && winHandle == IntPtr.Zero);
                     //Do not show the minimize and maximize buttons
                     int windowLong = Win32.GetWindowLong(winHandle, Win32.GWL_STYLE);
                     windowLong &= ~0x00030000;
