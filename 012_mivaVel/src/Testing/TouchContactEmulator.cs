@@ -175,6 +175,8 @@ namespace mivaVel.Testing
 					{
 						File.Delete(m_CurrentFile);
 					}
+					m_Frames.Clear();
+					m_CurrentFrame = null;
 					m_CurrentState = TouchEmulatorState.Recording;
 					m_BaseTime = Environment.TickCount;
 				}
@@ -238,6 +240,7 @@ namespace mivaVel.Testing
 			if (m_CurrentState == TouchEmulatorState.Idle)
 			{
 				m_CurrentFile = filename;
+				m_Frames.Clear();
 
 				try
 				{
