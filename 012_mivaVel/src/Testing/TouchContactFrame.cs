@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Threading;
 using System.Collections.Generic;
+using System.Globalization;
 using mivaVel.Input;
 
 
@@ -82,12 +83,12 @@ namespace mivaVel.Testing
                     contact.TimeStampTicks = Int64.Parse(strings[1]);
                     // Matches the enum name that Serialize writes, ignoring case.
                     contact.State = (TouchContactState)Enum.Parse(typeof(TouchContactState), strings[2], true);
-                    contact.Position = new Point(Double.Parse(strings[3]), Double.Parse(strings[4]));
-                    contact.Velocity = new Point(Double.Parse(strings[5]), Double.Parse(strings[6]));
-                    contact.Size = new Size(Double.Parse(strings[7]), Double.Parse(strings[8]));
-                    contact.Angle = Double.Parse(strings[9]);
-                    contact.Intensity = Double.Parse(strings[10]);
-                    contact.AxisAlignedSize = new Size(Double.Parse(strings[11]), Double.Parse(strings[12]));
+                    contact.Position = new Point(Double.Parse(strings[3], CultureInfo.InvariantCulture), Double.Parse(strings[4], CultureInfo.InvariantCulture));
+                    contact.Velocity = new Point(Double.Parse(strings[5], CultureInfo.InvariantCulture), Double.Parse(strings[6], CultureInfo.InvariantCulture));
+                    contact.Size = new Size(Double.Parse(strings[7], CultureInfo.InvariantCulture), Double.Parse(strings[8], CultureInfo.InvariantCulture));
+                    contact.Angle = Double.Parse(strings[9], CultureInfo.InvariantCulture);
+                    contact.Intensity = Double.Parse(strings[10], CultureInfo.InvariantCulture);
+                    contact.AxisAlignedSize = new Size(Double.Parse(strings[11], CultureInfo.InvariantCulture), Double.Parse(strings[12], CultureInfo.InvariantCulture));
                     m_Contacts.Add(contact);
                     m_Time = contact.TimeStampTicks;
                 }
@@ -105,16 +106,16 @@ namespace mivaVel.Testing
                 toWrite = (toWrite + contact.ID.ToString()) + DELIMITER;
                 toWrite = (toWrite + contact.TimeStampTicks.ToString()) + DELIMITER;
                 toWrite = (toWrite + contact.State) + DELIMITER;
-                toWrite = (toWrite + contact.Position.X.ToString()) + DELIMITER;
-                toWrite = (toWrite + contact.Position.Y.ToString()) + DELIMITER;
-                toWrite = (toWrite + contact.Velocity.X.ToString()) + DELIMITER;
-                toWrite = (toWrite + contact.Velocity.Y.ToString()) + DELIMITER;
-                toWrite = (toWrite + contact.Size.Width.ToString()) + DELIMITER;
-                toWrite = (toWrite + contact.Size.Height.ToString()) + DELIMITER;
-                toWrite = (toWrite + contact.Angle.ToString()) + DELIMITER;
-                toWrite = (toWrite + contact.Intensity.ToString()) + DELIMITER;
-                toWrite = (toWrite + contact.AxisAlignedSize.Width.ToString()) + DELIMITER;
-                toWrite = (toWrite + contact.AxisAlignedSize.Height.ToString());
+                toWrite = (toWrite + contact.Position.X.ToString("R", CultureInfo.InvariantCulture)) + DELIMITER;
+                toWrite = (toWrite + contact.Position.Y.ToString("R", CultureInfo.InvariantCulture)) + DELIMITER;
+                toWrite = (toWrite + contact.Velocity.X.ToString("R", CultureInfo.InvariantCulture)) + DELIMITER;
+                toWrite = (toWrite + contact.Velocity.Y.ToString("R", CultureInfo.InvariantCulture)) + DELIMITER;
+                toWrite = (toWrite + contact.Size.Width.ToString("R", CultureInfo.InvariantCulture)) + DELIMITER;
+                toWrite = (toWrite + contact.Size.Height.ToString("R", CultureInfo.InvariantCulture)) + DELIMITER;
+                toWrite = (toWrite + contact.Angle.ToString("R", CultureInfo.InvariantCulture)) + DELIMITER;
+                toWrite = (toWrite + contact.Intensity.ToString("R", CultureInfo.InvariantCulture)) + DELIMITER;
+                toWrite = (toWrite + contact.AxisAlignedSize.Width.ToString("R", CultureInfo.InvariantCulture)) + DELIMITER;
+                toWrite = (toWrite + contact.AxisAlignedSize.Height.ToString("R", CultureInfo.InvariantCulture));
                 writer.WriteLine(toWrite);
             }
             // This blank line ends the frame. The parsing constructor stops reading when it
