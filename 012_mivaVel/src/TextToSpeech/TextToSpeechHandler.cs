@@ -166,16 +166,21 @@ namespace mivaVel.TextToSpeech
             // finds the sender withint the list of synthesizers, not figuring this would lead to invalid behavior
             int synthIndex = m_SpeechSynthesizerList.IndexOf(sender as SpeechSynthesizer);
             // Completion events from synthesizers that are no longer in the pool are ignored.
-            // Those are ones that were replaced after a cancel.
+            // Those are ones that were replaced after a cancel, and are released here.
             if (synthIndex < 0 || synthIndex >= m_SpeechSynthesizerList.Count)
+            {
+                ((SpeechSynthesizer)sender).Dispose();
                 return;
+            }
             // removes the possible callers to this synthesizer and re-initializes it
             if (m_callerList.ContainsKey(synthIndex) && m_callerList[synthIndex] != null)
                 m_callerList.Remove(synthIndex);
             // A finished synthesizer is always swapped for a fresh one. This drops any per-call
             // SpeakCompleted handlers that DoSpeak added to the old one.
+            SpeechSynthesizer finishedSynth = m_SpeechSynthesizerList[synthIndex];
             m_SpeechSynthesizerList[synthIndex] = new SpeechSynthesizer();
             InitSynth(m_SpeechSynthesizerList[synthIndex]);
+            finishedSynth.Dispose();
         }
 
         /// <summary>
@@ -353,6 +358,10 @@ namespace mivaVel.TextToSpeech
                     // Cancelling first makes the new prompt replace the sender's earlier speech
                     // instead of queuing behind it.
                     m_SpeechSynthesizerList[synthIndex].SpeakAsyncCancelAll();
+                    m_SpeechSynthesizerList[synthIndex] = new SpeechSynthesizer();
+                    InitSynth(m_SpeechSynthesizerList[synthIndex]);
+                    if (handler != null)
+                        m_SpeechSynthesizerList[synthIndex].SpeakCompleted += handler;
                     if (isAsync)
                         m_SpeechSynthesizerList[synthIndex].SpeakAsync(prompt);
                     else
