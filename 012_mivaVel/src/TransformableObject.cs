@@ -126,6 +126,7 @@ namespace mivaVel
             set
             {
                 m_translateTransform = value;
+                InteractiveTransform.Children[2] = value;
             }
         }
         #endregion // TranslateTransform 
@@ -451,6 +452,10 @@ namespace mivaVel
 
             storyboard.Completed += (sender, e) =>
             {
+                if (storyboard != m_translateStoryboard)
+                {
+                    return;
+                }
                 if (FillBehavior.Stop == storyboard.FillBehavior)
                 {
                     // These writes hold the final offsets after FillBehavior.Stop releases the
@@ -463,6 +468,7 @@ namespace mivaVel
                 NotifyTranslateTransformUpdated();
             };
 
+            m_translateStoryboard = storyboard;
             storyboard.Begin();
             m_activeStoryboards.Clear();
             m_activeStoryboards.Add (storyboard);
@@ -1191,6 +1197,11 @@ namespace mivaVel
         /// The active animation storyboards.
         /// </summary>
         private List<Storyboard> m_activeStoryboards = new List<Storyboard>();
+
+        /// <summary>
+        /// The most recently started AnimateTranslate storyboard.
+        /// </summary>
+        private Storyboard m_translateStoryboard;
 
         #endregion // Members
 
