@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using System.Globalization;
 using System.Windows;
 
 namespace HotSpaces
@@ -64,10 +65,10 @@ namespace HotSpaces
             {
                 return false;
             }
-            // double.Parse uses the current culture, so decimal separators in the XML must match
-            // it; a bad value throws instead of returning false.
-            m_Position = new Point(double.Parse(root.Attribute(X).Value), double.Parse(root.Attribute(Y).Value));
-            m_Size = new Size(double.Parse(root.Attribute(WIDTH).Value), double.Parse(root.Attribute(HEIGHT).Value));
+            // double.Parse uses the invariant culture, so decimal separators in the XML must be
+            // points; a bad value throws instead of returning false.
+            m_Position = new Point(double.Parse(root.Attribute(X).Value, CultureInfo.InvariantCulture), double.Parse(root.Attribute(Y).Value, CultureInfo.InvariantCulture));
+            m_Size = new Size(double.Parse(root.Attribute(WIDTH).Value, CultureInfo.InvariantCulture), double.Parse(root.Attribute(HEIGHT).Value, CultureInfo.InvariantCulture));
 
             return true;
         }
