@@ -98,6 +98,12 @@ namespace HotSpaces
             m_RegionControls.Clear();
             this.Children.Clear();
 
+            // With no activity at this index only the empty background is shown.
+            if (m_CurrentActivity >= m_ActivityModels.Count)
+            {
+                return;
+            }
+
             // Generate regions
             foreach (IRegionModel model in m_ActivityModels[m_CurrentActivity].RegionModels)
             {
