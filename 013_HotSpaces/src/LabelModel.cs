@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Windows;
 using mivaVel.Overlay;
@@ -90,7 +91,7 @@ namespace HotSpaces
             {
                 return false;
             }
-            m_Position = new Point(double.Parse(root.Attribute(X).Value), double.Parse(root.Attribute(Y).Value));
+            m_Position = new Point(double.Parse(root.Attribute(X).Value, CultureInfo.InvariantCulture), double.Parse(root.Attribute(Y).Value, CultureInfo.InvariantCulture));
 
             //Audio
             if (root.Attribute(AUDIOMODE) != null)
