@@ -219,7 +219,7 @@ namespace AppSign
             if (File.Exists(file))
             {
                 StringBuilder sb = new StringBuilder();
-                FileStream fs = new FileStream(file, FileMode.Open);
+                FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                 MD5 md5CryptoProvider = new MD5CryptoServiceProvider();
                 // First hash the file
