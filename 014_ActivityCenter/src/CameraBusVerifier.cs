@@ -136,7 +136,7 @@ namespace ActivityCenter
         {
             if (m_hubDetectionWorker != null)
             {
-                if(IsUSBCameraConfigured())
+                if(!m_hubDetectionWorker.IsBusy && IsUSBCameraConfigured())
                 {
                     m_hubDetectionWorker.RunWorkerAsync();
                 }
