@@ -308,11 +308,11 @@ namespace ActivityCenter.Controls
                  return;
              }
 
-             // Values at or above MaxPages are stored as MaxPages itself, one past the last
-             // zero-based index; with 5 pages, 7 becomes 5 and is shown as "6".
+             // Values at or above MaxPages are stored as the last zero-based index; with 5 pages,
+             // 7 becomes 4 and is shown as "5".
              if (value >= MaxPages)
              {
-                 value = MaxPages;
+                 value = Math.Max(0, MaxPages - 1);
              }
 
             int prevPage = m_CurrentPage;
