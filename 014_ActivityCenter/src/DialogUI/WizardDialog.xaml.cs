@@ -59,6 +59,10 @@ namespace ActivityCenter.DialogUI
             // Uses the shared angle, so all dialogs open facing the last direction chosen with
             // rotateButton.
             this.DialogCanvasTransform.Angle = DialogBase.angle;
+            // A fade-out still running leaves this control attached to its old parent.
+            if (m_fDismissing && _parent != null)
+                _parent.Children.Remove(this);
+            m_fDismissing = false;
             _parent = parentControl;
             // Adding without checking IsShowing would throw if this dialog is already a child.
             // Callers check IsShowing first.
@@ -150,6 +154,9 @@ namespace ActivityCenter.DialogUI
         /// </summary>
         private void d_Completed(object sender, EventArgs e)
         {
+            // Shown again before the fade-out finished.
+            if (m_isShowing)
+                return;
             if (Disposed != null)
             {
                 Disposed(this, new RoutedEventArgs());
