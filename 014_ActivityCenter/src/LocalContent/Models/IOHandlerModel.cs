@@ -197,11 +197,10 @@ namespace ActivityCenter.LocalContent.Models
             {
                 if (e.ChangeType == WatcherChangeTypes.Created || e.ChangeType == WatcherChangeTypes.Changed)
                 {
-                    m_watcherFile = e.FullPath;
+                    string path = e.FullPath;
                     // The FileSystemWatcher raises events on a pool thread; the update is
-                    // marshalled to the dispatcher. Only the last path is kept, so quick changes
-                    // can report the same file twice.
-                    m_dispatcher.BeginInvoke(DispatcherPriority.Normal, (EventHandler)NotifyFileUpdate, this, new EventArgs());
+                    // marshalled to the dispatcher, which stores each path just before notifying it.
+                    m_dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => { m_watcherFile = path; NotifyFileUpdate(this, new EventArgs()); }));
                 }
             }
         }
