@@ -244,8 +244,8 @@ namespace ActivityCenter.LocalContent.Models
                     }
                 }
 
-                // Skipped if an item throws; e.Result is then null and the completed handler would
-                // fail on it.
+                // Skipped if an item throws; the completed handler then sees the error and shows
+                // no report.
                 e.Result = new PasteResults(failedPacks, missingApps);
             };
 
@@ -253,6 +253,11 @@ namespace ActivityCenter.LocalContent.Models
             {
                 dialog.Dismiss();
                 pasteJob.Dispose();
+
+                if (e.Error != null)
+                {
+                    return;
+                }
 
                 PasteResults results = e.Result as PasteResults;
 
