@@ -296,12 +296,10 @@ namespace ActivityCenter.LocalContent.Models
                 return false;
             }
 
-            SyncContentNoMissingChecks(contentFile, true);
-
-            return true;
+            return SyncContentNoMissingChecks(contentFile, true);
         }
 
-        private void SyncContentNoMissingChecks(string fileName, bool removePreviousContent)
+        private bool SyncContentNoMissingChecks(string fileName, bool removePreviousContent)
         {
             FileSystem.VerifyFileExists(fileName, "tableContent");
 
@@ -316,6 +314,7 @@ namespace ActivityCenter.LocalContent.Models
                 content.RetrieveContentPack(contentId, FileSystem.ContentDirectory);
                 mivaVel.Table.Utilities.Registry.LastOpenedContent = contentId;
             }
+            return contentId != Guid.Empty;
         }
 
         private void SearchUSBForMissingTableApps(List<string> missingApps)
