@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text;
 using mivaVel.Table;
@@ -165,9 +166,8 @@ namespace ActivityCenter.ZALVINEX
         {
             // setup the basic query string
             StringBuilder sb = new StringBuilder();
-            // Values are added without URL encoding, so a search term that contains '&' or '='
-            // adds extra query parameters.
-            sb.Append(kExchangeAddress).AppendFormat("search?q={0}", this.SearchTerm).AppendFormat("&pageNum={0}", this.PageNo).AppendFormat("&maxResults={0}", this.PageSize);
+            // The search term is URL encoded; the other values are added as they are.
+            sb.Append(kExchangeAddress).AppendFormat("search?q={0}", Uri.EscapeDataString(this.SearchTerm ?? string.Empty)).AppendFormat("&pageNum={0}", this.PageNo).AppendFormat("&maxResults={0}", this.PageSize);
 
             // append each subject
             if (this.Subjects.Count > 0)
