@@ -327,9 +327,20 @@ namespace ActivityCenter.ZALVINEX.UI
                 State = ItemState.InvalidLink;
             }
 
-            // Subscribes to a shared database object, which holds a reference to this panel from
-            // then on.
+            // Subscribes to a shared database object, which holds a reference to this panel until
+            // the panel is unloaded; the handler is restored when the panel loads again.
             engine.OnActivityDeleted += OnCMActivityDeleted;
+            this.Loaded += (s, args) =>
+            {
+                engine.OnActivityDeleted -= OnCMActivityDeleted;
+                engine.OnActivityDeleted += OnCMActivityDeleted;
+                // A delete made while the panel was unloaded was not heard, so it is caught up here.
+                if (AssociatedContentId != Guid.Empty && engine.GetContentPackData(AssociatedContentId) == null)
+                {
+                    State = ItemState.Download;
+                }
+            };
+            this.Unloaded += (s, args) => engine.OnActivityDeleted -= OnCMActivityDeleted;
         }
 
         private void DetermineApplicationState(ContentDatabaseManager.TableContentWithEvents engine)
