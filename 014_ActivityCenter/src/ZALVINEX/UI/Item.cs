@@ -183,6 +183,7 @@ namespace ActivityCenter.ZALVINEX.UI
             }
 
             ThumbnailSource = thumbFilename;
+            m_PreviewLocation = thumbFilename;
         }
         #endregion
 
@@ -279,6 +280,10 @@ namespace ActivityCenter.ZALVINEX.UI
                 });
                 installThread.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler((object o, System.ComponentModel.RunWorkerCompletedEventArgs workArgs) =>
                 {
+                    if (workArgs.Error != null)
+                    {
+                        Utilities.SafeInvoke(() => { m_DownloadPanel.State = ItemState.Failed; });
+                    }
                     installThread.Dispose();
                 });
                 installThread.RunWorkerAsync();
