@@ -452,12 +452,15 @@ namespace NarrowItDown
                         panel.SweepCards();
                     }
 
-                    // A good question gives a life back only if one is missing. Otherwise the
-                    // chooser loses a life, as long as any remain.
-                    if (bGoodResult && !ChooserPanel.HasAllLifes())
+                    // A good question gives a life back only if one is missing. A poor question
+                    // costs the chooser a life, as long as any remain.
+                    if (bGoodResult)
                     {
-                        TableManager.PlayResourceAudio(soundPlayer, SoundLibrary.LifeWon, ".wav");
-                        ChooserPanel.LifeBack();
+                        if (!ChooserPanel.HasAllLifes())
+                        {
+                            TableManager.PlayResourceAudio(soundPlayer, SoundLibrary.LifeWon, ".wav");
+                            ChooserPanel.LifeBack();
+                        }
                     }
                     else if (ChooserPanel.LifesLeft > 0)
                     {
