@@ -67,6 +67,8 @@ namespace Table_Service.Model
         /// </summary>
         public void TurnOnLog(string logPath)
         {
+            lock (m_SyncRoot)
+            {
             try
             {
                 m_logPath = logPath;
@@ -87,6 +89,7 @@ namespace Table_Service.Model
                 {
                     m_logStream.Close();
                 }
+            }
             }
         }
         /// <summary>
@@ -118,6 +121,8 @@ namespace Table_Service.Model
         }
         public void TurnOffLog()
         {
+            lock (m_SyncRoot)
+            {
             try
             {
                 PreSetup();
@@ -137,12 +142,15 @@ namespace Table_Service.Model
                     m_logStream.Close();
                 }
             }
+            }
         }
         /// <summary>
         /// Entry()
         /// </summary>
         public void Entry(String model, String method, String message)
         {
+            lock (m_SyncRoot)
+            {
             try
             {
                 // Each entry reopens the file and checks its size, so the 1 MB limit applies
@@ -165,6 +173,7 @@ namespace Table_Service.Model
                 {
                     m_logStream.Close();
                 }
+            }
             }
         }
         #endregion
