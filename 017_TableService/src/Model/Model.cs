@@ -79,12 +79,13 @@ namespace Table_Service.Model
         //****************************************************************************
         private void _TurnOnProjector()
         {                
+            bool started = false;
             try
             {
                 //Call Projector accessor..
-                if (m_projector != null && m_currentStatus == Status.IDLE)
+                if (m_projector != null && TryStartProcessing())
                 {
-                    m_currentStatus = Status.PROCESSING;
+                    started = true;
                     m_projector.TurnOnProjector();
                     LogModel.Instance.Entry("Projector", "TurnOnProjector", "Success");
                 }
@@ -95,8 +96,9 @@ namespace Table_Service.Model
             }
             finally
             {
-                // The status goes back to IDLE whether the call succeeded, threw, or was skipped.
-                m_currentStatus = Status.IDLE;
+                // The status goes back to IDLE whether the call succeeded or threw; a skipped call leaves it alone.
+                if (started)
+                    m_currentStatus = Status.IDLE;
             }
         }
 
@@ -120,16 +122,17 @@ namespace Table_Service.Model
         private void _TurnOffProjector()
         {
             LogModel.Instance.Entry("Projector", "_TurnOffProjector", "starting");
+            bool started = false;
             try
             {
                 if (m_projector != null)
                 {
                     LogModel.Instance.Entry("Projector", "Have projector in _TurnOffProjector", "");
                     LogModel.Instance.Entry("Projector", "_TurnOffProjector Status", m_currentStatus.ToString());
-                    if (m_currentStatus == Status.IDLE)
+                    if (TryStartProcessing())
                     {
                         LogModel.Instance.Entry("Projector", "_TurnOffProjector Status was idle, starting call to m_projector.TurnOffProjector", "");
-                        m_currentStatus = Status.PROCESSING;
+                        started = true;
                         m_projector.TurnOffProjector();
                         LogModel.Instance.Entry("Projector", "TurnOffProjector", "Success");
                     }
@@ -143,7 +146,8 @@ namespace Table_Service.Model
             }
             finally
             {
-                m_currentStatus = Status.IDLE;
+                if (started)
+                    m_currentStatus = Status.IDLE;
             }
         }
 
@@ -153,6 +157,20 @@ namespace Table_Service.Model
         public bool IsProjectorProjecting()
         {
             return m_projector.IsProjecting();
+        }
+
+        /// <summary>
+        /// Atomically moves the status from IDLE to PROCESSING; returns false if a call is already running.
+        /// </summary>
+        private bool TryStartProcessing()
+        {
+            lock (m_SyncRoot)
+            {
+                if (m_currentStatus != Status.IDLE)
+                    return false;
+                m_currentStatus = Status.PROCESSING;
+                return true;
+            }
         }
 
         /// <summary>
