@@ -145,7 +145,10 @@ namespace Table_Service.Model
                                 (boardModel == SB_MODEL_TABLE_442I_SYSTEM))
                             {
                                 if (status != 0)
+                                {
+                                    zeroModelNumberFound = true;
                                     continue;
+                                }
                                 // it's a 442i table
                                 m_tableType = TableType.Table442i;
                                 LogModel.Instance.Entry("SBSDKHelper", "InitializeSBSDK", "Table type is 442i");
