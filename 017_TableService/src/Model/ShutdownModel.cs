@@ -39,11 +39,14 @@ namespace Table_Service.Model
 		{
 			get
 			{
-				if (! m_shutdownCountdown.HasValue)
+				lock(this)
 				{
-					return -1;
+					if (! m_shutdownCountdown.HasValue)
+					{
+						return -1;
+					}
+					return m_shutdownCountdown.Value;
 				}
-				return m_shutdownCountdown.Value;
 			}
 		}
 
@@ -63,8 +66,8 @@ namespace Table_Service.Model
 						return;
 					}
 
-					// The timer is created before the countdown value is set, so its first tick
-					// may see no value and return without counting.
+					// The timer is created before the countdown value is set; its first tick waits
+					// for this lock, so it counts from the value set here.
 					m_shutdownTimer = new Timer(ProcessTimer, null, 0, TIMER_INTERVAL);
 
 					object timer = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\SMART Technologies\SMART Table", "ShutdownTimerOverride", null);
@@ -126,30 +129,33 @@ namespace Table_Service.Model
 
 		private void ProcessTimer(object state)
 		{
-			if (! m_shutdownCountdown.HasValue)
+			lock(this)
 			{
-				return;
-			}
-			// Runs on a thread-pool thread without the lock, so a StopCountdown racing this tick
-			// can leave the value null or stale.
-			m_shutdownCountdown = m_shutdownCountdown - 1;
-			Console.WriteLine(m_shutdownCountdown);
-			// With the default of 30 and a one second interval, shutdown fires about 30 seconds
-			// after StartCountdown; an override of zero or below fires on the first tick.
-			if (m_shutdownCountdown > 0)
-			{
-				return;
-			}
+				if (! m_shutdownCountdown.HasValue)
+				{
+					return;
+				}
+				// Runs on a thread-pool thread under the lock, so a StopCountdown cannot change
+				// the value during this tick.
+				m_shutdownCountdown = m_shutdownCountdown - 1;
+				Console.WriteLine(m_shutdownCountdown);
+				// With the default of 30 and a one second interval, shutdown fires about 30 seconds
+				// after StartCountdown; an override of zero or below fires on the first tick.
+				if (m_shutdownCountdown > 0)
+				{
+					return;
+				}
 
-			string args = @"-s -t 0";
-			if (m_force)
-			{
-				args += " /f";
+				string args = @"-s -t 0";
+				if (m_force)
+				{
+					args += " /f";
+				}
+				Shutdown(args);
+				// StopCountdown after Shutdown disposes the timer so a single countdown issues
+				// shutdown once.
+				StopCountdown();
 			}
-			Shutdown(args);
-			// StopCountdown after Shutdown disposes the timer so a single countdown issues
-			// shutdown once.
-			StopCountdown();
 		}
 
 		/// <summary>
