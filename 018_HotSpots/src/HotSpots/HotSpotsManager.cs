@@ -112,6 +112,11 @@ namespace HotSpots
             m_LabelControls.Clear();
             m_AnchorControls.Clear();
 
+            if (m_CurrentActivity >= m_ActivityModels.Count)
+            {
+                return;
+            }
+
             foreach (var model in m_ActivityModels[m_CurrentActivity].LabelModels)
             {
                 // Construct the label
