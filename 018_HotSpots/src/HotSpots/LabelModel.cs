@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Xml.Linq;
 using mivaVel.Extensions;
@@ -68,16 +69,16 @@ namespace HotSpots
             var yAttr = startBlock.Attribute(Y);
             if (xAttr != null && yAttr != null)
             {
-                // Double.Parse uses the current culture, so coordinates written with a different
-                // decimal separator can throw or misread.
-                m_Start = new Point(Double.Parse(xAttr.Value), Double.Parse(yAttr.Value));
+                // Coordinates are parsed with the invariant culture, so a dot is always the
+                // decimal separator.
+                m_Start = new Point(Double.Parse(xAttr.Value, CultureInfo.InvariantCulture), Double.Parse(yAttr.Value, CultureInfo.InvariantCulture));
             }
 
             xAttr = endBlock.Attribute(X);
             yAttr = endBlock.Attribute(Y);
             if (xAttr != null && yAttr != null)
             {
-                m_End = new Point(Double.Parse(xAttr.Value), Double.Parse(yAttr.Value));
+                m_End = new Point(Double.Parse(xAttr.Value, CultureInfo.InvariantCulture), Double.Parse(yAttr.Value, CultureInfo.InvariantCulture));
             }
 
             var textAttr = startBlock.Attribute(TEXT);
