@@ -102,11 +102,33 @@ namespace OverlayTcpServer
                 return;
             }
             TcpListener listener = (TcpListener)ar.AsyncState;
-            TcpClient client = listener.EndAcceptTcpClient(ar);
-            m_connectionHandler.AddClient(client);
+            TcpClient client = null;
+            try
+            {
+                client = listener.EndAcceptTcpClient(ar);
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
+            catch (SocketException)
+            {
+                // The incoming connection failed; keep accepting others.
+            }
+            if (client != null)
+                m_connectionHandler.AddClient(client);
             // Re-arms the accept, so there is always exactly one pending accept while the server
             // is running.
-            listener.BeginAcceptTcpClient(new AsyncCallback(AcceptTcpClient), listener);
+            try
+            {
+                listener.BeginAcceptTcpClient(new AsyncCallback(AcceptTcpClient), listener);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         #endregion
