@@ -320,9 +320,9 @@ namespace JalriLia
                     else
                     {
                         // Ratio of image width to image height. Example: a 100x200 image with
-                        // ControlWidth 50 gives a ratio of 0.5, so the height becomes 25.
+                        // ControlWidth 50 gives a ratio of 0.5, so the height becomes 100.
                         var dimensionRatio = ActualImageWidth / ActualImageHeight;
-                        mainImage.Height = ControlWidth*dimensionRatio;
+                        mainImage.Height = ControlWidth/dimensionRatio;
                     }
                 }
                 
@@ -388,15 +388,16 @@ namespace JalriLia
                 bool isContentModified = false;
                 string replacedText = string.Empty;
 
-                // This normalises the whole text first, so a Cyrillic ruble sign or a full-width
-                // yen sign can match the token pattern.
-                content = FixCharacterEncoding(content);
+                // This normalises a copy of the whole text first, so a Cyrillic ruble sign or a
+                // full-width yen sign can match the token pattern.
+                string originalContent = content;
+                string normalizedContent = FixCharacterEncoding(content);
 
-                MatchCollection matchedPatterns = _currencyTokens.Matches(content);
+                MatchCollection matchedPatterns = _currencyTokens.Matches(normalizedContent);
 
                 foreach (Match currencyMatch in matchedPatterns)
                 {
-                    string currencyValue = currencyMatch.Value;
+                    string currencyValue = originalContent.Substring(currencyMatch.Index, currencyMatch.Length);
    
                     // The overload without a catch is used here, so a parse failure on an oddly
                     // shaped amount propagates to the caller.
