@@ -384,7 +384,12 @@ namespace mivaVel.Behaviors
 					// This check is because we now have other behaviors
 					// That might queue additional touch move events.
 					m_previousParent = parent;
+					m_dPreviousPositionX = null;
 					parent = null;
+				}
+				else
+				{
+					m_previousParent = parent;
 				}
 				if (parent != null)
 				{

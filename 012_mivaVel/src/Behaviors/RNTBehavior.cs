@@ -120,15 +120,21 @@ namespace mivaVel.Behaviors
 
                 UIElement uiParent = m_element.Parent as UIElement;
 
-                // m_previousParent is set to null everywhere else, so this parent-change check
-                // never runs and the parent is used as it is.
+                // After a reparent, one event is skipped and the previous position cleared,
+                // because positions in the old and new parent are not comparable.
                 if (null != m_previousParent)
                 {
                     if (uiParent != m_previousParent)
                     {
                         m_previousParent = uiParent;
+                        m_dPreviousPositionX = null;
+                        m_dPreviousPositionY = null;
                         uiParent = null;
                     }
+                }
+                else
+                {
+                    m_previousParent = uiParent;
                 }
 
                 // Without a UIElement parent there is no frame to measure positions in.
