@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using System.Globalization;
 using System.Windows;
 
 namespace HotSpaces
@@ -61,7 +62,7 @@ namespace HotSpaces
             {
                 // Points are added while parsing, so a parse exception partway leaves m_Points
                 // partially filled.
-                Point p = new Point(double.Parse(pointsString[2 * i]), double.Parse(pointsString[2 * i + 1]));
+                Point p = new Point(double.Parse(pointsString[2 * i], CultureInfo.InvariantCulture), double.Parse(pointsString[2 * i + 1], CultureInfo.InvariantCulture));
                 if (p.X < m_Position.X)
                     m_Position.X = p.X;
                 if (p.Y < m_Position.Y)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using System.Globalization;
 using System.Windows;
 
 namespace HotSpaces
@@ -53,10 +54,10 @@ namespace HotSpaces
             XAttribute attribute4 = root.Attribute(HEIGHT);
             if (attribute1 == null || attribute2 == null || attribute3 == null || attribute4 == null)
                 return false;
-            // double.Parse uses the current culture and throws on text it cannot read, so a
+            // double.Parse uses the invariant culture and throws on text it cannot read, so a
             // malformed number raises an exception rather than returning false.
-            m_Position = new Point(double.Parse(attribute1.Value), double.Parse(attribute2.Value));
-            m_Size = new Size(double.Parse(attribute3.Value), double.Parse(attribute4.Value));
+            m_Position = new Point(double.Parse(attribute1.Value, CultureInfo.InvariantCulture), double.Parse(attribute2.Value, CultureInfo.InvariantCulture));
+            m_Size = new Size(double.Parse(attribute3.Value, CultureInfo.InvariantCulture), double.Parse(attribute4.Value, CultureInfo.InvariantCulture));
 
             return true;
         }
