@@ -66,7 +66,7 @@ namespace ActivityCenter.LocalContent.UI
             {
                 lock ( this )
                 {
-                    LocalCopyFilename = e.Result as string;
+                    LocalCopyFilename = e.Error == null ? e.Result as string : String.Empty;
                 }
 
                 copyWorker.Dispose();
