@@ -67,7 +67,7 @@ namespace ActivityCenter
                 System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(InstallDataClass));
                 try
                 {
-                    using (FileStream read = new FileStream(Path.Combine(path, kFileName), FileMode.Open))
+                    using (FileStream read = new FileStream(Path.Combine(path, kFileName), FileMode.Open, FileAccess.Read))
                     {
                         return (InstallDataClass) ser.Deserialize(read);
                     }
