@@ -1,4 +1,5 @@
 extern alias Spaces;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
@@ -77,6 +78,35 @@ namespace Tests.HotSpaces
             var polygon = (PolygonRegionModel)activity.RegionModels[2];
             Assert.Equal(new Point(450, 300), polygon.Position);
             Assert.Equal(new[] { new Point(50, 0), new Point(150, 100), new Point(0, 120) }, polygon.Points);
+        }
+
+        [Fact]
+        public void FractionalCoordinatesAreReadWithAPointWhateverTheCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                XElement rectangle = Rectangle();
+                rectangle.SetAttributeValue("X", "10.5");
+                XElement question = Question(rectangle,
+                    new XElement("Ellipse", new XAttribute("regionID", "e"), new XAttribute("X", "400.5"), new XAttribute("Y", "100.25"),
+                        new XAttribute("width", "200.5"), new XAttribute("height", "100")),
+                    new XElement("Polygon", new XAttribute("regionID", "p"), new XAttribute("Points", "500.5,300,600,400,450,420")));
+                question.Element("Blocks").Elements().First().SetAttributeValue("X", "100.5");
+
+                ActivityModel activity = Assert.Single(Load(question).ActivityModels);
+                Assert.Equal(new Point(100.5, 50), activity.LabelModels[0].Position);
+                Assert.Equal(new Point(10.5, 20), ((RectangleRegionModel)activity.RegionModels[0]).Position);
+                var ellipse = (EllipseRegionModel)activity.RegionModels[1];
+                Assert.Equal(new Point(400.5, 100.25), ellipse.Position);
+                Assert.Equal(new Size(200.5, 100), ellipse.Size);
+                Assert.Equal(new Point(50.5, 0), ((PolygonRegionModel)activity.RegionModels[2]).Points[0]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

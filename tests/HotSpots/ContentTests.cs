@@ -1,5 +1,6 @@
 extern alias Spots;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -101,6 +102,24 @@ namespace Tests.HotSpots
 
             Assert.Null(loader.InstructionsText);
             Assert.Empty(loader.ActivityModels);
+        }
+
+        [Fact]
+        public void LabelCoordinatesWithADecimalPointAreReadInAnyCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var label = new LabelModel();
+                Assert.True(label.Deserialize(Block(300.5, 400, text: "A"), Block(500, 200.25)));
+                Assert.Equal(new Point(300.5, 400), label.Start);
+                Assert.Equal(new Point(500, 200.25), label.End);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -16,6 +16,16 @@ namespace Tests.JalriLia
         }
 
         [Fact]
+        public void RussianTextKeepsItsCyrillicLetters()
+        {
+            // \u0440 is the Cyrillic letter that looks like a Latin p.
+            int changes = 0;
+            string spoken = TTSUtility.ReplaceCurrencyValuesWithTTSFriendlyString("Ruble", "Цена 5,00\u0440. за \u0440убашку", ref changes);
+            Assert.Equal("Цена 5 rubles за \u0440убашку", spoken);
+            Assert.Equal(1, changes);
+        }
+
+        [Fact]
         public void DollarsArePesosOnlyForMexicanCurrency()
         {
             bool modified = false;

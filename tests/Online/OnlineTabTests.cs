@@ -139,6 +139,13 @@ namespace Tests.Online
         }
 
         [Fact]
+        public void SearchTermWithAHashIsSentWhole()
+        {
+            // Sent as it is, '#' would start a fragment and cut pageNum and maxResults off the query.
+            Assert.Equal(0, Search(new QueryBuilder { SearchTerm = "pizza #1", PageSize = 10 }).TotalResults);
+        }
+
+        [Fact]
         public void ThumbnailDownloadsToItsFile()
         {
             ResultItem item = Find("bugs");

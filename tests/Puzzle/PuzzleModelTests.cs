@@ -98,6 +98,28 @@ namespace Tests.Puzzle
         }
 
         [Fact]
+        public void DotDecimalsReadTheSameUnderACommaCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                PuzzleModel model = new PuzzleModel("fox.config", XElement.Parse(
+                    "<tangrams><start Background=\"fox.png\"><block X=\"10.5\" Y=\"20.25\" Angle=\"45.5\" /></start>" +
+                    "<end><block X=\"300.5\" Y=\"200\" Angle=\"180.5\" /></end></tangrams>"));
+
+                TangramModel piece = model.TangramModels[0];
+                Assert.Equal(new[] { 10.5, 20.25, 45.5 }, new[] { piece.StartX, piece.StartY, piece.StartAngle });
+                TargetModel target = model.TargetModels[0];
+                Assert.Equal(new[] { 300.5, 200, 180.5 }, new[] { target.X, target.Y, target.Angle });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void AFileWithoutStartBackgroundOrEndIsRefused()
         {
             Assert.Throws<NullReferenceException>(() => new PuzzleModel("a.config", XElement.Parse("<tangrams><end /></tangrams>")));
