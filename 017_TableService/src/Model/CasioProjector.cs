@@ -95,11 +95,9 @@ namespace Table_Service.Model
             }
             
             int iStringComma = tempString.IndexOf(',');
-            int iStringComma2 = tempString.IndexOf(")");
-            tempString = tempString.Substring(iStringComma + 1, iStringComma2 - (iStringComma + 1));
-            int iCommand = int.Parse(tempString);
-            
-            return iCommand;
+            int iClosingParen = tempString.IndexOf(")");
+            tempString = tempString.Substring(iStringComma + 1, iClosingParen - (iStringComma + 1));
+            return int.Parse(tempString);
         }
         #endregion
         

@@ -160,7 +160,7 @@ namespace Table_Service.Model
 
         private void LoadDefaultModel()
         {
-            bool expedite = false;
+            bool presetLoaded = false;
             object registryValue = Registry.GetValue(SMART_REGISTRY_KEY, HARDWARE_VERSION, null);
 
             // A missing registry value counts as 0. That skips every version match, then tries the
@@ -172,21 +172,21 @@ namespace Table_Service.Model
                 hardwareVersion = (int)registryValue;
 
             if (hardwareVersion == VERSION_1_0)
-                expedite = ConfigurationManager.LoadModelPreset(PRESET_1_0);
+                presetLoaded = ConfigurationManager.LoadModelPreset(PRESET_1_0);
             else if (hardwareVersion == VERSION_1_5)
-                expedite = ConfigurationManager.LoadModelPreset(PRESET_1_5);
+                presetLoaded = ConfigurationManager.LoadModelPreset(PRESET_1_5);
             else if (hardwareVersion == VERSION_1_6)
-                expedite = ConfigurationManager.LoadModelPreset(PRESET_1_6);
+                presetLoaded = ConfigurationManager.LoadModelPreset(PRESET_1_6);
             else if (hardwareVersion == VERSION_2_0)
-                expedite = ConfigurationManager.LoadModelPreset(PRESET_2_0);
+                presetLoaded = ConfigurationManager.LoadModelPreset(PRESET_2_0);
             else if (SBSDKHelper.Instance.Is442iTable)
-                expedite = ConfigurationManager.LoadModelPreset(PRESET_442I);
+                presetLoaded = ConfigurationManager.LoadModelPreset(PRESET_442I);
             else
-                expedite = ConfigurationManager.LoadModelPreset(PRESET_1_0);
+                presetLoaded = ConfigurationManager.LoadModelPreset(PRESET_1_0);
 
             // The config file is written only when the preset loaded, so a failed load is retried
             // on the next start. PC detection is skipped on 442i tables.
-            if (expedite)
+            if (presetLoaded)
             {
                 if (!SBSDKHelper.Instance.Is442iTable)
                 {
@@ -221,10 +221,10 @@ namespace Table_Service.Model
                 List<ConfigurationOption> cameraOptions = ConfigurationManager.GetItemOptions(CAMERA_IDENTIFIER);
                 foreach (ConfigurationOption option in cameraOptions)
                 {
-                    IEnumerable<XElement> language = option.Document.Elements();
-                    foreach (XElement lan in language)
+                    IEnumerable<XElement> optionElements = option.Document.Elements();
+                    foreach (XElement optionElement in optionElements)
                     {
-                        ConfigurationElement elem = new ConfigurationElement(lan);
+                        ConfigurationElement elem = new ConfigurationElement(optionElement);
 
                         string auxVID = elem.GetInfo(SplitTag(CAMERA_VID));
                         string auxPID = elem.GetInfo(SplitTag(CAMERA_PID));

@@ -70,13 +70,13 @@ namespace Table_Service.Model
 					// for this lock, so it counts from the value set here.
 					m_shutdownTimer = new Timer(ProcessTimer, null, 0, TIMER_INTERVAL);
 
-					object timer = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\SMART Technologies\SMART Table", "ShutdownTimerOverride", null);
+					object countdownOverride = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\SMART Technologies\SMART Table", "ShutdownTimerOverride", null);
 
 					// A registry override must be stored as an int; any other type falls back to
 					// the 30 second default.
-					if (timer != null && timer is int)
+					if (countdownOverride != null && countdownOverride is int)
 					{
-						m_shutdownCountdown = (int) timer;
+						m_shutdownCountdown = (int) countdownOverride;
 					}
 					else
 					{
