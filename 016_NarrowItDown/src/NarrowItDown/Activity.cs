@@ -88,13 +88,13 @@ namespace NarrowItDown
                 obj.m_bankWords = new string[]{};
                 if (elemBank != null)
                 {
-                    IEnumerable<XElement> elems2 = elemBank.Elements(kWord);
+                    IEnumerable<XElement> wordElems = elemBank.Elements(kWord);
                     // Elements() is lazy; it is enumerated twice, once to size the array and once
                     // to fill it, with the same results because the tree is not changed in
                     // between.
-                    obj.m_bankWords = new string[elems2.Count()];
+                    obj.m_bankWords = new string[wordElems.Count()];
                     int n = 0;
-                    foreach (XElement child in elems2)
+                    foreach (XElement child in wordElems)
                     {
                         obj.m_bankWords[n++] = child.Value;
                     }

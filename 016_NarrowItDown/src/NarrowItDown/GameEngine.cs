@@ -761,12 +761,12 @@ namespace NarrowItDown
                 // A card that fails to build is skipped and its slot in mCards stays null.
                 try
                 {
-                    ImageCard mCard = new ImageCard(Images[i], Label[i], i, 0, 0, 0);
-                    mCard.OnDropped += new ImageCard.CardDropped(OnCardDropped);
-                    mCard.TouchMove += new TouchContactEventHandler(CardMoved);
-                    mCard.AudioMode = Modes[i];
-                    mCard.AudioContent = Contents[i];
-                    mCards[i] = mCard;
+                    ImageCard card = new ImageCard(Images[i], Label[i], i, 0, 0, 0);
+                    card.OnDropped += new ImageCard.CardDropped(OnCardDropped);
+                    card.TouchMove += new TouchContactEventHandler(CardMoved);
+                    card.AudioMode = Modes[i];
+                    card.AudioContent = Contents[i];
+                    mCards[i] = card;
                 }
                 catch (Exception e)
                 {
@@ -779,8 +779,7 @@ namespace NarrowItDown
         void CardMoved(object sender, TouchContactEventArgs e)
         {
             ImageCard card = sender as ImageCard;
-            var bCard = IsCardOverDropTarget(card);
-            card.GlowTarget(bCard);
+            card.GlowTarget(IsCardOverDropTarget(card));
         }
 
         /// <summary>
@@ -996,8 +995,7 @@ namespace NarrowItDown
             if (root != null)
             {
                 XElement xlapp = null;
-                var result = LoadContent(root, ref xlapp, bLoadImages);
-                return result;
+                return LoadContent(root, ref xlapp, bLoadImages);
             }
             return false;
         }
@@ -1104,8 +1102,7 @@ namespace NarrowItDown
                     cardBMPs[i] = loader.Images[i];
                 else if (FNames[i] != null)
                 {
-                    var bmp = new BitmapImage(ImageLibrary.AccessBlocked);
-                    cardBMPs[i] = bmp;
+                    cardBMPs[i] = new BitmapImage(ImageLibrary.AccessBlocked);
                 }
                 else
                     cardBMPs[i] = null;
@@ -1122,8 +1119,7 @@ namespace NarrowItDown
         {
             if (e.Content != null)
             {
-                var bm = e.Content as BitmapImage;
-                mBackground = bm;
+                mBackground = e.Content as BitmapImage;
             }
 
             // Nothing is drawn until the main control has been set.

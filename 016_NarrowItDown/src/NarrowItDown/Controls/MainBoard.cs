@@ -270,8 +270,8 @@ namespace NarrowItDown.Controls
             iCardCount = mCards.Length;
             double theta = 0;
             double radius = 1;
-            double a = mCanvas.ActualWidth/2;                        // Center coordinates
-            double b = mCanvas.ActualHeight/2;
+            double centerX = mCanvas.ActualWidth/2;                        // Center coordinates
+            double centerY = mCanvas.ActualHeight/2;
             foreach (var card in mCards)
             {
                 card.IsRSTEnabled = false;
@@ -298,8 +298,8 @@ namespace NarrowItDown.Controls
                 // so every card covers roughly the same area. With 16 cards, card 1 lands at 0.25
                 // of the toss radius, card 4 at 0.5 and card 16 at the edge. The toss area is
                 // shrunk by 1.05 and by CardDropRadius so the outer cards stay inside it.
-                target.X = Math.Sin(theta) * Math.Sqrt(radius / iCardCount) * (kTossAreaWidth / 2 / 1.05 - Params.sParams.CardDropRadius) + a - card.Width / 2;
-                target.Y = Math.Cos(theta) * Math.Sqrt(radius / iCardCount) * (kTossAreaHeight / 2 / 1.05 - Params.sParams.CardDropRadius) + b - card.Height / 2;
+                target.X = Math.Sin(theta) * Math.Sqrt(radius / iCardCount) * (kTossAreaWidth / 2 / 1.05 - Params.sParams.CardDropRadius) + centerX - card.Width / 2;
+                target.Y = Math.Cos(theta) * Math.Sqrt(radius / iCardCount) * (kTossAreaHeight / 2 / 1.05 - Params.sParams.CardDropRadius) + centerY - card.Height / 2;
                 // Math.Sin and Math.Cos take radians, but the 137.5 step is added to theta as is.
                 // The spread therefore comes from stepping by 137.5 radians, not by the golden
                 // angle in degrees. Changing the units would change the layout.
@@ -569,8 +569,8 @@ namespace NarrowItDown.Controls
         }
         private void TossCard(Point boardPoint, int index, double delay)
         {
-            double a = mCanvas.ActualWidth / 2;                        // Center coordinates
-            double b = mCanvas.ActualHeight / 2;
+            double centerX = mCanvas.ActualWidth / 2;                        // Center coordinates
+            double centerY = mCanvas.ActualHeight / 2;
             ImageCard card = mCards[index];
             card.TranslateTransform.X = boardPoint.X;
             card.TranslateTransform.Y = boardPoint.Y;
@@ -583,8 +583,8 @@ namespace NarrowItDown.Controls
             // This is the same spiral as ShuffleCards, but driven by the card's index instead of a
             // running count. The sqrt of index / Length makes index 0 land at the centre and the
             // last index just inside the edge. As in ShuffleCards, the angle is passed in radians.
-            target.X = Math.Sin(kPhyllotacticAngle * index) * Math.Sqrt((double)index / mCards.Length) * (kTossAreaWidth / 2 / 1.05 - Params.sParams.CardDropRadius) + a - card.Width / 2;
-            target.Y = Math.Cos(kPhyllotacticAngle * index) * Math.Sqrt((double)index / mCards.Length) * (kTossAreaHeight / 2 / 1.05 - Params.sParams.CardDropRadius) + b - card.Height / 2;
+            target.X = Math.Sin(kPhyllotacticAngle * index) * Math.Sqrt((double)index / mCards.Length) * (kTossAreaWidth / 2 / 1.05 - Params.sParams.CardDropRadius) + centerX - card.Width / 2;
+            target.Y = Math.Cos(kPhyllotacticAngle * index) * Math.Sqrt((double)index / mCards.Length) * (kTossAreaHeight / 2 / 1.05 - Params.sParams.CardDropRadius) + centerY - card.Height / 2;
             TossCard(delay, target, card);
         }
         

@@ -262,14 +262,14 @@ namespace NarrowItDown.Controls
             // Number of whole turns the speed would cover in 1.5 seconds; for example, 720 degrees
             // per second over 1.5 seconds gives 1080 / 360 = 3 turns.
             double iFullSpins   = System.Math.Round(fSpeed * _AngleAnimation.Duration.TimeSpan.TotalSeconds / 360);
-            double FinalAngle2  = iFullSpins * 360 + FinalAngle;
+            double fEndAngle  = iFullSpins * 360 + FinalAngle;
 
             // A backward flick ends one turn lower so the arrow keeps turning in the direction of
             // the flick.
             if( fSpeed < 0 )
-                FinalAngle2 -= 360;
+                fEndAngle -= 360;
 
-            _AngleAnimation.To = FinalAngle2;
+            _AngleAnimation.To = fEndAngle;
 
             // Begin spin
             _SpinAnimation.Begin();
