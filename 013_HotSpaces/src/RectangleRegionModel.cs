@@ -48,16 +48,16 @@ namespace HotSpaces
             // m_ID set.
             m_ID = idAttribute.Value;
 
-            XAttribute attribute1 = root.Attribute(X);
-            XAttribute attribute2 = root.Attribute(Y);
-            XAttribute attribute3 = root.Attribute(WIDTH);
-            XAttribute attribute4 = root.Attribute(HEIGHT);
-            if (attribute1 == null || attribute2 == null || attribute3 == null || attribute4 == null)
+            XAttribute xAttribute = root.Attribute(X);
+            XAttribute yAttribute = root.Attribute(Y);
+            XAttribute widthAttribute = root.Attribute(WIDTH);
+            XAttribute heightAttribute = root.Attribute(HEIGHT);
+            if (xAttribute == null || yAttribute == null || widthAttribute == null || heightAttribute == null)
                 return false;
             // double.Parse uses the invariant culture and throws on text it cannot read, so a
             // malformed number raises an exception rather than returning false.
-            m_Position = new Point(double.Parse(attribute1.Value, CultureInfo.InvariantCulture), double.Parse(attribute2.Value, CultureInfo.InvariantCulture));
-            m_Size = new Size(double.Parse(attribute3.Value, CultureInfo.InvariantCulture), double.Parse(attribute4.Value, CultureInfo.InvariantCulture));
+            m_Position = new Point(double.Parse(xAttribute.Value, CultureInfo.InvariantCulture), double.Parse(yAttribute.Value, CultureInfo.InvariantCulture));
+            m_Size = new Size(double.Parse(widthAttribute.Value, CultureInfo.InvariantCulture), double.Parse(heightAttribute.Value, CultureInfo.InvariantCulture));
 
             return true;
         }
