@@ -40,7 +40,7 @@ namespace JalriLia
             /// </summary>
             private void RegisterImageEvents()
             {
-                mainImage.ImageFailed += new EventHandler<ExceptionRoutedEventArgs>(mainImagemainImageFailed);
+                mainImage.ImageFailed += new EventHandler<ExceptionRoutedEventArgs>(mainImage_ImageFailed);
                 // Loaded re-runs the stretch rule once layout exists, since ActualWidth and
                 // ActualHeight are 0 before then and the image size cannot be compared with the
                 // space yet.
@@ -200,7 +200,7 @@ namespace JalriLia
             /// </summary>
             /// <param name="sender"></param>
             /// <param name="e"></param>
-            void mainImagemainImageFailed(object sender, ExceptionRoutedEventArgs e)
+            void mainImage_ImageFailed(object sender, ExceptionRoutedEventArgs e)
             {
                 // Load failures are passed on only if someone has subscribed; otherwise they are
                 // dropped.
