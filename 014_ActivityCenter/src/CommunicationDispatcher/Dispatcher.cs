@@ -577,8 +577,8 @@ namespace ActivityCenter.CommunicationDispatcher
             // if we have junk at the beginning or multiple packets together, lets split on the packet
             // tags
             var pattern = @"(<Packet.*?</Packet>)";
-            var test = new Regex(pattern, RegexOptions.Singleline);
-            var messages = test.Matches(msg);
+            var packetRegex = new Regex(pattern, RegexOptions.Singleline);
+            var messages = packetRegex.Matches(msg);
 
             foreach (Match xmlMsg in messages)
             {

@@ -355,17 +355,17 @@ namespace ActivityCenter.Controllers
             this.m_grid.Width = this.Width;
             this.m_grid.Height = this.Height;
 
-            // Despite the names, the loop over ColumnDefinitions splits the width; for example, a
+            // The loop over ColumnDefinitions splits the width; for example, a
             // width of 800 across 4 columns gives 200 each.
-            for (int i = 0, rows = this.m_grid.ColumnDefinitions.Count; i < rows; i++)
+            for (int i = 0, columns = this.m_grid.ColumnDefinitions.Count; i < columns; i++)
             {
-                this.m_grid.ColumnDefinitions[i].Width = new GridLength(this.Width / rows);
+                this.m_grid.ColumnDefinitions[i].Width = new GridLength(this.Width / columns);
             }
 
             // A height of 600 across 4 rows gives 150 each.
-            for (int j = 0, columns = this.m_grid.RowDefinitions.Count; j < columns; j++)
+            for (int j = 0, rows = this.m_grid.RowDefinitions.Count; j < rows; j++)
             {
-                this.m_grid.RowDefinitions[j].Height = new GridLength(this.Height / columns);
+                this.m_grid.RowDefinitions[j].Height = new GridLength(this.Height / rows);
             }
         }
        

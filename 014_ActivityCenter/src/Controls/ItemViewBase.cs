@@ -53,13 +53,13 @@ namespace ActivityCenter.Controls
         {
             // The margins are kept out of the requested size. Example: a 100x80 size with a margin
             // of 4 on every side gives a 92x72 border.
-            double w = MainBorder.Margin.Left + MainBorder.Margin.Right;
-            double h = MainBorder.Margin.Top + MainBorder.Margin.Bottom;
+            double horizontalMargin = MainBorder.Margin.Left + MainBorder.Margin.Right;
+            double verticalMargin = MainBorder.Margin.Top + MainBorder.Margin.Bottom;
             this.Width = size.Width;
             this.Height = size.Height;
 
-            MainBorder.Width = this.Width - w;
-            MainBorder.Height = this.Height - h;
+            MainBorder.Width = this.Width - horizontalMargin;
+            MainBorder.Height = this.Height - verticalMargin;
         }
 
         public virtual void TouchDragOver()

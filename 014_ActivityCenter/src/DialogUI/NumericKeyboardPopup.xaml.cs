@@ -93,14 +93,14 @@ namespace ActivityCenter.DialogUI
             m_ButtonGrid.RowDefinitions.Clear();
 
             // Number grid setup
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i < NUM_COLUMNS; ++i)
             {
                 ColumnDefinition columndef = new ColumnDefinition();
                 columndef.Width = new GridLength(m_ButtonGridWidth / (NUM_COLUMNS + 1));
                 m_NumberGrid.ColumnDefinitions.Add(columndef);
             }
 
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < NUM_ROWS; ++i)
             {
                 RowDefinition rowdef = new RowDefinition();
                 rowdef.Height = new GridLength(m_ButtonGridHeight / (NUM_ROWS));
@@ -135,9 +135,9 @@ namespace ActivityCenter.DialogUI
             m_ButtonGrid.Children.Clear();
 
             int btnNumber = 0;
-            for(int row = 0; row < 4; ++row)
+            for(int row = 0; row < NUM_ROWS; ++row)
             {
-                for(int col = 0; col < 3; ++col)
+                for(int col = 0; col < NUM_COLUMNS; ++col)
                 {
                     ++btnNumber;
                     if (btnNumber < 10)
@@ -222,8 +222,7 @@ namespace ActivityCenter.DialogUI
                 TextBox textBox = m_EntryPoint as TextBox;
                 if (textBox.Text != string.Empty)
                 {
-                    string temp = textBox.Text.Substring(0, textBox.Text.Length - 1);
-                    textBox.Text = temp;
+                    textBox.Text = textBox.Text.Substring(0, textBox.Text.Length - 1);
                     textBox.SelectionStart = textBox.Text.Length;
                 }
             }

@@ -378,28 +378,28 @@ namespace ActivityCenter.LocalContent.Models
             // QueryDosDevice expects names like "D:" without a backslash, which is the form
             // MaskToLogicalPaths produces.
             string[] logical = MaskToLogicalPaths(aMask).Split(Convert.ToChar(","));
-            var l = new StringBuilder(256);
-            var p = new StringBuilder(256);
+            var deviceName = new StringBuilder(256);
+            var devicePaths = new StringBuilder(256);
             try
             {
-                l = new StringBuilder(256);
-                p = new StringBuilder(256);
+                deviceName = new StringBuilder(256);
+                devicePaths = new StringBuilder(256);
                 foreach (string s in logical)
                 {
-                    if (QueryDosDevice(s, l, l.Capacity) > 0)
+                    if (QueryDosDevice(s, deviceName, deviceName.Capacity) > 0)
                     {
-                        p.Append(l.ToString());
-                        p.Append(",");
+                        devicePaths.Append(deviceName.ToString());
+                        devicePaths.Append(",");
                     }
                 }
-                // If no device name resolved, p is empty and Remove throws.
-                p.Remove(p.Length - 1, 1); //remove additional comma
-                return p.ToString();
+                // If no device name resolved, devicePaths is empty and Remove throws.
+                devicePaths.Remove(devicePaths.Length - 1, 1); //remove additional comma
+                return devicePaths.ToString();
             }
             finally
             {
-                l = null;
-                p = null;
+                deviceName = null;
+                devicePaths = null;
             }
         }
 

@@ -210,11 +210,11 @@ namespace ActivityCenter.LocalContent.Models
                         if (item.Type == ItemType.USBFile)
                         {
                             List<string> missingactivities;
-                            bool emptyPack = USBSyncModel.Instance.CheckForMissingApps(item.Path, out missingactivities);
+                            bool canLoadContent = USBSyncModel.Instance.CheckForMissingApps(item.Path, out missingactivities);
 
                             // Pasted only when no required activities are missing; otherwise the
                             // pack is reported and skipped.
-                            if (emptyPack)
+                            if (canLoadContent)
                             {
                                 // there are no missing active tools so working the same way as earlier
                                 item.PasteTo(targetFolderId, assetIDPasteOperationMap);  // paste pack normally

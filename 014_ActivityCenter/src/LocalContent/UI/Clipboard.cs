@@ -609,12 +609,12 @@ namespace ActivityCenter.LocalContent.UI
       // 24–35, and the end is clipped to the item count, so a short last page shows fewer items. A
       // page beyond the list adds nothing.
       int startIndex = ItemsPerPage * page;
-      int added = Math.Min(startIndex+ItemsPerPage, m_itemList.Count);
+      int endIndex = Math.Min(startIndex+ItemsPerPage, m_itemList.Count);
 
       int rowIndex = 0;
       int colIndex = 0;
 
-      for (int i = startIndex; i < added; ++i)
+      for (int i = startIndex; i < endIndex; ++i)
       {
         // An element can have only one visual parent, so the item is detached from whatever page
         // canvas held it before. That parent is assumed to be a Canvas.

@@ -37,7 +37,7 @@ namespace ActivityCenter.ZALVINEX.Controllers
                 Item item = new Item(results.results[i]);
                 item.TouchDown += new TouchContactEventHandler(OnItemTouchDown);
                 item.SyncActivity += OnItemSyncActivity;
-                m_resultItems[i] = (ItemBase)item;
+                m_resultItems[i] = item;
             }
 
             DisplayItems();

@@ -306,7 +306,7 @@ namespace ActivityCenter.ZALVINEX.UI
                 else
                 {
                     State = ItemState.Downloading;
-                    m_Progress.Value = (double)m_CurrentDownload.DownloadedPercent;
+                    m_Progress.Value = m_CurrentDownload.DownloadedPercent;
                 }
             }
             else
