@@ -214,8 +214,8 @@ namespace ActivityCenter.Controllers
             // lack of behaviour which would get rid of unassociated "default"
             // touches when there are associated touches on the same item.
             //
-            // Bug TTP#2491: I changed the code to remove from the touch map in a 
-            // separate loop rather than while iterating through the map.
+            // Contacts are removed from the touch map in a separate loop rather than while
+            // iterating through the map.
             List<TouchContact> contactsToRemove = new List<TouchContact>();
 
             foreach (KeyValuePair<TouchContact, ItemBase> kvp in this.m_selectionMap)
@@ -340,13 +340,11 @@ namespace ActivityCenter.Controllers
         /// </summary>
         protected void ResizeGrid()
         {
-            // Bug TTP#2246:
             if(double.IsNaN(this.Width))
             {
                 return;
             }
 
-            // Bug TTP#2246:
             if(double.IsNaN(this.Height))
             {
                 return;
