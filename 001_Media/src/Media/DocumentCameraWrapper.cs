@@ -424,8 +424,7 @@ namespace Media
                 if (m_initialized)
                 {
                     System.Threading.Thread.Sleep(COMMAND_DELAY);
-                    int retVal = fnGetLastDocCamError();
-                    return retVal;
+                    return fnGetLastDocCamError();
                 }
 
                 // -1 means the library was never initialized, not a camera error code.

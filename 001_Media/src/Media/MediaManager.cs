@@ -254,8 +254,8 @@ namespace Media
       // The top-left corner is chosen so a 200 by 200 item stays inside the canvas; with a 1024 by
       // 768 presentation, X falls in 0..823 and Y in 0..567.
       var position = new Point(
-        TableManager.Random.Next((int)(WIDTH - TARGET_WIDTH)),
-        TableManager.Random.Next((int)(HEIGHT - TARGET_HEIGHT)));
+        TableManager.Random.Next(WIDTH - TARGET_WIDTH),
+        TableManager.Random.Next(HEIGHT - TARGET_HEIGHT));
       var size = new Size(TARGET_WIDTH, TARGET_HEIGHT);
       // Random.Next(100) gives 0..99, so the starting tilt is between -50 and 49 degrees.
       double angle = TableManager.Random.Next(ANGLE_RANDOM) - ANGLE_ADJUSTMENT;

@@ -39,16 +39,16 @@ namespace Media
                 return false;
             // File names are lower-cased, so later comparisons are case-insensitive.
             m_FileName = e.Value.ToLower();
-            XAttribute attr = root.Attribute(AUDIO_MODE);
-            if (attr != null)
+            XAttribute audioMode = root.Attribute(AUDIO_MODE);
+            if (audioMode != null)
             {
                 // audioMode is parsed case-insensitively. An unknown name throws rather than
                 // returning false, after m_FileName has already been set.
-                m_AudioMode = (AudioMode)Enum.Parse(typeof(AudioMode), attr.Value, true);
+                m_AudioMode = (AudioMode)Enum.Parse(typeof(AudioMode), audioMode.Value, true);
                 // audioContent is read only when audioMode is present. Otherwise it is ignored.
-                XAttribute attr2 = root.Attribute(AUDIO_CONTENT);
-                if (attr2 != null)
-                    m_AudioContent = attr2.Value;
+                XAttribute audioContent = root.Attribute(AUDIO_CONTENT);
+                if (audioContent != null)
+                    m_AudioContent = audioContent.Value;
             }
             return true;
         }
