@@ -437,7 +437,7 @@ namespace AdditionPlus
                 // drag puts a new clone on the main canvas, which is where answers are counted.
                 var touchCloner = new TouchCloner(draggableDenomination);
                 touchCloner.Source = new DraggableDenomination(
-                    (int)denominationValue,
+                    denominationValue,
                     m_question.QuestionType,
                     DenominationStyle.Normal,
                     audioMode,
@@ -475,24 +475,24 @@ namespace AdditionPlus
 
             // The centre point of the denomination, not its corner, decides whether it counts as
             // on the play area, so an item half over the edge is judged by where most of it sits.
-            double width = denomination.TranslateTransform.X + denomination.GetProbableWidth() / 2;
-            double height = denomination.TranslateTransform.Y + denomination.GetProbableHeight() / 2;
+            double centerX = denomination.TranslateTransform.X + denomination.GetProbableWidth() / 2;
+            double centerY = denomination.TranslateTransform.Y + denomination.GetProbableHeight() / 2;
 
             bool bIsInBounds = true;
 
-            if (width < 0)
+            if (centerX < 0)
             {
                 bIsInBounds = false;
             }
-            if (width > m_mainCanvas.Width)
+            if (centerX > m_mainCanvas.Width)
             {
                 bIsInBounds = false;
             }
-            if (height < 0)
+            if (centerY < 0)
             {
                 bIsInBounds = false;
             }
-            if (height > m_mainCanvas.Height)
+            if (centerY > m_mainCanvas.Height)
             {
                 bIsInBounds = false;
             }

@@ -203,7 +203,7 @@ namespace AdditionPlus
 
                     // HACK: Audio Support - Automatic
                     if (m_audioMode == AudioMode.Speak)
-                        m_audioContent = m_sQuestionText as string;
+                        m_audioContent = m_sQuestionText;
 
                     // Audio Support - Content
                     if (xQuestionText.Attribute(kAudioContent) != null)

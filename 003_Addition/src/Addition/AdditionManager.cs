@@ -229,8 +229,7 @@ namespace Addition
                         if (model.AudioMode != AudioMode.None)
                         {
                             dragDenom.AudioMode = model.AudioMode;
-                            String text = TTSUtility.ReplaceCurrencyValuesWithTTSFriendlyString(m_ActivityType.ToString(), model.AudioContent);
-                            dragDenom.AudioContent = text;
+                            dragDenom.AudioContent = TTSUtility.ReplaceCurrencyValuesWithTTSFriendlyString(m_ActivityType.ToString(), model.AudioContent);
                         }
 
                         dragDenom.RestPositionReached += new EventHandler(DraggableDenomination_RestPositionReached);

@@ -148,15 +148,15 @@ namespace Addition
             string leftOperand = "";
             string rightOperand = "";
             string answer = "";
-            string operand = "";
+            string operatorSymbol = "";
 
             switch (m_MathOperator)
             {
                 case MathOperator.Addition:
-                    operand = "+";
+                    operatorSymbol = "+";
                     break;
                 case MathOperator.Subtraction:
-                    operand = "-";
+                    operatorSymbol = "-";
                     break;
             }
 
@@ -177,11 +177,11 @@ namespace Addition
 
             if (showAnswer)
             {
-                return (leftOperand + " " + operand + " " + rightOperand + " = " + answer);
+                return (leftOperand + " " + operatorSymbol + " " + rightOperand + " = " + answer);
             }
             else
             {
-                return (leftOperand + " " + operand + " " + rightOperand);
+                return (leftOperand + " " + operatorSymbol + " " + rightOperand);
             }
         }
 
