@@ -57,17 +57,17 @@ namespace Puzzle
                 return;
 
             //Make sure this is a Puzzle Config file
-            XAttribute a = itemRoot.Attribute(NAME);
+            XAttribute attribute = itemRoot.Attribute(NAME);
             // Only a name attribute with a different value rejects the file. A file without a name
             // attribute is still read as a puzzle.
-            if (a != null &&
-                a.Value != PUZZLE)
+            if (attribute != null &&
+                attribute.Value != PUZZLE)
                 return;
 
-            a = itemRoot.Attribute(BACKGROUND);
-            if (a != null)
+            attribute = itemRoot.Attribute(BACKGROUND);
+            if (attribute != null)
             {
-                m_Background = a.Value;
+                m_Background = attribute.Value;
             }
 
             //Check to see if the files exists in the folder
@@ -87,11 +87,11 @@ namespace Puzzle
             }
 
             //Voice Instructions            
-            a = itemRoot.Attribute("audio");
-            if (a != null)
+            attribute = itemRoot.Attribute("audio");
+            if (attribute != null)
             {
                 m_InstructionsAudioMode = AudioMode.File;
-                m_InstructionsAudioContent = a.Value;
+                m_InstructionsAudioContent = attribute.Value;
             }
 
             itemRoot = itemRoot.Element(INSTRUCTIONS);
@@ -103,19 +103,19 @@ namespace Puzzle
                     m_InstructionsText = itemRoot.Value;
                 }
 
-                a = itemRoot.Attribute(AUDIO_MODE);
-                if (a != null)
+                attribute = itemRoot.Attribute(AUDIO_MODE);
+                if (attribute != null)
                 {
                     // The name match ignores case. An unknown mode name throws out of the
                     // constructor.
-                    m_InstructionsAudioMode = (AudioMode)Enum.Parse(typeof(AudioMode), a.Value, true);
+                    m_InstructionsAudioMode = (AudioMode)Enum.Parse(typeof(AudioMode), attribute.Value, true);
 
                     // Without audioContent, the new mode keeps whatever content an earlier step
                     // set.
-                    a = itemRoot.Attribute(AUDIO_CONTENT);
-                    if (a != null)
+                    attribute = itemRoot.Attribute(AUDIO_CONTENT);
+                    if (attribute != null)
                     {
-                        m_InstructionsAudioContent = a.Value;
+                        m_InstructionsAudioContent = attribute.Value;
                     }
                 }
             }

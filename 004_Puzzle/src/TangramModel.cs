@@ -48,35 +48,35 @@ namespace Puzzle
             m_TangramType = TangramType.LargeTriangle;
             m_Locked = false;
 
-            XAttribute a = root.Attribute("X");
-            if (a != null)
+            XAttribute attribute = root.Attribute("X");
+            if (attribute != null)
             {
                 // The number is parsed with the invariant culture, so the file uses a dot as the
                 // decimal separator on every machine. A malformed value throws FormatException.
-                m_StartX = double.Parse(a.Value, CultureInfo.InvariantCulture);
+                m_StartX = double.Parse(attribute.Value, CultureInfo.InvariantCulture);
             }
-            a = root.Attribute("Y");
-            if (a != null)
+            attribute = root.Attribute("Y");
+            if (attribute != null)
             {
-                m_StartY = double.Parse(a.Value, CultureInfo.InvariantCulture);
+                m_StartY = double.Parse(attribute.Value, CultureInfo.InvariantCulture);
             }
-            a = root.Attribute("Angle");
-            if (a != null)
+            attribute = root.Attribute("Angle");
+            if (attribute != null)
             {
-                m_StartAngle = double.Parse(a.Value, CultureInfo.InvariantCulture);
+                m_StartAngle = double.Parse(attribute.Value, CultureInfo.InvariantCulture);
             }
-            a = root.Attribute("Type");
-            if (a != null)
+            attribute = root.Attribute("Type");
+            if (attribute != null)
             {
                 // Type holds the enum's integer value. The cast accepts any integer without
                 // checking it.
-                m_TangramType = (TangramType)int.Parse(a.Value);
+                m_TangramType = (TangramType)int.Parse(attribute.Value);
             }
-            a = root.Attribute("Locked");
-            if (a != null)
+            attribute = root.Attribute("Locked");
+            if (attribute != null)
             {
                 // Only 1 locks the piece; any other integer leaves it unlocked.
-                m_Locked = int.Parse(a.Value) == 1;
+                m_Locked = int.Parse(attribute.Value) == 1;
             }
 		}
 	}

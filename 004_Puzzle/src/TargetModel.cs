@@ -33,32 +33,32 @@ namespace Puzzle
             m_TangramType = TangramType.LargeTriangle;
             m_Filled = false;
 
-            XAttribute a = root.Attribute("X");
-            if (a != null)
+            XAttribute attribute = root.Attribute("X");
+            if (attribute != null)
             {
-                m_X = double.Parse(a.Value, CultureInfo.InvariantCulture);
+                m_X = double.Parse(attribute.Value, CultureInfo.InvariantCulture);
             }
-            a = root.Attribute("Y");
-            if (a != null)
+            attribute = root.Attribute("Y");
+            if (attribute != null)
             {
-                m_Y = double.Parse(a.Value, CultureInfo.InvariantCulture);
+                m_Y = double.Parse(attribute.Value, CultureInfo.InvariantCulture);
             }
-            a = root.Attribute("Angle");
-            if (a != null)
+            attribute = root.Attribute("Angle");
+            if (attribute != null)
             {
-                m_Angle = double.Parse(a.Value, CultureInfo.InvariantCulture);
+                m_Angle = double.Parse(attribute.Value, CultureInfo.InvariantCulture);
             }
-            a = root.Attribute("Type");
-            if (a != null)
+            attribute = root.Attribute("Type");
+            if (attribute != null)
             {
                 // The integer is cast to TangramType unchecked.
-                m_TangramType = (TangramType)int.Parse(a.Value);
+                m_TangramType = (TangramType)int.Parse(attribute.Value);
             }
-            a = root.Attribute("Filled");
-            if (a != null)
+            attribute = root.Attribute("Filled");
+            if (attribute != null)
             {
                 // Only 1 marks the target filled; any other integer leaves it empty.
-                m_Filled = int.Parse(a.Value) == 1;
+                m_Filled = int.Parse(attribute.Value) == 1;
             }
 		}
 	}
