@@ -67,8 +67,7 @@ namespace Notebook
 
 		private static string GetParamsFileName()
 		{
-			string szFilename = Path.Combine(TableManager.ContentDirectory, "Notebook", "default.xml");
-			return szFilename;
+			return Path.Combine(TableManager.ContentDirectory, "Notebook", "default.xml");
 		}
 
 		public void Write()
