@@ -407,27 +407,27 @@ namespace ImageReveal
                 XDocument configDoc = XDocument.Load(contentDir + CONFIG_XML);
                 XElement tableApp = configDoc.Element(TABLE_APPLICATION_ELEMENT);
 
-                XElement element1 = tableApp.Element(INSTRUCTIONS_ELEMENT);
-                if (element1 != null)
+                XElement instructionsElement = tableApp.Element(INSTRUCTIONS_ELEMENT);
+                if (instructionsElement != null)
                 {
-                    introText = element1.Value;
+                    introText = instructionsElement.Value;
                 }
 
-                XElement element2 = tableApp.Element(SOUNDS_ELEMENT);
-                if (element2 != null)
+                XElement soundsElement = tableApp.Element(SOUNDS_ELEMENT);
+                if (soundsElement != null)
                 {
-                    IEnumerable<XElement> sounds = element2.Elements();
+                    IEnumerable<XElement> sounds = soundsElement.Elements();
                     foreach (XElement sound in sounds)
                     {
-                        XAttribute att1 = sound.Attribute(SOUND_NAME_ATTRIBUTE);
-                        if (att1 != null)
+                        XAttribute nameAttribute = sound.Attribute(SOUND_NAME_ATTRIBUTE);
+                        if (nameAttribute != null)
                         {
-                            if (att1.Value == INTRODUCTION_ATTRIBUTE)
+                            if (nameAttribute.Value == INTRODUCTION_ATTRIBUTE)
                             {
-                                XAttribute att2 = sound.Attribute(SOUND_FILE_ATTRIBUTE);
-                                if (att2 != null)
+                                XAttribute fileAttribute = sound.Attribute(SOUND_FILE_ATTRIBUTE);
+                                if (fileAttribute != null)
                                 {
-                                    introAudio = att2.Value;
+                                    introAudio = fileAttribute.Value;
                                     break;
                                 }
                             }
@@ -832,8 +832,7 @@ namespace ImageReveal
             {
                 string path = contentDir + xn.GetAttribute(nodename, ns.DefaultNamespace);
                 var con = new ImageSourceConverter();
-                object ret = con.ConvertFromString(path);
-                img = ret as ImageSource;
+                img = con.ConvertFromString(path) as ImageSource;
             }
             catch (Exception)
             {
@@ -882,29 +881,29 @@ namespace ImageReveal
                 // "Question" attribute as an image path.
                 if ((questionImage == null) || questionImage.Equals("false"))
                 {
-                    SwitchQuestionWindowByType(1);
+                    SwitchQuestionWindowByType(TEXT_QUESTION);
                     qw.TextQuestion.Text = qtn.GetAttribute("Question", ns.DefaultNamespace);
                 }
                 else
                 {
-                    SwitchQuestionWindowByType(2);
+                    SwitchQuestionWindowByType(IMAGE_QUESTION);
                     qw.ImageQuestion.Source = TryLoadQuestionImage(qtn, ns, "Question");
                 }
                 // Answers default the other way: only the literal value "true" makes an answer an
                 // image. A missing attribute gives a text answer.
                 if ((choice1Image == null) || choice1Image.Equals("true"))
                 {
-                    SwitchQuestionWindowByType(6);
+                    SwitchQuestionWindowByType(IMAGE_ANSWER_1);
                     qw.AnswerImageA.Source = TryLoadQuestionImage(qtn, ns, "Ans1");
                 }
                 else
                 {
                     qw.AnswerA.Text = qtn.GetAttribute("Ans1", ns.DefaultNamespace);
-                    SwitchQuestionWindowByType(9);
+                    SwitchQuestionWindowByType(TEXT_ANSWER_1);
                 }
                 if ((choice2Image == null) || choice2Image.Equals("true"))
                 {
-                    SwitchQuestionWindowByType(7);
+                    SwitchQuestionWindowByType(IMAGE_ANSWER_2);
                     qw.AnswerImageB.Source = TryLoadQuestionImage(qtn, ns, "Ans2");
                 }
                 else
@@ -914,7 +913,7 @@ namespace ImageReveal
                 }
                 if ((choice3Image == null) || choice3Image.Equals("true"))
                 {
-                    SwitchQuestionWindowByType(8);
+                    SwitchQuestionWindowByType(IMAGE_ANSWER_3);
                     qw.AnswerImageC.Source = TryLoadQuestionImage(qtn, ns, "Ans3");
                 }
                 else
@@ -1028,7 +1027,7 @@ namespace ImageReveal
                 {
                     GlobalVariables.audioModes = new mivaVel.Overlay.AudioMode[3];
                     GlobalVariables.audioContents = new string[3];
-                    SwitchQuestionWindowByType(1);
+                    SwitchQuestionWindowByType(TEXT_QUESTION);
                     this.SubjectButtonsContainer.Visibility = Visibility.Hidden;
                     this.AnswerButtonsContainer.Visibility = Visibility.Visible;
                     // This button, even if masked, freezes controls
@@ -1038,9 +1037,7 @@ namespace ImageReveal
                     XPathNavigator navigator = answersDoc.CreateNavigator();
                     XmlNamespaceManager ns = new XmlNamespaceManager(navigator.NameTable);
 
-                    int randomNum = selectedImage;
-
-                    XPathNavigator answerNode = navigator.SelectSingleNode("/images/image[@id='" + randomNum.ToString() + "']");
+                    XPathNavigator answerNode = navigator.SelectSingleNode("/images/image[@id='" + selectedImage.ToString() + "']");
 
                     qw.TextQuestion.Text = "What do you think the image is?";
                     SwitchQuestionWindowByType(TEXT_ANSWER_1);
@@ -1255,7 +1252,7 @@ namespace ImageReveal
                         {
                             this.ButtonsGrid.Children.Clear();
                             this.solvingImage = false;
-                            SwitchQuestionWindowByType(3);
+                            SwitchQuestionWindowByType(SUCCESS_MSG);
                             GlobalVariables.playersAnswers = 0;
                             GlobalVariables.numberOfResponses = 0;
                             GlobalVariables.playerRespond = new int[4];
@@ -1300,7 +1297,7 @@ namespace ImageReveal
                                 }
                             }
                             this.selectedSquare.Visibility = Visibility.Hidden;
-                            SwitchQuestionWindowByType(3);
+                            SwitchQuestionWindowByType(SUCCESS_MSG);
                             this.AnswerButtonsContainer.IsEnabled = false;
                             this.SolveImageContainer.IsEnabled = false;
                             this.SolveImageContainer.Opacity = 0.25;
@@ -1390,7 +1387,7 @@ namespace ImageReveal
                             {
                                 if (this.solvingImage)
                                 {
-                                    SwitchQuestionWindowByType(4);
+                                    SwitchQuestionWindowByType(TRY_AGAIN_MSG);
                                     this.solvingImage = false;
                                     this.AnswerButtonsContainer.IsEnabled = false;
                                     this.SolveImageContainer.IsEnabled = false;
@@ -1408,7 +1405,7 @@ namespace ImageReveal
                                 }
                                 else
                                 {
-                                    SwitchQuestionWindowByType(4);
+                                    SwitchQuestionWindowByType(TRY_AGAIN_MSG);
                                     this.AnswerButtonsContainer.IsEnabled = false;
                                     this.SolveImageContainer.IsEnabled = false;
                                     this.SolveImageContainer.Opacity = 0.25;
@@ -1855,7 +1852,7 @@ namespace ImageReveal
         /// </summary>
         private void SwitchQuestionWindowByType(int messageType)
         {
-            if (messageType == 1)
+            if (messageType == TEXT_QUESTION)
             {
                 qw.picksquare.Visibility = Visibility.Hidden;
                 qw.success.Visibility = Visibility.Hidden;
@@ -1865,7 +1862,7 @@ namespace ImageReveal
                 qw.TextQuestion.Visibility = Visibility.Visible;
                 qw.QuestionGrid.Visibility = Visibility.Visible;
             }
-            else if (messageType == 2)
+            else if (messageType == IMAGE_QUESTION)
             {
                 qw.picksquare.Visibility = Visibility.Hidden;
                 qw.success.Visibility = Visibility.Hidden;
