@@ -105,7 +105,7 @@ namespace mivaVel.Behaviors
 				{
 					// Kept before the field is cleared so subscribers receive the contact that was
 					// aborted.
-					TouchContact abortedContactAbortedContact = m_touchContact;
+					TouchContact abortedContact = m_touchContact;
 
 					// Release contacts
 					m_touchContact.Release();
@@ -116,7 +116,7 @@ namespace mivaVel.Behaviors
 					m_dPreviousPositionX = null;
 					m_previousParent = null;
 
-					this.SwipeAborted(this, new DataEventArgs<TouchContact>(abortedContactAbortedContact));
+					this.SwipeAborted(this, new DataEventArgs<TouchContact>(abortedContact));
 				}
 			}
 		}

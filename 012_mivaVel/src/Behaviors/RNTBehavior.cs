@@ -160,14 +160,14 @@ namespace mivaVel.Behaviors
 
                     // A touch exactly at the centre makes one length zero, so the normalized
                     // vectors become NaN.
-                    double fromX = Math.Sqrt(fromVectorX * fromVectorX + fromVectorY * fromVectorY);
-                    double toX = Math.Sqrt(toVectorX * toVectorX + toVectorY * toVectorY);
+                    double fromLength = Math.Sqrt(fromVectorX * fromVectorX + fromVectorY * fromVectorY);
+                    double toLength = Math.Sqrt(toVectorX * toVectorX + toVectorY * toVectorY);
 
-                    fromVectorX /= fromX;
-                    fromVectorY /= fromX;
+                    fromVectorX /= fromLength;
+                    fromVectorY /= fromLength;
 
-                    toVectorX /= toX;
-                    toVectorY /= toX;
+                    toVectorX /= toLength;
+                    toVectorY /= toLength;
 
                     // The sign of the cross product gives the direction of turn; the arc cosine of
                     // the dot product gives its size in degrees.
@@ -180,7 +180,7 @@ namespace mivaVel.Behaviors
                     // scaled side, e.g. 200 by 100 at scale 1 needs more than 45.
                     double minDim = Math.Min(m_element.ActualWidth * m_scaleTransform.ScaleX * 0.45, m_element.ActualHeight * m_scaleTransform.ScaleY * 0.45);
 
-                    if (m_bIsRotateEnabled && toX > minDim)
+                    if (m_bIsRotateEnabled && toLength > minDim)
                     {
                         if (AngleChange > 0 && AngleChange <= 180)
                         {
@@ -199,9 +199,9 @@ namespace mivaVel.Behaviors
                             {
                                 // The element is pulled along the radius by the change in distance
                                 // from the centre, so it follows the finger while it turns.
-                                double deltaX = toX - fromX;
-                                m_translateTransform.X += toVectorX * deltaX;
-                                m_translateTransform.Y += toVectorY * deltaX;
+                                double deltaLength = toLength - fromLength;
+                                m_translateTransform.X += toVectorX * deltaLength;
+                                m_translateTransform.Y += toVectorY * deltaLength;
 
                                 AssociatedObject.NotifyTranslateTransformUpdated();
                             }

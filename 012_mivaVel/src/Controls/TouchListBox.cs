@@ -112,12 +112,12 @@ namespace mivaVel.Controls
 
 				//-if the item was hit, then select the item and get back.
 				// if the item was not hit then do special processing for the scroll buttons
-				ListBoxItem list = this.GetParentOfType(element, typeof(ListBoxItem)) as ListBoxItem;
-				if( list != null )
+				ListBoxItem item = this.GetParentOfType(element, typeof(ListBoxItem)) as ListBoxItem;
+				if( item != null )
 				{
-					if( !list.IsSelected)
+					if( !item.IsSelected)
 					{
-						list.IsSelected = true;
+						item.IsSelected = true;
 					}
 
 					return;

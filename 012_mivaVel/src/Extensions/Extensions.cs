@@ -242,13 +242,13 @@ namespace mivaVel.Extensions
             }
 
             //grab the interpolated value.
-            double val1 = keys[indnonneg].Value - keys[indnonneg - 1].Value;
-            double val1Length = keys[indnonneg].TimeMS - keys[indnonneg - 1].TimeMS;
+            double valueDelta = keys[indnonneg].Value - keys[indnonneg - 1].Value;
+            double timeDelta = keys[indnonneg].TimeMS - keys[indnonneg - 1].TimeMS;
             // This works because keys[indnonneg - 1] is negative and keys[indnonneg] is not.
             // Example: keys (-100, 0) and (100, 10) give a length of 200 and a ratio of 1 -
             // 100/200 = 0.5, so the value at time 0 is 5.
-            double dRatio = 1 - ((keys[indnonneg].TimeMS) / (val1Length));
-            double intVal = keys[indnonneg - 1].Value + (val1 * dRatio);
+            double dRatio = 1 - ((keys[indnonneg].TimeMS) / (timeDelta));
+            double intVal = keys[indnonneg - 1].Value + (valueDelta * dRatio);
 
             outseq[0] = new KeyFramePair(intVal, 0);
             int indCounter = 1;
@@ -409,12 +409,12 @@ namespace mivaVel.Extensions
 
         public static bool ContainsRTLChars(this string s)
         {
-            System.Text.RegularExpressions.Regex nonUnicodeRegEx = new System.Text.RegularExpressions.Regex(
+            System.Text.RegularExpressions.Regex rtlRegEx = new System.Text.RegularExpressions.Regex(
                 @"\p{IsArabic}|\p{IsHebrew}|\p{IsSyriac}|\p{IsThaana}");
 
             // Match.Empty is the shared instance returned when there is no match, so this is true
             // when at least one character from these scripts appears.
-            return (nonUnicodeRegEx.Match(s) != System.Text.RegularExpressions.Match.Empty);
+            return (rtlRegEx.Match(s) != System.Text.RegularExpressions.Match.Empty);
 
 
         }

@@ -341,9 +341,9 @@ namespace mivaVel.Extensions
 				// Each hit stands for a pixelAccuracy by pixelAccuracy square. For example, 20
 				// hits at accuracy 32 cover 20 × 1024 = 20480 units; against a 200 by 200 element
 				// (40000) that is a ratio of 0.512.
-				double otherArea = thisFrameworkElement.GetProbableWidth() * thisFrameworkElement.GetProbableHeight();
+				double thisArea = thisFrameworkElement.GetProbableWidth() * thisFrameworkElement.GetProbableHeight();
 
-				if ((collisionPixelCount * pixelAccuracy * pixelAccuracy) / otherArea >= areaRatio)
+				if ((collisionPixelCount * pixelAccuracy * pixelAccuracy) / thisArea >= areaRatio)
 				{
 					return true;
 				}

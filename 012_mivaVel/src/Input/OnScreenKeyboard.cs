@@ -200,12 +200,10 @@ namespace mivaVel.Input
         {
             // Counts as showing only when the window is visible, not minimized and topmost.
             get {
-                var result = (m_keyboardHandle != System.IntPtr.Zero && 
+                return (m_keyboardHandle != System.IntPtr.Zero && 
                     Win32.IsWindowVisible(m_keyboardHandle) &&
                     !Win32.IsIconic(m_keyboardHandle) &&
                     Win32.IsTopMostWindow(m_keyboardHandle));
-
-                return result;
             }
         }
         

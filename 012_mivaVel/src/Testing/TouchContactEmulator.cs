@@ -101,20 +101,20 @@ namespace mivaVel.Testing
 				}
 				else
 				{
-					TouchContact foundObj = null;
-					foreach (var obj in m_CurrentFrame.Contacts)
+					TouchContact foundContact = null;
+					foreach (var contact in m_CurrentFrame.Contacts)
 					{
-						if (contactCopy.ID == obj.ID)
+						if (contactCopy.ID == contact.ID)
 						{
-							foundObj = obj;
+							foundContact = contact;
 							break;
 						}
 					}
-					if (foundObj != null)
+					if (foundContact != null)
 					{
-						if (foundObj.State != TouchContactState.TouchContactUp )
+						if (foundContact.State != TouchContactState.TouchContactUp )
 						{
-							m_CurrentFrame.Contacts.Remove(foundObj);
+							m_CurrentFrame.Contacts.Remove(foundContact);
 							m_CurrentFrame.Contacts.Add(contactCopy);
 						}
 					}

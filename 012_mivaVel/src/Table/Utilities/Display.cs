@@ -140,9 +140,7 @@ namespace mivaVel.Table.Utilities
             //Calculate the smallest scale value.
             if (sx > sy)
             {
-                double sx2 = ((targetHeight / sourceHeight) * sourceWidth) / targetWidth;
-
-                horizontalRecovery = sx2;
+                horizontalRecovery = ((targetHeight / sourceHeight) * sourceWidth) / targetWidth;
             }
             return horizontalRecovery;
         }
@@ -167,8 +165,7 @@ namespace mivaVel.Table.Utilities
             //Calculate the smallest scale value.
             if (sx < sy)
             {
-                double sy2 = ((targetWidth / sourceWidth) * sourceHeight) / targetHeight;
-                verticalRecovery = sy2;
+                verticalRecovery = ((targetWidth / sourceWidth) * sourceHeight) / targetHeight;
             }
             return verticalRecovery;
         }
@@ -182,7 +179,7 @@ namespace mivaVel.Table.Utilities
         {
 
             double ratioOfSource = (double)backgroundWidth / (double)backgroundHeight;
-            double ratioOfScreen = (double)GetScreenWidth() / (double)GetScreenHeight();
+            double ratioOfScreen = GetScreenWidth() / GetScreenHeight();
 
             bool donotApplyStretchOrScale = false;
 
@@ -270,7 +267,7 @@ namespace mivaVel.Table.Utilities
 			// in scale mode the screen rectangle is larger than the available 1024x768 screen on one axis
 			if (TableManager.StretchOrScale != TableManager.DisplayType.Stretch || bForceScale)
 			{
-				double displayRatio = (double)Display.GetScreenWidth() / (double)Display.GetScreenHeight();
+				double displayRatio = Display.GetScreenWidth() / Display.GetScreenHeight();
 				double backgroundRatio = backgroundWidth / backgroundHeight;
 
 				// if the background is narrower than the screen

@@ -800,14 +800,14 @@ namespace mivaVel.Table.Utilities
         {
             //Compare sub folders of folderA
             String[] foldersA = Directory.GetDirectories(folderA);
-            FilenameComparer fcA = new FilenameComparer();
+            FilenameComparer filenameComparer = new FilenameComparer();
             // Except also removes duplicates, but directory entries in one folder never share a
             // name, so only the ignored names are dropped.
-            IEnumerable<String> subFolderA = foldersA.Except(ignoredFolders, fcA);
+            IEnumerable<String> subFolderA = foldersA.Except(ignoredFolders, filenameComparer);
 
             //Compare to sub folders of folderB
             String[] foldersB = Directory.GetDirectories(folderB);
-            IEnumerable<String> subFolderB = foldersB.Except(ignoredFolders, fcA);
+            IEnumerable<String> subFolderB = foldersB.Except(ignoredFolders, filenameComparer);
 
             if (subFolderA.Count() != subFolderB.Count())
             {
@@ -827,7 +827,7 @@ namespace mivaVel.Table.Utilities
             {
                 //Because the count's are the same, if the pairs have the same names
                 //then every name has a pair
-                if (false == fcA.Equals(subFolderA.ElementAt(i), subFolderB.ElementAt(i)))
+                if (false == filenameComparer.Equals(subFolderA.ElementAt(i), subFolderB.ElementAt(i)))
                 {
                     return false;
                 }
@@ -841,11 +841,11 @@ namespace mivaVel.Table.Utilities
 
             //Compare files of folderA
             String[] filesA = Directory.GetFiles(folderA);
-            IEnumerable<String> fileMatchA = filesA.Except(ignoredFiles, fcA);
+            IEnumerable<String> fileMatchA = filesA.Except(ignoredFiles, filenameComparer);
 
             //Compare to files of folderB
             String[] filesB = Directory.GetFiles(folderB);
-            IEnumerable<String> fileMatchB = filesB.Except(ignoredFiles, fcA);
+            IEnumerable<String> fileMatchB = filesB.Except(ignoredFiles, filenameComparer);
 
             if (fileMatchA.Count() != fileMatchB.Count())
             {
@@ -859,7 +859,7 @@ namespace mivaVel.Table.Utilities
             for (int i = 0; i < fileMatchA.Count(); i++)
             {
                 //Same counts mean we just need to check names
-                if (false == fcA.Equals(fileMatchA.ElementAt(i), fileMatchB.ElementAt(i)))
+                if (false == filenameComparer.Equals(fileMatchA.ElementAt(i), fileMatchB.ElementAt(i)))
                 {
                     return false;
                 }

@@ -699,9 +699,9 @@ namespace mivaVel.Table.Utilities
         {
             get
             {
-                string timeout = Microsoft.Win32.Registry.GetValue(Registry.SMARTTableRegistryKey, "SwipeIgnorableDrag", null) as string;
+                string ignorableDrag = Microsoft.Win32.Registry.GetValue(Registry.SMARTTableRegistryKey, "SwipeIgnorableDrag", null) as string;
                 // The default is 15 pixels.
-                return Registry.RegistryToDouble(timeout, 15); //15 pixels is default swipe ignorable drag amount
+                return Registry.RegistryToDouble(ignorableDrag, 15); //15 pixels is default swipe ignorable drag amount
             }
         }
 
@@ -732,12 +732,12 @@ namespace mivaVel.Table.Utilities
         /// </summary>
         public static double RegistryToDouble(string text, double defValue)
         {
-            double timeout = defValue; 
+            double result = defValue; 
             
             if (!string.IsNullOrEmpty(text))
-                double.TryParse(text, out timeout);
+                double.TryParse(text, out result);
             
-            return timeout;
+            return result;
         }
 
         /// <summary>
