@@ -200,7 +200,7 @@ namespace Table_Service
         }
         #endregion
         
-        #region TaskModelruction Methods
+        #region Construction Methods
         /// <summary>
         /// LoadTasks()
         /// Creates all the table components and turns monitoring on
