@@ -171,14 +171,10 @@ namespace mivaVel.Controls
             this.Content = m_border;
 
             // Only the up runs the toggle, so one full touch flips the selection once.
-            TouchInputManager.AddTouchContactDownHandler(this, TouchImageRadioButton_TouchContactDown);
             TouchInputManager.AddTouchContactUpHandler(this, TouchImageRadioButton_TouchContactUp);
         }
 
         #endregion
-
-        private void TouchImageRadioButton_TouchContactDown(object sender, TouchContactEventArgs e) {
-        }
 
         private void TouchImageRadioButton_TouchContactUp(object sender, TouchContactEventArgs e) {
             // In non-toggle mode a touch only selects; the handler still fires when it is already

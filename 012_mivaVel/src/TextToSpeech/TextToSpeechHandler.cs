@@ -177,10 +177,9 @@ namespace mivaVel.TextToSpeech
                 m_callerList.Remove(synthIndex);
             // A finished synthesizer is always swapped for a fresh one. This drops any per-call
             // SpeakCompleted handlers that DoSpeak added to the old one.
-            SpeechSynthesizer finishedSynth = m_SpeechSynthesizerList[synthIndex];
             m_SpeechSynthesizerList[synthIndex] = new SpeechSynthesizer();
             InitSynth(m_SpeechSynthesizerList[synthIndex]);
-            finishedSynth.Dispose();
+            ((SpeechSynthesizer)sender).Dispose();
         }
 
         /// <summary>
