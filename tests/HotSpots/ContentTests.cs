@@ -83,6 +83,19 @@ namespace Tests.HotSpots
         }
 
         [Fact]
+        public void MappingFilesStayWhenTheUpgradedConfigCannotBeSaved()
+        {
+            new XDocument(new XElement("TableApplication")).Save(m_dir + "config.xml");
+            new XDocument(Mapping(new[] { Block(300, 400, text: "Heart") }, new[] { Block(500, 200) })).Save(m_dir + "body.config");
+
+            // config.xml is held open for reading elsewhere, so it reads but can't be written.
+            using (new FileStream(m_dir + "config.xml", FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.False(mivaVel.ContentConverter.ContentConverter.Convert(ConverterFactory.CreateConverters(), m_dir));
+
+            Assert.True(File.Exists(m_dir + "body.config"));
+        }
+
+        [Fact]
         public void ContentWithoutVersionOrMappingsIsNotConverted()
         {
             new XDocument(new XElement("TableApplication")).Save(m_dir + "config.xml");

@@ -94,6 +94,19 @@ namespace Tests.MultipleChoice
         }
 
         [Fact]
+        public void QuestionFilesStayWhenTheUpgradedConfigCannotBeSaved()
+        {
+            new XDocument(new XElement("TableApplication", new XElement("Instructions", "Drag your answer"))).Save(m_dir + "config.xml");
+            new XDocument(new XElement("questions", Question("2+2", "4"))).Save(m_dir + "sums.xml");
+
+            // config.xml is held open for reading elsewhere, so it reads but can't be written.
+            using (new FileStream(m_dir + "config.xml", FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.False(Convert());
+
+            Assert.True(File.Exists(m_dir + "sums.xml"));
+        }
+
+        [Fact]
         public void Version12ContentKeepsItsRules()
         {
             XElement activities = new XElement("activities");

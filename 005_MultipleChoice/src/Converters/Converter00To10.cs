@@ -109,25 +109,12 @@ namespace Converters
                 m_Questions.Add(questions);
             }
 
-            // Delete all files named *.xml in this directory. These should all be questions now.
-            foreach (string questionDir in Directory.GetFiles(dir, STAR_DOT_XML))
-            {
-                FileInfo info = new FileInfo(questionDir);
-
-                // Don't delete the root config.
-                if (info.Name == CONFIG_XML)
-                    continue;
-
-                // Delete this question.
-                File.Delete(info.FullName);
-            }
-
             return true;
         }
 
         /// <summary>
-        /// Writes config.xml with instructions and all question sets; the question files are
-        /// already deleted, so a failed save loses them.
+        /// Writes config.xml with instructions and all question sets, then deletes the question
+        /// files; a failed save keeps them.
         /// </summary>
         public bool Serialize(string dir)
         {
@@ -153,6 +140,19 @@ namespace Converters
             { doc.Save(dir + CONFIG_XML); }
             catch (Exception)
             { return false; }
+
+            // Delete all files named *.xml in this directory. These should all be questions now.
+            foreach (string questionDir in Directory.GetFiles(dir, STAR_DOT_XML))
+            {
+                FileInfo info = new FileInfo(questionDir);
+
+                // Don't delete the root config.
+                if (info.Name == CONFIG_XML)
+                    continue;
+
+                // Delete this question.
+                File.Delete(info.FullName);
+            }
 
             return true;
         }

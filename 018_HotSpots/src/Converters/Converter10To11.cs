@@ -121,13 +121,6 @@ namespace Converters
                 m_Mappings.Add(mapping);
             }
 
-            // Remove the legacy mapping files
-            foreach (string file in Directory.GetFiles(dir, STAR_DOT_CONFIG))
-            {
-                var info = new FileInfo(file);
-                File.Delete(info.FullName);
-            }
-
             return true;
         }
 
@@ -172,6 +165,13 @@ namespace Converters
             catch (Exception)
             {
                 return false;
+            }
+
+            // Remove the legacy mapping files
+            foreach (string file in Directory.GetFiles(dir, STAR_DOT_CONFIG))
+            {
+                var info = new FileInfo(file);
+                File.Delete(info.FullName);
             }
 
             return true;
