@@ -348,9 +348,17 @@ namespace libHardwareConfiguration
             }
             catch (Exception e)
             {
-                LogDiagnosticException(e);
-
                 m_loadFailure = true;
+
+                // The dump is written to the current directory; where that can't be written, the
+                // load is still reported as failed.
+                try
+                {
+                    LogDiagnosticException(e);
+                }
+                catch (Exception)
+                {
+                }
                 return false;
             }
         }

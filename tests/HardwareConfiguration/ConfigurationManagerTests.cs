@@ -79,5 +79,23 @@ namespace Tests.HardwareConfiguration
             Assert.False((bool)Call("SaveModel", saved));
             Assert.Equal(before, File.ReadAllText(saved));
         }
+
+        [Fact]
+        public void AFailedLoadIsReportedWhereItsDumpCannotBeWritten()
+        {
+            // The dump goes to the current directory; a folder under its name makes it unwritable.
+            string dump = Path.GetFullPath("ERROR_HardwareConfig_dump.txt");
+            File.Delete(dump);
+            Directory.CreateDirectory(dump);
+            try
+            {
+                Assert.False((bool)Call("LoadModel", Path.Combine(m_dir, "missing.xml")));
+                Assert.False((bool)Call("IsLoadSuccess"));
+            }
+            finally
+            {
+                Directory.Delete(dump);
+            }
+        }
     }
 }
