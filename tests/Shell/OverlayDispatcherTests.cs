@@ -210,6 +210,36 @@ namespace Tests.Shell
     }
 
     [Collection("Overlay port")]
+    public class OverlayClientTests
+    {
+        [Fact]
+        public void ARequestNeverAcknowledgedIsCalledBackAfterTheTimeout()
+        {
+            // An overlay service that takes the connection and never answers.
+            TcpListener silent = new TcpListener(IPAddress.Loopback, OverlayClient.overlayServerPort);
+            silent.Start();
+            // A frame of its own: Mono's Dispatcher.Run shares one frame among all threads.
+            Dispatcher ui = null;
+            DispatcherFrame frame = new DispatcherFrame();
+            ManualResetEvent ready = new ManualResetEvent(false), calledBack = new ManualResetEvent(false);
+            new Thread(() => { ui = Dispatcher.CurrentDispatcher; ready.Set(); Dispatcher.PushFrame(frame); }) { IsBackground = true }.Start();
+            ready.WaitOne();
+            try
+            {
+                Stopwatch watch = Stopwatch.StartNew();
+                ui.BeginInvoke(DispatcherPriority.Send, new Action(() => new OverlayClient().PlayCompliment(() => calledBack.Set())));
+                Assert.True(calledBack.WaitOne(25000), "no callback");
+                Assert.InRange(watch.ElapsedMilliseconds, 18000, 25000);
+            }
+            finally
+            {
+                ui.BeginInvoke(DispatcherPriority.Send, new Action(() => frame.Continue = false));
+                silent.Stop();
+            }
+        }
+    }
+
+    [Collection("Overlay port")]
     public class OverlayDispatcherShutdownTests
     {
         [Fact]

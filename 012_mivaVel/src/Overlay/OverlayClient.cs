@@ -272,13 +272,16 @@ namespace mivaVel.Overlay
                     }
                 }
 
-                // Blocks in Read only while a callback is pending; otherwise it sleeps until woken
-                // by a send or the timeout elapses.
+                // Reads only while a callback is pending, waiting a second at most for an ack so the
+                // timeout scan above keeps running; otherwise it sleeps until woken by a send or the
+                // timeout elapses.
                 if (this.m_Client != null && this.m_Client.Connected && this.m_Callbacks.Count > 0)
                 {
                     try
                     {
                         NetworkStream stream = this.m_Client.GetStream();
+                        if (!this.m_Client.Client.Poll(1000000, SelectMode.SelectRead))
+                            continue;
 
                         // The other end will send back a well-formed string of:
                         // <packet><token></token></packet>
