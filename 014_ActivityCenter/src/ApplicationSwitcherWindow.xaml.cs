@@ -899,7 +899,7 @@ namespace ActivityCenter
                 List<string> filesToSync = new List<string>();
                 filesToSync.Add(m_networkSyncFile);
 
-                LocalContent.Models.USBSyncModel.Instance.LoadFilesFromSynchroneyes(filesToSync, Dispatcher);
+                e.Result = LocalContent.Models.USBSyncModel.Instance.LoadFilesFromSynchroneyes(filesToSync, Dispatcher);
 
                 // refresh CM thumbnails if we are already on the CM tab
                 if (m_CMTabItem != null)

@@ -225,10 +225,12 @@ namespace Tests.Shell
                 Assert.Equal(Path.Combine(documents, "Draw.tableApplication"), dropped);
 
                 // The window hands the file on once it is no longer being written.
-                USBSyncModel.Instance.LoadFilesFromSynchroneyes(new List<string> { dropped }, window);
+                Assert.True(USBSyncModel.Instance.LoadFilesFromSynchroneyes(new List<string> { dropped }, window));
                 Assert.True(TableApplicationManager.Instance.IsInstalled("Draw"));
                 Assert.NotNull(InRoot("Draw"));
                 Assert.True(File.Exists(Path.Combine(ContentInstall.ContentDirectory, "Draw", "config.xml")));
+                // A file gone before it is installed is reported as failed.
+                Assert.False(USBSyncModel.Instance.LoadFilesFromSynchroneyes(new List<string> { Path.Combine(documents, "Gone.tableApplication") }, window));
             }
             finally
             {

@@ -93,10 +93,11 @@ namespace ActivityCenter.LocalContent.Models
 
         /// <summary>
         /// Any exception is logged and swallowed, and OnNetworkSyncCompleted is still posted to the
-        /// dispatcher, so listeners cannot tell success from failure.
+        /// dispatcher; the result, as LoadFilesFromUSB's, is false when a file failed or threw.
         /// </summary>
-        public void LoadFilesFromSynchroneyes(IList<string> filesToSync, Dispatcher dispatcher)
+        public bool LoadFilesFromSynchroneyes(IList<string> filesToSync, Dispatcher dispatcher)
         {
+            bool result = true;
             try
             {
                 m_dispatcher = dispatcher;
@@ -124,18 +125,19 @@ namespace ActivityCenter.LocalContent.Models
                 // activities they need.
                 foreach (string application in applications)
                 {
-                    LoadApplicationFromUSB(application, true);
+                    result &= LoadApplicationFromUSB(application, true);
                 }
 
                 // Let content load second
                 foreach (string contentFile in content)
                 {
-                    SyncContentFileMissingChecks(contentFile);
+                    result &= SyncContentFileMissingChecks(contentFile);
                 }
             }
             catch (Exception exception)
             {
                 Logger.Log(LoggingEventType.Error, "Caught Exception", exception, MethodBase.GetCurrentMethod());
+                result = false;
             }
             finally
             {
@@ -147,6 +149,7 @@ namespace ActivityCenter.LocalContent.Models
                             new EventHandler(OnNetworkSyncCompleted), this, new EventArgs());
                 }
             }
+            return result;
         }
 
 
