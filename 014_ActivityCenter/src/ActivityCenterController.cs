@@ -305,9 +305,9 @@ namespace ActivityCenter
 
             //  Add lightbox and spinner to UI
 
-            ActivityCenterModel.Instance.Window.MainCanvas.Children.Add(spinner);
-            // Lightbox is added after the spinner, so in canvas order it is drawn above it.
             ActivityCenterModel.Instance.Window.MainCanvas.Children.Add(lightbox);
+            // The spinner is added after the lightbox, so in canvas order it is drawn above it.
+            ActivityCenterModel.Instance.Window.MainCanvas.Children.Add(spinner);
 
             //  Animate things
 

@@ -339,8 +339,8 @@ namespace Table_Service
                     if (System.Environment.OSVersion.Version.Major > 5)
                     {
                         ShutdownBlockReasonDestroy(this.Handle);
-                        Environment.Exit(0);
                     }
+                    Environment.Exit(0);
                 }
                 //If shutdown event received
                 if ((m.Msg == WM_QUERYENDSESSION) || (m.Msg == WM_ENDSESSION))

@@ -131,8 +131,8 @@ namespace mivaVel.Controls
             m_grid.Children.Add(m_PlayButton);
 
             this.Content = m_grid;
-            // The control stays hidden until OnMediaOpened has run. This avoids showing a wrongly
-            // sized frame before the video's natural size is known.
+            // The control stays hidden until OnMediaOpened or OnMediaFailed has run. This avoids
+            // showing a wrongly sized frame before the video's natural size is known.
             this.Visibility = Visibility.Hidden;
 
             m_handler = new TouchContactEventHandler(OnTouchUp);
@@ -168,7 +168,8 @@ namespace mivaVel.Controls
         {
             // The failure layout is a fixed 200 by 150 panel with a half-transparent black
             // background and a blocked image.
-            m_loaded = true;
+            m_loaded = false;
+            Visibility = Visibility.Visible;
             Width = 200;
             Height = 150;
             Rectangle background = new Rectangle();
@@ -189,6 +190,7 @@ namespace mivaVel.Controls
         private void OnMediaOpened(object sender, RoutedEventArgs e)
         {
             this.Visibility = Visibility.Visible;
+            m_loaded = true;
 
             this.Width = 200;
             // The width is fixed at 200 and the height follows the video aspect. For example, a
@@ -243,7 +245,6 @@ namespace mivaVel.Controls
             // playing.
             m_stopped = true;
             m_playing = false;
-            m_loaded = true;
         }
 
         private void OnTouchUp(object sender, TouchContactEventArgs e)

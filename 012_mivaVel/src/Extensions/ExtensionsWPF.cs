@@ -339,11 +339,11 @@ namespace mivaVel.Extensions
 			if (0 != areaRatio)
 			{
 				// Each hit stands for a pixelAccuracy by pixelAccuracy square. For example, 20
-				// hits at accuracy 32 cover 20 × 1024 = 20480 units; against a 200 by 200 element
-				// (40000) that is a ratio of 0.512.
-				double thisArea = thisFrameworkElement.GetProbableWidth() * thisFrameworkElement.GetProbableHeight();
+				// hits at accuracy 32 cover 20 × 1024 = 20480 units; against a 200 by 200
+				// intersection (40000) that is a ratio of 0.512.
+				double intersectionArea = boundingRect.Width * boundingRect.Height;
 
-				if ((collisionPixelCount * pixelAccuracy * pixelAccuracy) / thisArea >= areaRatio)
+				if ((collisionPixelCount * pixelAccuracy * pixelAccuracy) / intersectionArea >= areaRatio)
 				{
 					return true;
 				}

@@ -155,6 +155,8 @@ namespace mivaVel.Resources
       if (sound.Parent == null && m_soundContainer != null && !m_soundContainer.Children.Contains(sound))
       {
         m_soundContainer.Children.Add(sound);
+        // A sound that has played out leaves the container, so played sounds don't pile up in it.
+        sound.MediaEnded += (sender, e) => m_soundContainer.Children.Remove(sound);
       }
     }
 
@@ -205,8 +207,7 @@ namespace mivaVel.Resources
         sound.Tag = player.Replace('_', ' ');
       }
 
-      // The new element has no parent, so it is added to the shared container and is never removed
-      // from it here.
+      // The new element has no parent, so it is added to the shared container until it has played.
       RegisterSound(sound);
 
       return sound;

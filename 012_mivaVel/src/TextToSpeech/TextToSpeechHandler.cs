@@ -364,7 +364,7 @@ namespace mivaVel.TextToSpeech
                     if (isAsync)
                         m_SpeechSynthesizerList[synthIndex].SpeakAsync(prompt);
                     else
-                        m_SpeechSynthesizerList[synthIndex].Speak(prompt);
+                        SpeakAndComplete(m_SpeechSynthesizerList[synthIndex], prompt, handler);
             }
             else
             {
@@ -385,10 +385,23 @@ namespace mivaVel.TextToSpeech
                 if (isAsync)
                     m_SpeechSynthesizerList[m_synthToBeUsed].SpeakAsync(prompt);
                 else
-                    m_SpeechSynthesizerList[m_synthToBeUsed].Speak(prompt);
+                    SpeakAndComplete(m_SpeechSynthesizerList[m_synthToBeUsed], prompt, handler);
                 // increments the indexed so next time a speak call is made another synthesizer can be used
                 IncrementSynthIndex();
             }
+        }
+
+        /// <summary>
+        /// Speaks synchronously. Speak raises no SpeakCompleted, so its completion is run here: the
+        /// synthesizer is released and swapped as item_SpeakCompleted does, which also drops the
+        /// handler added to it, and the handler is told, with no event data.
+        /// </summary>
+        private void SpeakAndComplete(SpeechSynthesizer synth, PromptBuilder prompt, EventHandler<SpeakCompletedEventArgs> handler)
+        {
+            synth.Speak(prompt);
+            item_SpeakCompleted(synth, null);
+            if (handler != null)
+                handler(synth, null);
         }
 
         /// <summary>

@@ -159,7 +159,8 @@ namespace ActivityCenter.CommunicationDispatcher
         # endregion
         # region TTS
 
-        public void StopAllSound()
+        // A faulted channel is renewed and the call tried once more (retry); a second fault is only logged.
+        public void StopAllSound(bool retry = true)
         {
             try
             {
@@ -180,7 +181,8 @@ namespace ActivityCenter.CommunicationDispatcher
                 {
                     this.InitTTSClient();
 
-                    this.StopAllSound();
+                    if (retry)
+                        this.StopAllSound(false);
                 }
             }
             catch (TimeoutException e)
@@ -211,7 +213,7 @@ namespace ActivityCenter.CommunicationDispatcher
             m_TTSclient.PlayFile(text, async);
         }
 
-        private void PlayRandomSound(bool async)
+        private void PlayRandomSound(bool async, bool retry = true)
         {
             try
             {
@@ -231,7 +233,8 @@ namespace ActivityCenter.CommunicationDispatcher
                 if (m_TTSclient.State == CommunicationState.Faulted)
                 {
                     this.InitTTSClient();
-                    this.PlayRandomSound(async);
+                    if (retry)
+                        this.PlayRandomSound(async, false);
                 }
             }
             catch (TimeoutException e)

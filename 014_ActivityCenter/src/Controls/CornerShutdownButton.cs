@@ -28,7 +28,7 @@ namespace ActivityCenter.Controls
 			SetImage(new BitmapImage(ImageLibrary.CornerButtons.Shutdown));
 
 			// The preference is read once here; it is reapplied each time the view returns to
-			// Settings.
+			// the student view.
 			m_studentMenuVisibility = StudentShutdownVisibility();
 			Visibility = m_studentMenuVisibility;
 
@@ -37,8 +37,8 @@ namespace ActivityCenter.Controls
 
 		private void OnActivityCenterViewChanged(object sender, mivaVel.Table.Utilities.DataEventArgs<ActivityCenterViewType> e)
 		{
-			// In the Settings view the button follows the student preference and needs every
-			// learner's tap; in any other view it is always shown and one tap is enough.
+			// In the student view the button follows the student preference and needs every
+			// learner's tap; in the teacher view it is always shown and one tap is enough.
 			if (e.Data == ActivityCenterViewType.StudentView)
 			{
 				Visibility = m_studentMenuVisibility;

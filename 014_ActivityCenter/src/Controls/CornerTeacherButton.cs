@@ -23,10 +23,15 @@ namespace ActivityCenter.Controls
 
         private void OnActivityCenterViewChanged(object sender, DataEventArgs<ActivityCenterViewType> e)
         {
-            // The button hides on the Home view. No branch here shows it again on other views.
+            // The button hides on the student view, until the secret gesture shows it, and is shown
+            // on the teacher view, where it leads back.
             if (e.Data == ActivityCenterViewType.StudentView)
             {
                 this.Visibility = Visibility.Hidden;
+            }
+            else
+            {
+                this.Visibility = Visibility.Visible;
             }
         }
     }

@@ -143,7 +143,9 @@ namespace ActivityCenter.Diagnostics
                 
                 // Keep the latest message. If the severity is the same as the
                 // currentMessage and your timestamp is prior, ignore this message.
+                // A critical message still replaces a newer non-critical one.
                 if (currentMessage != null &&
+                    (Severity.CriticalError == message.Severity) == (Severity.CriticalError == currentMessage.Severity) &&
                     message.Timestamp.Ticks <= currentMessage.Timestamp.Ticks)
                 {
                     continue;
